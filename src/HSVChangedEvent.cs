@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+/// <summary>
+/// Listeners receive three separate floats rather than a Color.
+/// </summary>
+public class HSVChangedEvent : UnityEvent<float, float, float> { }
