@@ -1,0 +1,160 @@
+// A plain stand-in for the Unity engine: the frame loop, and the input commands that the start reads
+// from stdin, carried out through the same event paths as a real mouse and keyboard.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    internal static class Loop
+    {
+        internal static int sMainThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
+        internal static readonly ConcurrentQueue<string> sCommands = new ConcurrentQueue<string>();
+        static float sWaitUntil;
+        const float FrameSeconds = 1f / 30;
+
+        internal static void SetAppFolder(string dir) => Application.sAppFolder = dir;
+
+        /// <summary>Runs frames until Application.Quit, or until the time is out.</summary>
+        internal static void Run(float maxSeconds = float.MaxValue)
+        {
+            sMainThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            var start = Time.sClock.Elapsed.TotalSeconds;
+            while (!Application.sQuit && Time.sClock.Elapsed.TotalSeconds - start < maxSeconds)
+            {
+                var t0 = Time.sClock.Elapsed.TotalSeconds;
+                Frame();
+                var left = FrameSeconds - (Time.sClock.Elapsed.TotalSeconds - t0);
+                if (left > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(left));
+            }
+            if (Application.sQuit) foreach (var mb in Behaviours()) Scene.Call(mb, "OnApplicationQuit");
+            Console.Out.Flush();
+        }
+
+        static List<MonoBehaviour> Behaviours() =>
+            Scene.AllObjects(true).SelectMany(g => g.mComponents.OfType<MonoBehaviour>()).Where(m => m.enabled && !m.mDestroyed).ToList();
+
+        internal static void Frame()
+        {
+            float now = (float)Time.sClock.Elapsed.TotalSeconds;
+            Time.sDelta = Math.Max(0.001f, now - Time.sTime);
+            Time.sTime = now;
+            Input.sKeys.Clear();
+            if (now >= sWaitUntil && sCommands.TryDequeue(out var cmd))
+            {
+                try { Execute(cmd); } catch (Exception e) { Debug.LogException(e); }
+            }
+            foreach (var mb in Behaviours()) if (!mb.mStarted && mb.gameObject.activeInHierarchy && !mb.mDestroyed) { mb.mStarted = true; Scene.Call(mb, "Start"); }
+            foreach (var mb in Behaviours()) if (mb.mStarted && mb.gameObject.activeInHierarchy && !mb.mDestroyed) Scene.Call(mb, "Update");
+            foreach (var mb in Behaviours()) if (mb.mStarted && mb.gameObject.activeInHierarchy && !mb.mDestroyed) Scene.Call(mb, "LateUpdate");
+            foreach (var co in Scene.sCoroutines.ToList()) if (co.mOwner == null || (!co.mOwner.mDestroyed && co.mOwner.gameObject.activeInHierarchy)) Scene.StepCoroutine(co);
+            foreach (var mb in Behaviours()) if (mb.gameObject.activeInHierarchy && !mb.mDestroyed) Scene.Call(mb, "OnGUI");
+            GUI.sPressed = null;
+            var pending = Scene.sPendingDestroy.ToList(); Scene.sPendingDestroy.Clear();
+            foreach (var o in pending) Scene.DestroyNow(o);
+        }
+
+        // ---- commands ----
+        internal static void Execute(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return;
+            int sp = line.IndexOf(' ');
+            string verb = sp < 0 ? line : line.Substring(0, sp), rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+            switch (verb)
+            {
+                case "click": Click(rest, PointerEventData.InputButton.Left); break;
+                case "rightclick": Click(rest, PointerEventData.InputButton.Right); break;
+                case "type": { var (p, text) = Split(rest); var f = Target(p)?.GetComponent<InputField>(); if (f == null) break; f.text = text; f.onEndEdit.Invoke(f.text); break; }
+                case "select": { var (p, n) = Split(rest); var d = Target(p)?.GetComponent<Dropdown>(); if (d != null) d.value = int.Parse(n); break; }
+                case "drag": Drag(rest); break;
+                case "key": foreach (var k in rest.Split('+')) Input.sKeys.Add((KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)); break;
+                case "mouse": { var a = rest.Split(' '); Input.sMouse = new Vector3(F(a[0]), F(a[1]), 0); break; }
+                case "gui": GUI.sPressed = rest; break;
+                case "wait": sWaitUntil = Time.time + F(rest); break;
+                case "dump": Console.Out.Write(Dump(rest)); Console.Out.Flush(); break;
+                case "quit": Application.Quit(); break;
+                default: Debug.LogWarning("unknown command: " + line); break;
+            }
+        }
+        static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+        static (string, string) Split(string rest) { int i = rest.IndexOf(' '); return i < 0 ? (rest, "") : (rest.Substring(0, i), rest.Substring(i + 1)); }
+
+        /// <summary>An existing object at the path, without making placeholders.</summary>
+        internal static GameObject Target(string path)
+        {
+            var parts = path.Split('/').Where(p => p.Length > 0).ToArray();
+            var cur = Scene.sRoots.FirstOrDefault(g => g.name == parts[0] && g.mActiveSelf) ?? Scene.sRoots.FirstOrDefault(g => g.name == parts[0]);
+            foreach (var p in parts.Skip(1))
+            {
+                if (cur == null) break;
+                cur = cur.transform.mChildren.Select(c => c.gameObject).FirstOrDefault(c => c.name == p && c.mActiveSelf) ?? cur.transform.mChildren.Select(c => c.gameObject).FirstOrDefault(c => c.name == p);
+            }
+            if (cur == null) Debug.LogWarning("no object at " + path);
+            return cur;
+        }
+
+        static Vector2 Center(GameObject go) { var r = ((RectTransform)go.transform).ScreenRect; return r.center; }
+
+        static void Click(string path, PointerEventData.InputButton b)
+        {
+            var go = Target(path);
+            if (go == null) return;
+            if (!go.activeInHierarchy) { Debug.LogWarning("not active: " + path); return; }
+            var e = new PointerEventData(EventSystem.current) { button = b, position = Center(go) };
+            e.hovered.Add(go);
+            Input.sMouse = e.position;
+            var pressed = EventSystem.Execute<IPointerDownHandler>(go, h => h.OnPointerDown(e));
+            EventSystem.Execute<IPointerUpHandler>(pressed ?? go, h => h.OnPointerUp(e));
+            EventSystem.Execute<IPointerClickHandler>(go, h => h.OnPointerClick(e));
+            if (go.mComponents.OfType<Selectable>().Any()) EventSystem.current.SetSelectedGameObject(go);
+        }
+
+        static void Drag(string rest)
+        {
+            var a = rest.Split(' ');
+            var go = Target(a[0]);
+            if (go == null) return;
+            var to = new Vector2(F(a[1]), F(a[2]));
+            var e = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = Center(go) };
+            e.hovered.Add(go);
+            var dragged = EventSystem.Execute<IBeginDragHandler>(go, h => h.OnBeginDrag(e)) ?? go;
+            e.pointerDrag = dragged;
+            e.delta = to - e.position; e.position = to; Input.sMouse = to;
+            EventSystem.Execute<IDragHandler>(dragged, h => h.OnDrag(e));
+            var target = Scene.AllObjects(true).Where(g => g.activeInHierarchy && g != dragged && g.mComponents.OfType<IDropHandler>().Any() && ((RectTransform)g.transform).ScreenRect.Contains(to)).LastOrDefault();
+            if (target != null) EventSystem.Execute<IDropHandler>(target, h => h.OnDrop(e));
+            EventSystem.Execute<IEndDragHandler>(dragged, h => h.OnEndDrag(e));
+        }
+
+        internal static string Dump(string path)
+        {
+            var sb = new StringBuilder();
+            void Walk(GameObject g, int depth)
+            {
+                if (!g.mActiveSelf) return;
+                sb.Append(' ', depth * 2).Append(g.name);
+                foreach (var c in g.mComponents)
+                    switch (c)
+                    {
+                        case InputField f: sb.Append(" [InputField \"").Append(f.text).Append("\"]"); break;
+                        case Text t: sb.Append(" [Text \"").Append(t.text.Replace("\n", "\\n")).Append("\"]"); break;
+                        case Dropdown d: sb.Append(" [Dropdown ").Append(d.value).Append(' ').Append(d.options.Count > d.value ? "\"" + d.options[d.value].text + "\"" : "-").Append(" of ").Append(d.options.Count).Append(']'); break;
+                        case Toggle tg: sb.Append(" [Toggle ").Append(tg.isOn ? "on" : "off").Append(']'); break;
+                        case Button bt: if (!bt.interactable) sb.Append(" [Button disabled]"); break;
+                    }
+                sb.Append('\n');
+                foreach (var ch in g.transform.mChildren.ToList()) Walk(ch.gameObject, depth + 1);
+            }
+            if (string.IsNullOrEmpty(path)) foreach (var r in Scene.sRoots.ToList()) Walk(r, 0);
+            else { var t = Target(path); if (t != null) Walk(t, 0); }
+            sb.Append("--- end of dump\n");
+            return sb.ToString();
+        }
+    }
+}
