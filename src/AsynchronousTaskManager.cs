@@ -352,7 +352,7 @@ public class AsynchronousTaskManager : MonoBehaviour {
         }
     }
 
-    public static void AddSubTask(string mainId, string subId, Func<cSubItem, int, float, System.Object, eSubTaskReturn> perFrameCb, System.Object data)
+    public static void AddSubTask(string mainId, string subId, Func<cSubItem, int, float, System.Object, eSubTaskReturn> perFrameCb, System.Object data = null)
     {
         InitIfNecessary();
         if (mTaskDic.ContainsKey(mainId) == false)
@@ -430,7 +430,7 @@ public class AsynchronousTaskManager : MonoBehaviour {
             );
     }
 
-    public static void ExecuteInSomeFrames(int framesToWaitBeforeExecute, Action<System.Object> fct, System.Object data)
+    public static void ExecuteInSomeFrames(int framesToWaitBeforeExecute, Action<System.Object> fct, System.Object data = null)
     {
         String taskId = "ExecuteInSomeFrames_" + Guid.NewGuid().ToString();
         CreateMainTask(taskId);

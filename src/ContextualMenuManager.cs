@@ -494,9 +494,9 @@ public class ContextualMenuManager
         switch (target)
         {
             case eContextualMenuTarget.Menu_Fichier:
-                // File, edit, view and help menus open only in REALTIME mode; returning here
+                // File, edit, view and help menus open only in Editor mode; returning here
                 // leaves the menu emptied but hidden.
-                if (MimeVex.MainLogicBase.GetMode() != MimeVex.MainLogicBase.eMode.REALTIME) return;
+                if (MimeVex.MainLogicBase.GetMode() != MimeVex.MainLogicBase.eMode.Editor) return;
                 AddItemInMenu(target, eItemAction.NouveauProjet);
                 AddItemInMenu(target, eItemAction.OuvrirProjet);
                 AddItemInMenu(target, eItemAction.FermerProjet);
@@ -509,17 +509,17 @@ public class ContextualMenuManager
                 AddItemInMenu(target, eItemAction.Quitter);
                 break;
             case eContextualMenuTarget.Menu_Edition:
-                if (MimeVex.MainLogicBase.GetMode() != MimeVex.MainLogicBase.eMode.REALTIME) return;
+                if (MimeVex.MainLogicBase.GetMode() != MimeVex.MainLogicBase.eMode.Editor) return;
                 AddItemInMenu(target, eItemAction.Annuler);
                 AddItemInMenu(target, eItemAction.Refaire);
                 break;
             case eContextualMenuTarget.Menu_Affichage:
-                if (MimeVex.MainLogicBase.GetMode() != MimeVex.MainLogicBase.eMode.REALTIME) return;
+                if (MimeVex.MainLogicBase.GetMode() != MimeVex.MainLogicBase.eMode.Editor) return;
                 AddItemInMenu(target, eItemAction.Affichage1);
                 AddItemInMenu(target, eItemAction.Affichage2);
                 break;
             case eContextualMenuTarget.Menu_Aide:
-                if (MimeVex.MainLogicBase.GetMode() != MimeVex.MainLogicBase.eMode.REALTIME) return;
+                if (MimeVex.MainLogicBase.GetMode() != MimeVex.MainLogicBase.eMode.Editor) return;
                 AddItemInMenu(target, eItemAction.Aide);
                 AddItemInMenu(target, eItemAction.OpenLogsFolder);
                 AddItemInMenu(target, eItemAction.About);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Common;
-using Common.Managers;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using ContentSystem;

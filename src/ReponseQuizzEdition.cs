@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using MimeVex.Interaction_Quizz;
+using static MimeVex.Interaction_Quizz;
 
 /// <summary>
 /// One editable answer row of a quiz: owns the instantiated row object and writes label and

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using MimeVex.Interaction_Quizz;
+using static MimeVex.Interaction_Quizz;
 
 /// <summary>
 /// Poll answer button: colours its index badge and text per state and shows a letter as its index.

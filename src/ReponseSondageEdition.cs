@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using MimeVex.Interaction_Sondage;
+using static MimeVex.Interaction_Sondage;
 
 /// <summary>
 /// Editable answer row of a poll: unlike the quiz row, there is no correctness toggle.

@@ -48,6 +48,14 @@ public class Sablier : MonoBehaviour
 
 
 	/// <summary>
+	/// The hourglass with its plain look: one turn a second, from white to black.
+	/// </summary>
+	public static void StartSablier(Canvas cv, string texte)
+	{
+		StartSablier(cv, texte, 1f, Color.white, Color.black);
+	}
+
+	/// <summary>
 	/// The prefab is created and built only on first call; later calls just restyle and show it.
 	/// </summary>
 	public static void StartSablier(Canvas cv, string texte, float turnPerSecond, Color src, Color dst, bool dispBackground=true)

@@ -118,7 +118,7 @@ public class ToolbarTimeline : MonoBehaviour
                 Marker m = MarkerManager.GetPreviousMarkerBeforeGivenPos(curPos); 
                 if (m != null)
                 {
-                    MainLogicBase.GetInterfaceLecteurVideo().SeekAtMs(m.GetStartMs());
+                    MainLogicBase.GetInterfaceLecteurVideo().SeekAtMs(m.GetStartMs(), null);
                 }
                 break;
 
@@ -127,7 +127,7 @@ public class ToolbarTimeline : MonoBehaviour
                 Marker m2 = MarkerManager.GetNextMarkerAfterGivenPos(curPos);
                 if (m2 != null)
                 {
-                    MainLogicBase.GetInterfaceLecteurVideo().SeekAtMs(m2.GetStartMs());
+                    MainLogicBase.GetInterfaceLecteurVideo().SeekAtMs(m2.GetStartMs(), null);
                 }
                 break;
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using DaldeVio.nsVideoLine;
 using DaldeVio;
 using MimeVex;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Undo record for a pause interaction. It adds the click-to-play flag to the base interaction

@@ -5,10 +5,7 @@ using System.Security.Cryptography;
 using JsonFx.Json;
 using DaldeVio;
 using DaldeVio.nsVideoLine;
-using DaldeVio.nsMarkerLine;
-using DaldeVio.nsAction;
 using MimeVex;
-using DaldeVio.nsAction.nsTypeAction;
 
 /// <summary>
 /// Undo record for a quiz interaction. It holds a snapshot of the question, the answers, the

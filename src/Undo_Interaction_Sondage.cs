@@ -5,10 +5,7 @@ using System.Security.Cryptography;
 using JsonFx.Json;
 using DaldeVio;
 using DaldeVio.nsVideoLine;
-using DaldeVio.nsMarkerLine;
-using DaldeVio.nsAction;
 using MimeVex;
-using DaldeVio.nsAction.nsTypeAction;
 
 /// <summary>
 /// Undo record for a survey interaction. It holds the same data as the quiz record except the

@@ -90,7 +90,7 @@ public class Undo_MarkerItem : Undo_BaseItem
 
     public void SupprimeMarkerItem(MarkerItem ci)
     {
-       MainLogicEditeur.mTimeLine.markerLine.RemoveItemInLine(ci);
+       DaldeVio.MainLogicEditeur.mTimeLine.markerLine.RemoveItemInLine(ci);
     }
 
     public void RecreeMarkerItem()

@@ -97,7 +97,7 @@ public class Undo_VideoLine : Undo_BASE {
 					// a line that is not ready.
 					AsynchronousTaskManager.ExecuteInSomeFrames(1, (data) => {
 						foreach(Undo_BaseItem it in allItems) {
-							it.Apply(state);
+							it.Apply(state, null);
 						}
 					}, data:null);
 				}else if (state == eUndoState.Redo) {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System;
 using System.IO;
 using ContentSystem;
-using SimpleJSON;
 using System.Text;
 using System.Security.Cryptography;
 using System.Xml.Serialization;

@@ -667,7 +667,7 @@ public class Webservice {
 				if (dic.ContainsKey("error"))
 				{
 					JSON objError = (JSON)dic["error"];
-					LogManager.LogError(MimeVex.eLogCat.WebserviceDornenex.ToString(), "SendReponse Error : " + objError["code"] + "," + objError["message"],true);
+					LogManager.LogError(eLogCat.WebserviceDornenex.ToString(), "SendReponse Error : " + objError["code"] + "," + objError["message"],true);
 					err = "SendReponse Error : " + objError["code"] + "," + objError["message"];
 				}
 				else
@@ -692,7 +692,7 @@ public class Webservice {
 					if (callback != null) callback(userObject, null);
 				}
 			} else {
-				LogManager.LogError (MimeVex.eLogCat.WebserviceDornenex.ToString (), "Loading Database Error, Network acces error !", true);
+				LogManager.LogError (eLogCat.WebserviceDornenex.ToString (), "Loading Database Error, Network acces error !", true);
 				if (callback != null) callback(userObject, null);
 			}
 		}, true);

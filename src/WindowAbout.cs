@@ -8,11 +8,9 @@ using System.Text;//StringBuilder
 using UnityEngine.Events;//unityAction
 
 using RenderHeads.Media.AVProVideo;
-using UnityEngine.Video;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 
-using SimpleJSON;
 using MimeVex;
 
 //----------------------------

@@ -138,7 +138,7 @@ public class WindowDebug :  Window{
 
                 var colType = "green";
                 if (localizedContentDesc.mType == ContentSystem.LocalizedContentDesc.eType.Corrupted) colType = "red";
-                if (localizedContentDesc.mType == ContentSystem.LocalizedContentDesc.eType.Undefined) colType = "white";
+                if (localizedContentDesc.mType == ContentSystem.LocalizedContentDesc.eType.Unknow) colType = "white";
                 str = str + "\nType:<color=" + colType + ">" + localizedContentDesc.mType + "</color>";
 
 

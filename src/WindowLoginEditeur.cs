@@ -1,5 +1,4 @@
 using UnityEngine;
-using MimeVex.tools;
 using DaldeVio;
 using UnityEngine.UI;
 

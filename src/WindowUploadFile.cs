@@ -3,12 +3,10 @@ using UnityEngine.UI;
 using WindowsSystem;
 using DaldeVio;
 using System;
-using MimeVex.UserProperties;
-using Webservice;
+using static Webservice;
 using UnityEngine.EventSystems;
 using System.IO;
 using DaldeVio.nsFileExplorer;
-using MimeVexRestServer;
 using MimeVex;
 
 

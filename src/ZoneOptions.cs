@@ -3,13 +3,11 @@ using System.Collections.Generic;
 
 using UnityEngine.UI;
 
-using MimeVex.UI;
 
 using MimeVex;
 using DaldeVio.nsVideoLine;
 
 
-using VideoLib;
 
 
 

@@ -214,7 +214,7 @@ namespace AldaRix
 					t.mInterfaceLecteurVideo.Stop();
 					// A pausing interaction stops playback and goes back to its clip start, so the
 					// video waits on the interaction's first frame.
-					t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs);
+					t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs, null);
 				}
 			}
 		}
@@ -255,7 +255,7 @@ namespace AldaRix
 						{
 							LecteurVideoManager.Pause();
 							if (t.HaveAssociatedClip() == false)
-								t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f);
+								t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f, null);
 							
 						}
 					}
@@ -265,7 +265,7 @@ namespace AldaRix
 						{
 							i2.mInterfaceLecteurVideo.Stop();
 							if (t.HaveAssociatedClip() == false)
-								t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f);
+								t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f, null);
 						}
 						else
 						{
@@ -324,7 +324,7 @@ namespace AldaRix
 						// The seek back to the clip start happens only for auto-launched
 						// questions; a manual click stops the video where it is.
 						if (callByAutoLaunch == true)
-							t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f);
+							t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f, null);
 					}
 
 					break;
@@ -341,7 +341,7 @@ namespace AldaRix
 						
 						t.mInterfaceLecteurVideo.Stop();
 						if (callByAutoLaunch == true)
-							t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f);
+							t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f, null);
 					}
 					break;
 				}
@@ -358,7 +358,7 @@ namespace AldaRix
 						t.mInterfaceLecteurVideo.Stop();
 						// Unlike quiz and survey, target interactions always go back to the clip
 						// start when they stop playback.
-						t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f);
+						t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f, null);
 					}
 					break;
 				}
@@ -445,7 +445,7 @@ namespace AldaRix
 				if (t.mPauseVideo == true)
 				{
 					t.mInterfaceLecteurVideo.Stop();
-					t.mInterfaceLecteurVideo.SeekAtMs(t.mStartMs);
+					t.mInterfaceLecteurVideo.SeekAtMs(t.mStartMs, null);
 				}
 			}
 		}
@@ -463,7 +463,7 @@ namespace AldaRix
 			{			
 				// Universal tags open no question. They are answered, recorded and then jump or
 				// resume in one click.
-				if (t.mType == eTagType.Universal)
+				if (t.mType == eTagType.Label)
 				{
 					
 					t.SetState(Tag.eState.DejaRepondu);

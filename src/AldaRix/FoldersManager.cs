@@ -7,7 +7,6 @@ using System.Text;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
 using UnityEngine.Networking;
-using SimpleJSON;
 using ContentSystem;
 using MimeVex;
 

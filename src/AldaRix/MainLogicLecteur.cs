@@ -5,8 +5,6 @@ using Data;
 using UnityEngine.Networking;
 using FTPManager;
 using System.Net.NetworkInformation;
-using UnityEngine.Assertions;
-using UnityEngine.SceneManagement;
 
 namespace AldaRix
 {

@@ -2,18 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using MimeVex.ContentManagement;
-using MimeVex.ContentManagement.Items;
-using MimeVex.Eased;
 using AldaRix.UsersResponsesSystem;
 
-using SimpleJson;
 using ContentSystem;
 using static LogManager;
-using static AlertMessage;
 using MimeVex;
-using LoadFileWithProgress;
-using static CommonInterface.DefaultPanel;
 
 namespace AldaRix
 {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using AldaRix.UsersResponsesSystem;
 using MimeVex;
-using MimeVex.QuestionHelper; 
 using JsonFx.Json;
 using System.IO;
 

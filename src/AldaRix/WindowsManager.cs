@@ -1,6 +1,5 @@
 using MimeVex;
 using UnityEngine;
-using MimeVex.QuestionHelper;
 
 namespace AldaRix
 {

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using MimeVex;
-using MimeVex.Interaction_Cibles;
+using static MimeVex.Interaction_Cibles;
 
 namespace CiblesOnVideo {
 	/// <summary>

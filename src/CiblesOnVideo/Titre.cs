@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 
 using MimeVex;
-using MimeVex.Interaction_Cibles;
+using static MimeVex.Interaction_Cibles;
 
 namespace CiblesOnVideo
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using MimeVex.Interaction_Cibles;
+using static MimeVex.Interaction_Cibles;
 
 namespace CiblesOnVideo
 {

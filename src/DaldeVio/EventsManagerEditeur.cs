@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
-using UnityStandardAssets.Utility;
 using MimeVex;
 using DaldeVio.nsVideoLine;
-using MimeVex.nsIHM.nsAideEditeur;
 using DaldeVio.nsFileExplorer;
 using DaldeVio.nsExportManager;
 using System.IO;
@@ -452,7 +450,7 @@ namespace DaldeVio
         {
             if (SessionManager.IsUserConnected())
             {
-                SessionManager.Logout();
+                SessionManager.Logout(null);
             }
             else
             {
@@ -472,7 +470,7 @@ namespace DaldeVio
 
             foreach (var clip in selectedClips)
             {
-                if (clip.mClipType != DaldeVio.nsVideoLine.ClipItem.eClipType.Media)
+                if (clip.mClipType != DaldeVio.nsVideoLine.ClipItem.eClipType.MediaClip)
                     continue;
                 var mi = (MediaItem)clip;
                 // The direct cast above throws on a wrong type instead of giving null, so this
@@ -496,7 +494,7 @@ namespace DaldeVio
 
             foreach (var clip in selectedClips)
             {
-                if (clip.mClipType != DaldeVio.nsVideoLine.ClipItem.eClipType.Media)
+                if (clip.mClipType != DaldeVio.nsVideoLine.ClipItem.eClipType.MediaClip)
                     continue;
                 var mi = (MediaItem)clip;
                 if (mi == null)
@@ -960,7 +958,7 @@ namespace DaldeVio
                 SelectionManager.UnSelect(((ClipItem)item).go);
             }
 
-            if (item.baseLine.typeLine == eLineType.ClipLine)
+            if ((item.baseLine.typeLine == eLineType.Video || item.baseLine.typeLine == eLineType.Audio))
             {
                 var cliclip = (ClipItem)item;
                 if (cliclip.mInteraction == null)
@@ -1010,7 +1008,7 @@ namespace DaldeVio
                 posMS = t1;
             }
 
-            MainLogicEditeur.mTimeLine.lecteurVideoTimeline.ManualSeekAtMs(posMS);
+            MainLogicEditeur.mTimeLine.lecteurVideoTimeline.ManualSeekAtMs(posMS, null);
             SelectionManager.UnSelectAll();
         }
 
@@ -1077,7 +1075,7 @@ namespace DaldeVio
 
         static public void OnClicAddNewLine()
         {
-            var newline = MainLogicEditeur.mTimeLine.AddVideoLine();
+            var newline = MainLogicEditeur.mTimeLine.AddVideoLine(-1);
             UndoManager.RecStartEndState(newline, eUndoAction.AddVideoLine);
         }
 
@@ -1331,7 +1329,7 @@ namespace DaldeVio
                     switch (rep)
                     {
                         case DialogBox.eResponse.OK:
-                            it.UploadIfAuthorized();
+                            it.UploadIfAuthorized(() => { });
                             break;
                         case DialogBox.eResponse.CANCEL:
                             break;
@@ -1340,7 +1338,7 @@ namespace DaldeVio
             }
             else
             {
-                it.UploadIfAuthorized();
+                it.UploadIfAuthorized(() => { });
             }
         }
 

@@ -1,5 +1,5 @@
 using MimeVex;
-using DaldeVio.nsExportManager.ExportItem;
+using static DaldeVio.nsExportManager.ExportItem;
 using DaldeVio.nsVideoLine;
 using System;
 using System.Collections.Generic;

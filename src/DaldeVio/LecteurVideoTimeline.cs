@@ -2,12 +2,10 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using SimpleJSON;
 using RenderHeads.Media.AVProVideo;
 
 using MimeVex;
 using DaldeVio.nsVideoLine;
-using RenderHeads.Media.AVProVideo.Demos;
 
 namespace DaldeVio
 {

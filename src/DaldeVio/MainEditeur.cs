@@ -4,8 +4,6 @@ using System;
 using DaldeVio;
 using MimeVex;
 using Data;
-using MimeVex.Enums;
-using MimeVex_Player;
 using DaldeVio.nsVideoLine;
 using DaldeVio.nsSelectionManager;
 using UnityEngine.Networking;

@@ -8,8 +8,6 @@ using DaldeVio;
 using DaldeVio.nsFileExplorer;
 using MimeVex;
 using Data;
-using MimeVex.Enums;
-using MimeVex_Player;
 using DaldeVio.nsVideoLine;
 using DaldeVio.nsSelectionManager;
 using UnityEngine.Networking;
@@ -109,7 +107,7 @@ public class MainLogicEditeur:MimeVex.MainLogicBase
             WindowParametres.Init();
             WindowParametres.Close();
 
-            WindowSequenceSettings.Init();
+            WindowSequenceSettings.Init(false);
             WindowSequenceSettings.Close();
 
             WindowApplicationSettings.Init();

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Xml;
 using MimeVex;
 using DaldeVio.nsFileExplorer;
-using DaldeVio.nsCopyPaste;
 using DaldeVio.nsSelectionManager;
 using DaldeVio.nsVideoLine;
 using JsonFx.Json;

@@ -427,7 +427,7 @@ namespace DaldeVio {
 		/* ---------------------------------------------------- */
 		public bool CheckIfGivenClipMustBeWarning(ClipItem clip,out ClipItem otherClip) {
 			otherClip = null;
-			if(clip.mClipType != tWorkspaceElement.eType.VideoClip) return false;
+			if(clip.mClipType != ClipItem.eClipType.MediaClip) return false;
 
 			if(clip.IsAGraphicalClip()) ((GraphicItem)clip).mCetElementRecouvreUnElementDynamique = false;
 			var lineIndex = clip.clipLine.GetLineIndex();
@@ -469,7 +469,7 @@ namespace DaldeVio {
 		/* ---------------------------------------------------- */
 		public VideoLine GetFirstAvailableLineToAddClipAtGivenPos(float posMs,float clipDurationMs) {
 			foreach(var vl in videoLines) {
-				bool res = vl.SpaceAvailableToPlaceAClipExceptMe(posMs,posMs + clipDurationMs);
+				bool res = vl.SpaceAvailableToPlaceAClipExceptMe(posMs,posMs + clipDurationMs, null);
 				if(res) return vl;
 			}
 			return null;
@@ -565,7 +565,7 @@ namespace DaldeVio {
 				var lgMs = audioLines[i].ComputeMaxVideoPosition();
 				if(lgMs>mVideoMax) mVideoMax = lgMs;
 			}
-			lecteurVideoTimeline.SeekAtSamePos();
+			lecteurVideoTimeline.SeekAtSamePos(null);
 		}
 
 		/* ---------------------------------------------------- */

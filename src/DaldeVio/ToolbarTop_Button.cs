@@ -7,7 +7,6 @@ using UnityEngine.EventSystems;//PointDownEvent
 
 
 using MimeVex;
-using MimeVex.nsDragEvents;
 using DaldeVio.nsFileExplorer;
 //--------------------------------------------------------
 

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;//PointDownEvent
 
 using MimeVex;
-using MimeVex.Arborescence;
 
 using DaldeVio.nsSelectionManager;
 using DaldeVio.nsVideoLine;
@@ -125,7 +124,7 @@ namespace DaldeVio
                 SelectableItem sel = SelectionManager.mList[j];
                 if (sel != null)
                 {
-                    if (sel.type == SelectableItem.eType.Clip)
+                    if (sel.type == eSelectionItemType.Clip)
                     {
                         // Assumes every Clip selectable carries a ClipItemBehavior.
                         var cellClip = sel.gameObject.GetComponent<ClipItemBehavior>();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using CiblesOnVideo;
-using MimeVex.FPS;
 using AldaRix;
 using UnityEngine;
 using UnityEngine.Events;
@@ -121,7 +120,7 @@ namespace MimeVex
 
 		public override void Init(GameObject uiDisplayScreen, Action<bool> _callbackResponse, Action<bool> _callbackBtContinuer, Action _callbackBtQuitter, bool noInteractivity)
 		{
-			mInteractionType = QuestionBase.eInteractionType.Cibles;
+			mInteractionType = eInteractionType.Cibles;
 			mCallbackResponse = _callbackResponse;
 			mCallbackBtContinuer = _callbackBtContinuer;
 			mCallbackBtQuitter = _callbackBtQuitter;
@@ -171,7 +170,7 @@ namespace MimeVex
 						mIsSucces = eSuccessState.Wrong;
 					}
 				}
-				UsersResponsesManager.AddResponseForCurrentUserAndCurrentContent(this);
+				UsersResponsesManager.AddResponseForCurrentUserAndCurrentContent(this, false);
 				mCallbackBtContinuer(mIsSucces == eSuccessState.Success);
 			});
 			AddButtonCheck();
@@ -533,12 +532,12 @@ namespace MimeVex
 
 		public void AddZone(Interaction_Cibles.cZone intZone)
 		{
-			bool diplayAnchorPoint = MainLogicBase.GetMode() == MainLogicBase.eMode.Studio || Settings.ForceVisibleZoneOfCibleTag;
+			bool diplayAnchorPoint = MainLogicBase.GetMode() == MainLogicBase.eMode.Editor || Settings.ForceVisibleZoneOfCibleTag;
 			global::CiblesOnVideo.Zone zone = new global::CiblesOnVideo.Zone(mRootZones, intZone, null, delegate
 			{
 			}, delegate
 			{
-			}, null, null, diplayAnchorPoint);
+			}, null, null, diplayAnchorPoint, false);
 			mZonesList.Add(zone);
 		}
 
@@ -573,7 +572,7 @@ namespace MimeVex
 
 		public void AddCible(Interaction_Cibles.cCible intCible, Color col)
 		{
-			global::CiblesOnVideo.Cible cible = new global::CiblesOnVideo.Cible(mRootCibles, intCible, null, MainLogicBase.GetInterfaceLecteurVideo().GetBackgroundGoodResolution(), col, displayAssociatedZones: false, mZonesList, isClonable: true, movable: false, null, delegate(global::CiblesOnVideo.Cible c, int cibleIndex)
+			global::CiblesOnVideo.Cible cible = new global::CiblesOnVideo.Cible(mRootCibles, intCible, null, MainLogicBase.GetInterfaceLecteurVideo().GetBackgroundGoodResolution(), col, zoneAffectationMode: false, mZonesList, uiLecteur: true, useFlyingCibleForZoneOption: false, null, delegate(global::CiblesOnVideo.Cible c, int cibleIndex)
 			{
 				mTextWasOpenAtDragStart = mTextIsOpen;
 				if (mTextIsOpen)
@@ -631,7 +630,7 @@ namespace MimeVex
 
 		public void AddTitre(Interaction_Cibles.cTitre intTitre)
 		{
-			global::CiblesOnVideo.Titre titre = new global::CiblesOnVideo.Titre(mRootTitres, intTitre, null, null, null, null, null, clonable: true, movable: false, MainLogicBase.GetInterfaceLecteurVideo());
+			global::CiblesOnVideo.Titre titre = new global::CiblesOnVideo.Titre(mRootTitres, intTitre, null, null, null, null, null, visible: true, editable: false, MainLogicBase.GetInterfaceLecteurVideo());
 			mTitresList.Add(titre);
 		}
 	}

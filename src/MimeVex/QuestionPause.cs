@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using MimeVex.FPS;
 using AldaRix;
-using SimpleFileBrowser;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -38,7 +36,7 @@ namespace MimeVex
 
 		public override void Init(GameObject uiDisplayScreen, Action<bool> _callbackResponse, Action<bool> _callbackBtContinuer, Action _callbackBtQuitter, bool noInteractivity)
 		{
-			mInteractionType = QuestionBase.eInteractionType.Pause;
+			mInteractionType = eInteractionType.Pause;
 			Init(uiDisplayScreen);
 			mCallbackResponse = _callbackResponse;
 			mCallbackBtContinuer = _callbackBtContinuer;

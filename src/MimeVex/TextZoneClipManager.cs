@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DaldeVio;
 using DaldeVio.nsVideoLine;
-using MimeVex.Interface;
 
 namespace MimeVex
 {
@@ -73,7 +72,7 @@ namespace MimeVex
 			// no editor panel.
 			TextZoneClip fc = new TextZoneClip(gItem, ((tz) =>
 			{
-				if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editeur)
+				if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editor)
 					return;
 
 				// The item type picks the cast; an item that is neither TextZone nor Bouton is
@@ -104,7 +103,7 @@ namespace MimeVex
 		{         
 			TextZoneClip fc = new TextZoneClip(gItem, ((tz) =>
 			{
-				if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editeur)
+				if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editor)
 					return;
 
 				if (gItem.itemType == eLineItemType.TextZone)

@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 
-using static LoadFileWithProgress.UnityDataLoader;
-using MimeVex.ContentManagement;
-using MimeVex.Eased;
-using SimpleJson;
 using static MimeVex.MainLogicBase;
 using ContentSystem;
 using static LogManager;
-using AIs;
 using System.Linq;
 
 namespace AldaRix.UsersResponsesSystem

@@ -289,12 +289,12 @@ namespace DaldeVio.nsSelectionManager
 
         public static bool IsCompatible(eSelectionItemType t0, eSelectionItemType t1)
         {
-            // Each type goes with itself, and ClipGroup and Marker go with each other; every other
+            // Each type goes with itself, and Clip and Marker go with each other; every other
             // pair of types is incompatible.
             if (t0 == t1) return true;
 
-            if (t0 == eSelectionItemType.ClipGroup && t1 == eSelectionItemType.Marker) return true;
-            if (t0 == eSelectionItemType.Marker && t1 == eSelectionItemType.ClipGroup) return true;
+            if (t0 == eSelectionItemType.Clip && t1 == eSelectionItemType.Marker) return true;
+            if (t0 == eSelectionItemType.Marker && t1 == eSelectionItemType.Clip) return true;
 
             return false;
         }
@@ -315,7 +315,7 @@ namespace DaldeVio.nsSelectionManager
 			{
 				if (it.type == eSelectionItemType.Marker)
 				{
-					// Marker items must carry a MarkerBehavior and ClipGroup items a
+					// Marker items must carry a MarkerBehavior and Clip items a
 					// ClipItemBehavior; a missing component throws here.
 					MarkerItem m = it.gameObject.GetComponent<MarkerBehavior>().mMarkerItem;
 					// Several selectable objects can share one underlying item, and it is listed
@@ -325,7 +325,7 @@ namespace DaldeVio.nsSelectionManager
 						list.Add(m);
 					}
 				}
-				if (it.type == eSelectionItemType.ClipGroup)
+				if (it.type == eSelectionItemType.Clip)
 				{
                     ClipItem c = it.gameObject.GetComponent<ClipItemBehavior>().mClipItem;
                     if (list.Contains(c) == false)

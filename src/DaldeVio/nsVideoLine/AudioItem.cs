@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Xml;
-using DG.Tweening;
 using UnityEngine.UI;
 using DaldeVio.nsFileExplorer;
 

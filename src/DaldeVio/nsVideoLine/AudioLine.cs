@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using DG.Tweening;
 using System.IO;
 using UnityEngine.Events;
 using System.Linq;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Xml;
-using DG.Tweening;
 using UnityEngine.EventSystems;
 using System.IO;
 using MimeVex;

@@ -33,6 +33,7 @@ namespace DaldeVio.nsVideoLine
         public eClipType mClipType;
         public ClipLine clipLine = null;
         public Interaction mInteraction = null;
+        public GraphicItem as_GraphicClip { get { return this as GraphicItem; } }
         /// <summary>
         /// Timeline range is [startMS, startMS + lenMS]; the crop window is relative to startMS.
         /// </summary>

@@ -1,7 +1,6 @@
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
-using EventsControllerUtility;
 using JsonFx.Json;
 using UnityEngine.EventSystems;
 using System.Diagnostics;

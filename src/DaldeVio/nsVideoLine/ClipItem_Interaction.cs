@@ -1,7 +1,6 @@
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using System.Xml;
-using MimeVex.nsAnimations;
 using DaldeVio.nsFileExplorer;
 using MimeVex;
 using UnityEngine.UI;

@@ -1,11 +1,9 @@
 using MimeVex;
 using DaldeVio;
 using DaldeVio.nsFileExplorer;
-using DaldeVio.nsInstance;
 using RenderHeads.Media.AVProVideo;
 using System;
 using System.Collections.Generic;
-using UltimateClean;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

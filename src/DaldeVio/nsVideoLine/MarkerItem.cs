@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using System.Xml;
 using System.IO;
 using System.Xml.Schema;
 
-using MimeVex.ForXML;
 using MimeVex;
 using DaldeVio.nsSelectionManager;
+using DaldeVio.nsFileExplorer;
 
 namespace DaldeVio.nsVideoLine
     
@@ -182,7 +181,7 @@ namespace DaldeVio.nsVideoLine
           		allItemToDrag = SelectionManager.BuildSelectedClipMarkerItemList();
 				UndoManager.RecStartState( allItemToDrag, eUndoAction.DragMediaClip );
 				
-				float offsetDragMS = baseLine.ConvertMousePositionToMs();
+				offsetDragMS = baseLine.ConvertMousePositionToMs();
 				foreach( BaseItem it in allItemToDrag )
 				{
 					it.offsetDragMS = offsetDragMS - it.GetPosition(false);
@@ -262,7 +261,7 @@ namespace DaldeVio.nsVideoLine
 	                    newPos = -it.GetLocalStartMs();
 	
 	                if (newPos+it.GetLocalStartMs() + it.GetLocalLenMS() > Settings.SequenceMaxMS)
-	                    newPos = Settings.SequenceMaxMS - it.GetLocalStartMs() - it.GetLocalLenMS();
+	                    newPos = (float)(Settings.SequenceMaxMS - it.GetLocalStartMs() - it.GetLocalLenMS());
 	
                     if (mNumerOfClipThatCanNotBePlacedDuringDrag > 0)
 					{

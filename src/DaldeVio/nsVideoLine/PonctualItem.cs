@@ -167,7 +167,7 @@ namespace DaldeVio.nsVideoLine
 
                             // On ouvre la ZoneOption avec le dernier item de la selectionManager (si itemType == clip)
                             SelectableItem si = SelectionManager.GetLastSelectableItem();
-                            if (si != null && si.type == eDataType.ItemType)
+                            if (si != null && si.type == eSelectionItemType.Clip)
                             {
                                 ClipItem mediaItem = si.GetComponent<ClipItemBehavior>().mClipItem;
                                 ZoneOptions.OpenWindowByClipItem(mediaItem);

@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using System.IO;
 using System.Xml;
 using System.Collections.Generic;
-using TordazoInternal;
 
 using DaldeVio.nsFileExplorer;
 

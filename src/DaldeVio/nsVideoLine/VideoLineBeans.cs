@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace DaldeVio.nsVideoLine
 {
@@ -13,7 +12,7 @@ namespace DaldeVio.nsVideoLine
     /// </summary>
     public enum eLineItemType
     {
-        Video, Audio, Image, TextZone, Marker, Tag, Shape, Bouton, PonctualPause, PonctualSaut, PonctualQuizz, PonctualSondage, PonctualCible
+        None, Video, Audio, Image, TextZone, Marker, Tag, Shape, Bouton, PonctualPause, PonctualSaut, PonctualQuizz, PonctualSondage, PonctualCible
     }
 
     public enum CroppingMode { CropWithBandes, CropAndLoosePart, Custom }
