@@ -215,7 +215,7 @@ namespace UnityEngine
         public Vector3 localScale { get => mLocalScale; set => mLocalScale = value; }
         public Quaternion localRotation { get => mLocalRotation; set => mLocalRotation = value; }
         public Quaternion rotation { get => mParent == null ? mLocalRotation : mParent.rotation * mLocalRotation; set => mLocalRotation = value; }
-        public Vector3 lossyScale { get { var s = mLocalScale; if (mParent != null) { var p = mParent.lossyScale; s = new Vector3(s.x * p.x, s.y * p.y, s.z * p.z); } return s; } }
+        public Vector3 lossyScale { get { if (mParent == null && this is RectTransform rt && rt.IsScreen) { float f = Canvas.ScaleOf(gameObject); return new Vector3(f, f, f); } var s = mLocalScale; if (mParent != null) { var p = mParent.lossyScale; s = new Vector3(s.x * p.x, s.y * p.y, s.z * p.z); } return s; } }
         public Vector3 position
         {
             get { if (mParent == null) return localPosition; var ps = mParent.lossyScale; var l = localPosition; return mParent.position + new Vector3(l.x * ps.x, l.y * ps.y, l.z * ps.z); }
@@ -237,7 +237,7 @@ namespace UnityEngine
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition, sizeDelta = new Vector2(100, 100);
 
-        bool IsScreen => mParent == null && gameObject.mComponents.Any(c => c is Canvas);
+        internal bool IsScreen => mParent == null && gameObject.mComponents.Any(c => c is Canvas);
         Rect ParentRect => mParent is RectTransform p ? p.rect : new Rect(0, 0, 0, 0);
 
         public Rect rect
