@@ -287,7 +287,7 @@ public class ZoneOptions_ClipButton : ZoneOptions_base
             {
                 Button_TextColor.transform.Find("Image/Label").GetComponent<Text>().color = c;
                 mBoutonItem.textZone.SetColorText(c, true);
-            });
+            }, null);
 
         });
 
@@ -305,7 +305,7 @@ public class ZoneOptions_ClipButton : ZoneOptions_base
             {
                 Button_Color.transform.Find("Image").GetComponent<Image>().color = c;
                 mBoutonItem.textZone.SetImageButtonColorCadre(c, true);
-            });
+            }, null);
         });
         //---------------------
         #endregion
@@ -323,7 +323,7 @@ public class ZoneOptions_ClipButton : ZoneOptions_base
             {
                 Button_ColorBackground.transform.Find("Image").GetComponent<Image>().color = c;
                 mBoutonItem.textZone.SetImageButtonColorBackground(c, true);
-            });
+            }, null);
         });
 
 

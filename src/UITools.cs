@@ -91,7 +91,7 @@ public static class UITools
 		ResetScale(go, resetPosZ);
 	}
 
-	public static void ResetRectTransform(GameObject go)
+	public static void ResetRectTransform(this GameObject go)
 	{
 		RectTransform rt = RT(go);
 		rt.localScale = Vector3.one;

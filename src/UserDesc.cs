@@ -87,22 +87,14 @@ public class UserDesc
     public static string CryptPassword(string uncryptedPassword)
     {
 
-        using(Rijndael RijndaelKey = Rijndael.Create())
-        {
-            RijndaelKey.Padding = PaddingMode.PKCS7;
-            RijndaelKey.Mode = CipherMode.CBC;
-            RijndaelKey.KeySize = 256;
-            RijndaelKey.BlockSize = 256;
  
             UTF8Encoding utfE = new UTF8Encoding();
-            RijndaelKey.Key = utfE.GetBytes (Settings.ApiUsersCryptPassword);           
-            string IVString = Convert.ToBase64String(RijndaelKey.IV);
+            string IVString = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));
 
             string output = DataEncryptor.EncryptRJ256(utfE.GetBytes(uncryptedPassword), Settings.ApiUsersCryptPassword, IVString);
             output = output + "|" + IVString;
      
             return output;
-        }        
     }
 
     public string GetContenusInString()

@@ -60,7 +60,7 @@ public class ZoneOptions_ClipShape : ZoneOptions_base
                 // whole change.
                 UndoManager.RecEndState<ShapeItem>((ShapeItem)ZoneOptions_base.mClipItem, eUndoAction.Shape_ChangeColor);
             }
-            );
+            , null);
         });
         //---------------------
 

@@ -77,7 +77,7 @@ namespace AldaRix
 
                     // Player s'est arreté depuis la fin de la vidéo
                     if (mLecteurVideo.GetState() == LecteurVideoBase.eState.FinishedPlaying ||
-                        mLecteurVideo.GetState() == LecteurVideoBase.eState.None)
+                        mLecteurVideo.GetState() == LecteurVideoBase.eState.Nothing)
                     {
                         SetState(eState.WaitingPlay);
                         EventsManagerLecteur.OnContentVideoTermine();

@@ -60,7 +60,7 @@ namespace AldaRix
                 case eWindow.Login:
                     // In RealPlayer mode the login screen is skipped and the main menu opens
                     // instead.
-                    if (MainLogicBase.mMain.GetComponent<MainLecteur>().playerMode == MainLogicLecteurBase.ePlayerMode.RealPlayer)
+                    if (MainLogicBase.mMain.GetComponent<MainLecteur>().playerMode == MainLecteur.ePlayerMode.RealPlayer)
                     {
                         OpenWindow( eWindow.MenuPrincipal);
                     }

@@ -86,7 +86,7 @@ namespace DaldeVio
             // Begin is refused outside timeline mode and for items that are not Ready. In that
             // case mDragingFileItem stays null, which turns the drag and end-drag handlers into
             // no-ops.
-            if (MainLogicBase.GetMode() != eMode.Editor) return;
+            if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editor) return;
             if (item.GetState() != itemTree.eState.Ready) return;
 
             Cursor.SetCursor(Resources.Load<Texture2D>("Cursors/icon_video2"), Vector2.zero, CursorMode.Auto);
@@ -145,7 +145,7 @@ namespace DaldeVio
 
                 // Mode is checked again at drop time because it may have changed during the drag.
                 // Placement also requires room for the full duration at pMS.
-                if (MainLogicBase.GetMode() == eMode.Editor && vLinedropped.FlyingVideoItemCanBePlacedAtGivenPosition(pMS, item.videoDurationMs))
+                if (MainLogicBase.GetMode() == MainLogicBase.eMode.Editor && vLinedropped.FlyingVideoItemCanBePlacedAtGivenPosition(pMS, item.videoDurationMs))
                 {
                     EventsManagerEditeur.OnAddByDrag_FileItem(vLinedropped, pMS, item);
                 }
@@ -200,7 +200,7 @@ namespace DaldeVio
 
         public static void OnBeginDragOfAudioFile(itemTree item)
         {
-            if (MainLogicBase.GetMode() != eMode.Editor)
+            if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editor)
                 return;
 
             if (item.GetState() != itemTree.eState.Ready)
@@ -297,7 +297,7 @@ namespace DaldeVio
 
         public static void OnBeginDragOfTextZoneFile(itemTree item)
         {
-            if (MainLogicBase.GetMode() != eMode.Editor)
+            if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editor)
                 return;
 
             if (item.GetState() != itemTree.eState.Ready)
@@ -390,7 +390,7 @@ namespace DaldeVio
 
         public static void OnBeginDragOfShapeFile(itemTree item)
         {
-            if (MainLogicBase.GetMode() != eMode.Editor)
+            if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editor)
                 return;
 
             if (item.GetState() != itemTree.eState.Ready)
@@ -482,7 +482,7 @@ namespace DaldeVio
 
         public static void OnBeginDragOfButtonFile(itemTree item)
         {
-            if (MainLogicBase.GetMode() != eMode.Editor)
+            if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editor)
                 return;
 
             if (item.GetState() != itemTree.eState.Ready)
@@ -573,7 +573,7 @@ namespace DaldeVio
         #region Interaction
         public static void OnBeginDragInteraction(eInteractionType interaction)
         {
-            if (MainLogicBase.GetMode() != eMode.Editor)
+            if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editor)
                 return;
 
             Cursor.SetCursor(Resources.Load<Texture2D>("Cursors/icon_video2"), Vector2.zero, CursorMode.Auto);
@@ -659,7 +659,7 @@ namespace DaldeVio
 
         public static void OnBeginDragOfImageFile(itemTree item)
         {
-            if (MainLogicBase.GetMode() != eMode.Editor)
+            if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editor)
                 return;
 
             if (item.GetState() != itemTree.eState.Ready)
@@ -777,7 +777,7 @@ namespace DaldeVio
         /// </summary>
         public static void OnBeginDragOfUnknowFile(itemTree item)
         {
-            if (MainLogicBase.GetMode() != eMode.Editor)
+            if (MainLogicBase.GetMode() != MainLogicBase.eMode.Editor)
                 return;
 
             if (item.GetState() != itemTree.eState.Ready)

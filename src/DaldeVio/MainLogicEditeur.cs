@@ -269,7 +269,7 @@ public class MainLogicEditeur:MimeVex.MainLogicBase
 				}
 				else
 				{
-					FileExplorer.UpdateFileInfo(null , Path.GetFileName(path), info.Length);
+					FileExplorer.UpdateFileInfo((RenderHeads.Media.AVProVideo.MediaPlayer)null , Path.GetFileName(path), info.Length);
 				}
 		    }
 

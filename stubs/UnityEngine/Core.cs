@@ -63,11 +63,11 @@ namespace UnityEngine
         public bool activeInHierarchy => mActiveSelf && !mIsAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public bool value => activeSelf;
 
-        public void SetActive(bool v)
+        public void SetActive(bool value)
         {
-            if (v == mActiveSelf) return;
+            if (value == mActiveSelf) return;
             bool before = activeInHierarchy;
-            mActiveSelf = v;
+            mActiveSelf = value;
             if (before != activeInHierarchy) Scene.OnActiveChanged(this, activeInHierarchy);
         }
 

@@ -116,7 +116,7 @@ namespace UnityEngine
         public Ray ViewportPointToRay(Vector3 p) => new Ray(p, new Vector3(0, 0, 1));
     }
     public struct RaycastHit { public Transform transform => null; public Vector3 point => Vector3.zero; }
-    public static class Physics { public static bool Raycast(Ray r, out RaycastHit hit) { hit = default; return false; } public static bool Raycast(Ray r, out RaycastHit hit, float d) => Raycast(r, out hit); }
+    public static class Physics { public static bool Raycast(Ray r, out RaycastHit hit) { hit = default; return false; } public static bool Raycast(Ray r, out RaycastHit hit, float d) => Raycast(r, out hit); public static bool Raycast(Vector3 o, Vector3 d, out RaycastHit hit, float dist) => Raycast(new Ray(o, d), out hit); public static bool Raycast(Vector3 o, Vector3 d, out RaycastHit hit, float dist, int mask) => Raycast(new Ray(o, d), out hit); }
 
     public class Canvas : Behaviour
     {
