@@ -36,7 +36,6 @@ public class MainLecteur : MonoBehaviour
 		TextZoneClipManager.Init();
 		MarkerManager.Init();
 		ShapeManager.Init();
-		CategoriesManager.Init();
 		WindowsManager.Init();
 
 		Localisation.ReApplyLanguage();

@@ -8,7 +8,7 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
+    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = Hugarian }
     public enum CursorMode { Auto, ForceSoftware }
@@ -47,7 +47,7 @@ namespace UnityEngine
         static string Home => Environment.GetEnvironmentVariable("GAME_HOME") is string h && h.Length > 0 ? h : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game");
         public static string persistentDataPath { get { var p = Path.Combine(Home, "persistent"); Directory.CreateDirectory(p); return p; } }
         public static string temporaryCachePath { get { var p = Path.Combine(Home, "cache"); Directory.CreateDirectory(p); return p; } }
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static SystemLanguage systemLanguage => SystemLanguage.French;
@@ -73,7 +73,7 @@ namespace UnityEngine
         public static void LogWarning(object m, Object ctx) => LogWarning(m);
         public static void LogError(object m) => Write(LogType.Error, m, Environment.StackTrace);
         public static void LogError(object m, Object ctx) => LogError(m);
-        public static void LogException(Exception e) => Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
+        public static void LogException(Exception e) => Write(LogType.Exception, e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace, e.StackTrace ?? "");
         public static void Break() { }
     }
 
