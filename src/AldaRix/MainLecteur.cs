@@ -31,6 +31,7 @@ public class MainLecteur : MonoBehaviour
 
 		MainLogicLecteur.Init(this.gameObject);
 		LecteurVideoManager.Init();
+		FoldersManager.Init();
 		TagsManager.Init();
 		InteractionsManager.Init();
 		TextZoneClipManager.Init();
@@ -54,6 +55,9 @@ public class MainLecteur : MonoBehaviour
 		DebugLogManager.Process();
 		LogManager.Process();
 		MainLogicLecteur.Process();
+		Data.GameData.Process();
+		UsersResponsesManager.Process();
+		FoldersManager.Process();
 		LecteurVideoManager.Process();
 		DialogBox.Process();
 		RequestManager.Process();
