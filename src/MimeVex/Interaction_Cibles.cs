@@ -42,8 +42,8 @@ namespace MimeVex
 			ReadSequence(rdr);
 		}
         /// <summary>
-        /// Only the base reads from the stream here; the lists stay empty until
-        /// ReadSequence(MemoryStream) is called.
+        /// The base constructor reads the whole record, the lists included, through
+        /// ReadSequence(MemoryStream).
         /// </summary>
         public Interaction_Cibles(MemoryStream ms) : base(eInteractionType.Cibles, ms)
         {

@@ -44,8 +44,8 @@ namespace MimeVex
         }
 
         /// <summary>
-        /// Unlike the XML constructor, this does not read the quiz fields; the caller must call
-        /// ReadSequence(ms) afterwards or the stream position will not advance past them.
+        /// The base constructor reads the whole record, the quiz fields included, through
+        /// ReadSequence(ms).
         /// </summary>
         public Interaction_Quizz(MemoryStream ms)
             : base(eInteractionType.Quizz, ms)

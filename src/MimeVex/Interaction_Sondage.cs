@@ -38,7 +38,7 @@ namespace MimeVex
         }
 
         /// <summary>
-        /// Fields are not read here; ReadSequence(ms) must follow.
+        /// The base constructor reads the whole record, these fields included, through ReadSequence(ms).
         /// </summary>
         public Interaction_Sondage(MemoryStream ms)
             : base(eInteractionType.Sondage, ms)

@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using MimeVex;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Interactions, tags, text zones and shapes written to the .seq XML and the .fvo stream, and read back.</summary>
+public class SequenceTests
+{
+    static SequenceTests()
+    {
+        MainLogicBase.SetMode(MainLogicBase.eMode.Player);
+        TagsManager.Init();
+        InteractionsManager.Init();
+        TextZoneClipManager.Init();
+        ShapeManager.Init();
+    }
+
+    static string ToXml(Action<XmlTextWriter> write)
+    {
+        var sw = new StringWriter();
+        using (var w = new XmlTextWriter(sw)) { w.WriteStartElement("ROOT"); write(w); w.WriteEndElement(); }
+        return sw.ToString();
+    }
+
+    /// <summary>A reader standing on ROOT, or on the first element under it.</summary>
+    static XmlTextReader FromXml(string xml, bool intoFirstChild = true)
+    {
+        var r = new XmlTextReader(new StringReader(xml));
+        DaldeVio.SequenceManager.ReadUntilNextElement(r, "ROOT");
+        if (intoFirstChild) DaldeVio.SequenceManager.ReadUntilNextElement(r);
+        return r;
+    }
+
+    static MemoryStream ToStream(Action<MemoryStream> write)
+    {
+        var ms = new MemoryStream();
+        write(ms);
+        return new MemoryStream(ms.ToArray());
+    }
+
+    static string Fields(object o) => string.Join("|", o.GetType().GetFields().Where(f => f.FieldType.IsValueType || f.FieldType == typeof(string)).Select(f => f.Name + "=" + f.GetValue(o)));
+
+    static Interaction_Quizz Quizz()
+    {
+        var q = new Interaction_Quizz(1500f, null);
+        q.mQuestionString = "Capital?";
+        q.mCategorie = "Geo";
+        q.mAutoLaunchContent = true;
+        q.mInfiniteWakeUp = true;
+        q.mMinimalResponsesCount = 1;
+        q.mMaximalResponsesCount = 2;
+        q.mReponsesList.Add(new Interaction_Quizz.cReponse { label = "Paris", isTrue = true });
+        q.mReponsesList.Add(new Interaction_Quizz.cReponse { label = "Lyon", isTrue = false });
+        return q;
+    }
+
+    [Fact]
+    public void AQuizzComesBackFromBothFormats()
+    {
+        var q = Quizz();
+        var fromXml = new Interaction_Quizz(FromXml(ToXml(w => { w.WriteStartElement("INTERACTION"); q.WriteSequence(w); w.WriteEndElement(); })), null);
+        var fromFvo = new Interaction_Quizz(ToStream(q.WriteSequence));
+
+        foreach (var r in new[] { fromXml, fromFvo })
+        {
+            Assert.Equal(Fields(q), Fields(r));
+            Assert.Equal(q.mReponsesList.Select(x => x.label + x.isTrue), r.mReponsesList.Select(x => x.label + x.isTrue));
+        }
+        Assert.Equal(1500f, fromFvo.GetStartMs());
+        Assert.False(fromFvo.HaveAssociatedClip());
+    }
+
+    [Fact]
+    public void TargetsZonesAndTitlesComeBackFromBothFormats()
+    {
+        var c = new Interaction_Cibles(0f, null);
+        c.mQuestionString = "Place them";
+        // The ids and the title's font are filled by the screen objects in the program.
+        var zone = c.AddZone();
+        zone.id = "z1";
+        zone.homPointsList.AddRange(new[] { new Vector2(0.1f, 0.1f), new Vector2(0.1f, 0.5f), new Vector2(0.5f, 0.5f) });
+        var cible = c.AddCible();
+        cible.id = "c1";
+        cible.label = "Cat";
+        cible.mAssociatedZonesList.Add(zone);
+        c.mTitresList[0].id = "t1";
+        c.mTitresList[0].text = "Animals";
+        c.mTitresList[0].fontName = "Arial";
+
+        var fromXml = new Interaction_Cibles(FromXml(ToXml(w => { w.WriteStartElement("INTERACTION"); c.WriteSequence(w); w.WriteEndElement(); })), null);
+        var fromFvo = new Interaction_Cibles(ToStream(c.WriteSequence));
+
+        foreach (var r in new[] { fromXml, fromFvo })
+        {
+            Assert.Equal(Fields(c), Fields(r));
+            Assert.Equal(zone.homPointsList, r.mZonesList.Single().homPointsList);
+            Assert.Equal("Cat", r.mCiblesList.Single().label);
+            Assert.Equal(r.mZonesList.Single().id, r.mCiblesList.Single().mAssociatedZonesList.Single().id);
+            Assert.Equal("Animals", r.mTitresList.Single().text);
+        }
+    }
+
+    [Theory]
+    [InlineData(eTagType.Label)]
+    [InlineData(eTagType.QuestionChoixSimple)]
+    [InlineData(eTagType.QuestionChoixMultiples)]
+    [InlineData(eTagType.CiblesOnVideo)]
+    public void ATagOfEachTypeComesBackFromBothFormats(eTagType type)
+    {
+        var t = new Tag(type, new Vector3(0.25f, 0.75f, 0), 2000f, null)
+        {
+            mLabel = "Label", mIntro = "Intro", mStatements = "Right\nWrong", mEndMs = 4500f,
+            mPauseVideo = true, mNeverDie = true, mActionOnAllCorrect = "00:10", mCategorie = "Cat"
+        };
+        var fromXml = new Tag(FromXml(ToXml(t.WriteSequence), false), null);
+        var fromFvo = new Tag(ToStream(t.WriteSequence), null);
+
+        Assert.Equal(Fields(t), Fields(fromXml));
+        Assert.Equal(Fields(t), Fields(fromFvo));
+    }
+
+    [Fact]
+    public void TimeTextRoundTripsAndBadTextIsRefused()
+    {
+        Assert.Equal("01:05", Tag.MS2String(65400f, false));
+        Assert.Equal("01:05.40", Tag.MS2String(65400f, true));
+        Assert.Equal(65400f, Tag.String2MS2(Tag.MS2String(65400f, true)));
+        Assert.Equal(65000f, Tag.String2MS2("01:05"));
+        Assert.True(Tag.IsValidStringMS("00:05"));
+        Assert.True(Tag.IsValidStringMS("125:59.9"));
+        foreach (var bad in new[] { "", "5", "00:60", "1:5", "ab:cd", "00:05.123", null })
+            Assert.False(Tag.IsValidStringMS(bad));
+    }
+}
