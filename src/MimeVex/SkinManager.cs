@@ -50,11 +50,6 @@ namespace MimeVex
 			return GetSkinList().IndexOf(mCurrentSkin);
 		}
 
-		public static string GetCurrentSkin()
-		{
-			return mCurrentSkin;
-		}
-
 		/// <summary>An unknown name is kept as it is: the player may not have the editor's skins.</summary>
 		public static void SelectSkin(string name)
 		{

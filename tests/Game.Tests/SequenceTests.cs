@@ -136,3 +136,90 @@ public class SequenceTests
             Assert.False(Tag.IsValidStringMS(bad));
     }
 }
+
+public class ScreenItemsTests
+{
+    static ScreenItemsTests()
+    {
+        MainLogicBase.SetMode(MainLogicBase.eMode.Player);
+        TextZoneClipManager.Init();
+        ShapeManager.Init();
+        TagsManager.Init();
+    }
+
+    static string Values(TextZoneClip t) => string.Join("|", t.mStartMs, t.mEndMs, t.GetText(), t.GetFontStyle(), t.GetHomFontSize(), t.GetPositionHom(), t.GetSizeHom(),
+        t.GetColorText(), t.GetColorTextBackground(), t.GetImageButtonColorBackground(), t.GetImageButtonColorCadre(), t.GetImageButtonCadreHeight(), t.IsShowImageButton());
+
+    static string ToXml(System.Action<XmlTextWriter> write)
+    {
+        var sw = new StringWriter();
+        using (var w = new XmlTextWriter(sw)) { w.WriteStartElement("ROOT"); write(w); w.WriteEndElement(); }
+        return sw.ToString();
+    }
+
+    static XmlTextReader Reader(string xml, int elements)
+    {
+        var r = new XmlTextReader(new StringReader(xml));
+        for (int i = 0; i < elements; i++) DaldeVio.SequenceManager.ReadUntilNextElement(r);
+        return r;
+    }
+
+    [Fact]
+    public void ATextZoneComesBackFromBothFormats()
+    {
+        var t = new TextZoneClip(null, null, 1000f, 2500f, "Hello", null);
+        t.SetFontStyle(FontStyle.Bold, false);
+        t.SetHomFontSize(0.05f, false);
+        t.SetPositionHom(new Vector3(0.2f, 0.3f, 0), false);
+        t.SetSizeHom(new Vector2(0.4f, 0.1f), false);
+        t.SetColorText(new Color(1, 0, 0, 1), false);
+        t.SetColorTextBackground(new Color(0, 0, 1, 0.5f), false);
+        t.SetImageButtonColorCadre(Color.green, false);
+        t.SetImageButtonCadreHeight(0.01f, false);
+        t.ShowImageButton(true, false);
+
+        var fromXml = new TextZoneClip(null, null, Reader(ToXml(w => { w.WriteStartElement("CLIP"); t.WriteSequence(w); w.WriteEndElement(); }), 2), null);
+        var ms = new MemoryStream();
+        t.WriteSequence(ms);
+        var fromFvo = new TextZoneClip(new MemoryStream(ms.ToArray()), null, null);
+
+        Assert.Equal(Values(t), Values(fromXml));
+        Assert.Equal(Values(t), Values(fromFvo));
+    }
+
+    [Fact]
+    public void AShapeComesBackFromBothFormats()
+    {
+        var s = new Shape(null, 500f, 1000f, null);
+        s.SetColor(new Color(0.2f, 0.4f, 0.6f, 0.8f));
+        s.SetPointsList(new System.Collections.Generic.List<Vector2> { new Vector2(0.1f, 0.1f), new Vector2(0.9f, 0.2f), new Vector2(0.5f, 0.8f) });
+
+        var fromXml = new Shape(null, Reader(ToXml(s.WriteSequence), 1), null);
+        var ms = new MemoryStream();
+        s.WriteSequence(ms);
+        var fromFvo = new Shape(new MemoryStream(ms.ToArray()), null, null);
+
+        foreach (var r in new[] { fromXml, fromFvo })
+        {
+            Assert.Equal(s.mStartMs + "|" + s.mEndMs + "|" + s.GetColor(), r.mStartMs + "|" + r.mEndMs + "|" + r.GetColor());
+            Assert.Equal(s.GetPointsList(), r.GetPointsList());
+        }
+        Assert.Equal(new Rect(0.1f, 0.1f, 0.8f, 0.7f).ToString(), fromFvo.GetScreenRectHom().ToString());
+    }
+
+    [Fact]
+    public void TheShippedSkinIsListedAndTheSelectionTravelsInTheFvo()
+    {
+        SkinManager.Init();
+        Assert.Contains("Default", SkinManager.GetSkinList());
+        Assert.Equal(SkinManager.GetSkinList().IndexOf("Default"), SkinManager.GetSkinIndex());
+
+        var ms = new MemoryStream();
+        SkinManager.WriteSequence(ms);
+        SkinManager.SelectSkin("Unknown");
+        Assert.Equal(-1, SkinManager.GetSkinIndex());
+        SkinManager.ReadSequence(new MemoryStream(ms.ToArray()));
+        Assert.Equal(SkinManager.GetSkinList().IndexOf("Default"), SkinManager.GetSkinIndex());
+        Assert.NotNull(SkinManager.BuildTag(TagsManager.mRootTags).GetComponent<UnityEngine.UI.Button>());
+    }
+}
