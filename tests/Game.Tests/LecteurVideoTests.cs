@@ -1,0 +1,62 @@
+using System.Diagnostics;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A LecteurVideo driving the AVPro stand-in over a short video made with ffmpeg's testsrc.</summary>
+public class LecteurVideoTests
+{
+    internal static string MakeVideo()
+    {
+        string path = Path.Combine(TestEnv.Home, "clip.mp4");
+        if (File.Exists(path)) return path;
+        var p = Process.Start(new ProcessStartInfo("ffmpeg", "-v error -y -f lavfi -i testsrc=duration=1:size=160x90:rate=10 -pix_fmt yuv420p \"" + path + "\"") { UseShellExecute = false });
+        p.WaitForExit();
+        Assert.Equal(0, p.ExitCode);
+        return path;
+    }
+
+    [Fact]
+    public void AVideoLoadsPlaysToTheEndAndSeeks()
+    {
+        var lecteur = GameObject.Find("Canvas/TestVideo/VideoReader").AddComponent<LecteurVideo>();
+        string err;
+        bool loaded = false;
+        Assert.True(lecteur.Load(MakeVideo(), out err, mp => loaded = true));
+        TestEnv.FramesUntil(() => loaded);
+        Assert.Equal(LecteurVideoBase.eState.Stopped, lecteur.GetState());
+        Assert.Equal(1000f, lecteur.GetVideoMaxMs(), 1);
+
+        lecteur.Play();
+        Assert.Equal(LecteurVideoBase.eState.Playing, lecteur.GetState());
+        TestEnv.FramesUntil(() => lecteur.GetCurrentPositionMs() > 200);
+        TestEnv.FramesUntil(() => lecteur.GetState() == LecteurVideoBase.eState.FinishedPlaying);
+        Assert.Equal(1000f, lecteur.GetCurrentPositionMs(), 1);
+
+        lecteur.SeekAtMs(400f, null);
+        Assert.Equal(400f, lecteur.GetCurrentPositionMs());
+        Assert.Equal(LecteurVideoBase.eState.Stopped, lecteur.GetState());
+
+        Assert.False(lecteur.Load(Path.Combine(TestEnv.Home, "missing.mp4"), out err));
+        Assert.Contains("missing.mp4", err);
+    }
+}
+
+public class MainDebugTests
+{
+    [Fact]
+    public void TheDebugButtonsLoadAndPlayTheContentVideo()
+    {
+        string path = MimeVex.Settings.LecteurDataPath + "/contenu_18/French/video.mp4";
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.Copy(LecteurVideoTests.MakeVideo(), path, true);
+        var main = GameObject.Find("Canvas/TestMain").AddComponent<MAIN>();
+        main.lecteurVideo = GameObject.Find("Canvas/TestMain/VideoReader").AddComponent<LecteurVideo>();
+
+        Loop.Execute("gui Load new AV in UI");
+        TestEnv.FramesUntil(() => main.lecteurVideo.GetState() == LecteurVideoBase.eState.Stopped);
+        Loop.Execute("gui Play");
+        Loop.Frame();
+        Assert.Equal(LecteurVideoBase.eState.Playing, main.lecteurVideo.GetState());
+    }
+}
