@@ -166,7 +166,7 @@ public static class GA
 public class GoogleAnalytics : MonoBehaviour
 {
     private static string CID = "UNKNOW";
-    private static string Host = "http://www.google-analytics.com/collect";
+    public static string Host = "http://www.google-analytics.com/collect";
 
 	private static GoogleAnalytics mInstance;
 

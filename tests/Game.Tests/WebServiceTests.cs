@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using MimeVex;
+using Xunit;
+
+/// <summary>The login password's encryption, the login request against the server stand-in, and the player's login screen.</summary>
+public class WebServiceTests
+{
+    [Fact]
+    public void APasswordRoundTripsAndAWrongKeyDoesNotGiveItBack()
+    {
+        string crypted = UserDesc.CryptPassword("s3cret pass");
+        Assert.Equal("s3cret pass", UserDesc.UnCryptPassword(crypted));
+        Assert.NotEqual(UserDesc.CryptPassword("s3cret pass"), crypted);
+
+        string[] parts = crypted.Split('|');
+        string other;
+        try { other = DataEncryptor.DecryptRJ256(Convert.FromBase64String(parts[0]), "another key", parts[1]); }
+        catch (Exception) { other = null; }
+        Assert.NotEqual("s3cret pass", other);
+    }
+
+    [Fact]
+    public void TheLoginRequestGetsTheSeededUserOrTheServersError()
+    {
+        var server = TestEnv.StartServer();
+        try
+        {
+            Settings.HostServer = server.host;
+            bool? ok = null;
+            string[] res = null;
+            Webservice.Login("learner", "learner-pass", (b, r, users) => { ok = b; res = r; });
+            TestEnv.FramesUntil(() => { RequestManager.Process(); return ok != null; });
+            Assert.True(ok);
+            Assert.Equal("Lea;Martin", res[0]);
+            Assert.Equal("ROLE_APPRENANT", res[3]);
+
+            ok = null;
+            Webservice.Login("nobody", "x", (b, r, users) => { ok = b; res = r; });
+            TestEnv.FramesUntil(() => { RequestManager.Process(); return ok != null; });
+            Assert.False(ok);
+            Assert.Contains("Bad login or password", res[0]);
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
+
+    [Fact]
+    public void ALearnerLogsInToThePlayersMainMenu()
+    {
+        var server = TestEnv.StartServer();
+        try
+        {
+            string output = TestEnv.RunHost("player", server.host,
+                "wait 2\n" +
+                "type Canvas/WindowLogin/Root/Image/InputFieldUsername learner\n" +
+                "type Canvas/WindowLogin/Root/Image/InputFieldPassword learner-pass\n" +
+                "click Canvas/WindowLogin/Root/Image/ButtonEnter\n" +
+                "wait 2\ndump Canvas/WindowBarre\nquit\n");
+            string bar = output.Substring(output.LastIndexOf("WindowBarre"));
+            Assert.Contains("Button_Logout", bar);
+            Assert.DoesNotContain("Button_Settings", bar);
+            Assert.True(File.Exists(Path.Combine(server.data, "collect.log")));
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
+}
