@@ -64,7 +64,7 @@ namespace UnityEngine
         static void Write(LogType t, object msg, string stack)
         {
             string s = msg?.ToString() ?? "Null";
-            lock (typeof(Debug)) Console.Out.WriteLine("[" + t + "] " + s.Replace("\n", "\n    "));
+            lock (typeof(Debug)) Console.Out.WriteLine("[" + t + "] " + s.Replace("\r", "").Replace("\n", "\\n"));
             if (System.Threading.Thread.CurrentThread.ManagedThreadId == Loop.sMainThread) Application.RaiseLog(s, stack, t);
         }
         public static void Log(object m) => Write(LogType.Log, m, "");
