@@ -45,10 +45,12 @@ static class TestEnv
     }
 
     /// <summary>The server stand-in, started in-process on a free loopback port with a data folder of its own.</summary>
-    public static (Microsoft.AspNetCore.Builder.WebApplication app, string host, string data) StartServer()
+    public static (Microsoft.AspNetCore.Builder.WebApplication app, string host, string data) StartServer(Action<string> seed = null)
     {
         int port = FreePort();
         string data = Path.Combine(Home, "server-" + port);
+        Directory.CreateDirectory(data);
+        seed?.Invoke(data);
         var app = Server.Build("http://127.0.0.1:" + port, data);
         app.StartAsync().Wait();
         return (app, "127.0.0.1:" + port + "/mimevex/web", data);

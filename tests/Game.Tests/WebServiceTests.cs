@@ -51,7 +51,7 @@ public class WebServiceTests
         try
         {
             string output = TestEnv.RunHost("player", server.host,
-                "wait 2\n" +
+                "wait 4\n" +
                 "type Canvas/WindowLogin/Root/Image/InputFieldUsername learner\n" +
                 "type Canvas/WindowLogin/Root/Image/InputFieldPassword learner-pass\n" +
                 "click Canvas/WindowLogin/Root/Image/ButtonEnter\n" +
@@ -60,6 +60,39 @@ public class WebServiceTests
             Assert.Contains("Button_Logout", bar);
             Assert.DoesNotContain("Button_Settings", bar);
             Assert.True(File.Exists(Path.Combine(server.data, "collect.log")));
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
+}
+
+public class PlayerTests
+{
+    [Fact]
+    public void ALearnerDownloadsAndWatchesAContentAndTheServerGetsTheAnswers()
+    {
+        var server = TestEnv.StartServer(data =>
+        {
+            File.WriteAllText(Path.Combine(data, "contents.json"),
+                "[{\"id\":1,\"code\":\"contenu_1\",\"titre\":\"Demo\",\"token\":\"t1\",\"date_maj\":\"2026-12-01 10:00:00\",\"localisations\":{\"French\":{\"texte\":\"Demo\"}}}]");
+            string dir = Path.Combine(data, "mimevexdata", "contenu_1", "French");
+            Directory.CreateDirectory(dir);
+            File.Copy(LecteurVideoTests.MakeVideo(), Path.Combine(dir, "video.mp4"));
+        });
+        try
+        {
+            string item = "Canvas/WindowMenuPrincipal/Root/Scroll View/Viewport/Content/ContentLayout/ItemMenu_contenu_1";
+            string output = TestEnv.RunHost("player", server.host,
+                "wait 4\n" +
+                "type Canvas/WindowLogin/Root/Image/InputFieldUsername learner\n" +
+                "type Canvas/WindowLogin/Root/Image/InputFieldPassword learner-pass\n" +
+                "click Canvas/WindowLogin/Root/Image/ButtonEnter\n" +
+                "wait 4\nclick " + item + "/HorizontalLayout/Left_Media/HorizontalLayout/Left_Image/ImageVideo/Image\n" +
+                "wait 5\nclick " + item + "/HorizontalLayout/Left_Media/HorizontalLayout/Left_Image/ImageVideo/Image\n" +
+                "wait 4\ndump " + item + "\nquit\n");
+            Assert.Contains("[Text \"100%\"]", output.Substring(output.LastIndexOf("ItemMenu_contenu_1")));
+            string answers = File.ReadAllText(Path.Combine(server.data, "reponses", "learner.json"));
+            Assert.Contains("\"code\":\"contenu_1\"", answers);
+            Assert.Contains("\"nombreTermine\":1", answers);
         }
         finally { server.app.StopAsync().Wait(); }
     }
