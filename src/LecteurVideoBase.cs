@@ -247,9 +247,12 @@ public class LecteurVideoBase : MonoBehaviour, InterfaceLecteurVideo
 
 	public virtual void SeekAtMs(float ms, Action cbEnd, bool playAfterSeek = false)
 	{
+		mVideoElapsedTimeMs = ms;
 		if (mMediaPlayer != null && mMediaPlayer.VideoOpened)
+		{
 			mMediaPlayer.Control.Seek(ms);
-		mVideoElapsedTimeMs = mMediaPlayer != null && mMediaPlayer.VideoOpened ? mMediaPlayer.Control.GetCurrentTimeMs() : ms;
+			mVideoElapsedTimeMs = mMediaPlayer.Control.GetCurrentTimeMs();
+		}
 		if (mState == eState.FinishedPlaying)
 			SetState(eState.Stopped);
 		if (customTransport != null)

@@ -145,8 +145,7 @@ namespace MimeVex
 			writer.WriteStartElement("SHAPE");
 			SequenceManager.WriteAttribute(writer, "StartMs", F(mStartMs));
 			SequenceManager.WriteAttribute(writer, "EndMs", F(mEndMs));
-			Color c = GetColor();
-			SequenceManager.WriteAttribute(writer, "Color", F(c.r) + ";" + F(c.g) + ";" + F(c.b) + ";" + F(c.a));
+			SequenceManager.WriteAttribute<Color>(writer, "Color", GetColor());
 			List<string> pts = new List<string>();
 			foreach (Vector2 p in GetPointsList())
 				pts.Add(F(p.x) + ";" + F(p.y));
@@ -159,8 +158,7 @@ namespace MimeVex
 			SequenceManager.ReadUntilNextElement(rdr, "SHAPE");
 			mStartMs = F(rdr.GetAttribute("StartMs"));
 			mEndMs = F(rdr.GetAttribute("EndMs"));
-			string[] c = rdr.GetAttribute("Color").Split(';');
-			SetColor(new Color(F(c[0]), F(c[1]), F(c[2]), F(c[3])));
+			SetColor(SequenceManager.ReadAttribute<Color>(rdr, "Color"));
 			List<Vector2> points = new List<Vector2>();
 			foreach (string p in rdr.GetAttribute("Points").Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
 			{

@@ -73,7 +73,7 @@ namespace MimeVex
 			mCategorieID = rdr.GetAttribute("CategorieID");
 			mStartMs = float.Parse(rdr.GetAttribute("StartMs"), CultureInfo.InvariantCulture);
 			mEndMs = float.Parse(rdr.GetAttribute("EndMs"), CultureInfo.InvariantCulture);
-			mPosHom = new Vector3(float.Parse(rdr.GetAttribute("PosX"), CultureInfo.InvariantCulture), float.Parse(rdr.GetAttribute("PosY"), CultureInfo.InvariantCulture), 0);
+			mPosHom = SequenceManager.ReadAttribute<Vector3>(rdr, "Position");
 			mPauseVideo = bool.Parse(rdr.GetAttribute("PauseVideo"));
 			mAutoLaunchContent = bool.Parse(rdr.GetAttribute("AutoLaunchContent"));
 			mNeverDie = bool.Parse(rdr.GetAttribute("NeverDie"));
@@ -130,8 +130,7 @@ namespace MimeVex
 			SequenceManager.WriteAttribute(writer, "CategorieID", mCategorieID);
 			SequenceManager.WriteAttribute(writer, "StartMs", mStartMs.ToString("R", CultureInfo.InvariantCulture));
 			SequenceManager.WriteAttribute(writer, "EndMs", mEndMs.ToString("R", CultureInfo.InvariantCulture));
-			SequenceManager.WriteAttribute(writer, "PosX", mPosHom.x.ToString("R", CultureInfo.InvariantCulture));
-			SequenceManager.WriteAttribute(writer, "PosY", mPosHom.y.ToString("R", CultureInfo.InvariantCulture));
+			SequenceManager.WriteAttribute<Vector3>(writer, "Position", mPosHom);
 			SequenceManager.WriteAttribute(writer, "PauseVideo", mPauseVideo + "");
 			SequenceManager.WriteAttribute(writer, "AutoLaunchContent", mAutoLaunchContent + "");
 			SequenceManager.WriteAttribute(writer, "NeverDie", mNeverDie + "");

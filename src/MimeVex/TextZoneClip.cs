@@ -98,8 +98,6 @@ namespace MimeVex
 
 		static string F(float f) { return f.ToString("R", CultureInfo.InvariantCulture); }
 		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
-		static string C(Color c) { return F(c.r) + ";" + F(c.g) + ";" + F(c.b) + ";" + F(c.a); }
-		static Color C(string s) { string[] p = s.Split(';'); return new Color(F(p[0]), F(p[1]), F(p[2]), F(p[3])); }
 
 		/// <summary>Attributes only, on the element that the caller writes.</summary>
 		public void WriteSequence(XmlTextWriter writer)
@@ -110,12 +108,12 @@ namespace MimeVex
 			SequenceManager.WriteAttribute(writer, "FontName", GetFontName());
 			SequenceManager.WriteAttribute(writer, "FontStyle", GetFontStyle() + "");
 			SequenceManager.WriteAttribute(writer, "FontSizeHom", F(GetHomFontSize()));
-			SequenceManager.WriteAttribute(writer, "PosHom", F(GetPositionHom().x) + ";" + F(GetPositionHom().y));
-			SequenceManager.WriteAttribute(writer, "SizeHom", F(GetSizeHom().x) + ";" + F(GetSizeHom().y));
-			SequenceManager.WriteAttribute(writer, "ColorText", C(GetColorText()));
-			SequenceManager.WriteAttribute(writer, "ColorTextBackground", C(GetColorTextBackground()));
-			SequenceManager.WriteAttribute(writer, "ImageButtonColorBackground", C(GetImageButtonColorBackground()));
-			SequenceManager.WriteAttribute(writer, "ImageButtonColorCadre", C(GetImageButtonColorCadre()));
+			SequenceManager.WriteAttribute<Vector3>(writer, "PosHom", GetPositionHom());
+			SequenceManager.WriteAttribute<Vector2>(writer, "SizeHom", GetSizeHom());
+			SequenceManager.WriteAttribute<Color>(writer, "ColorText", GetColorText());
+			SequenceManager.WriteAttribute<Color>(writer, "ColorTextBackground", GetColorTextBackground());
+			SequenceManager.WriteAttribute<Color>(writer, "ImageButtonColorBackground", GetImageButtonColorBackground());
+			SequenceManager.WriteAttribute<Color>(writer, "ImageButtonColorCadre", GetImageButtonColorCadre());
 			SequenceManager.WriteAttribute(writer, "ImageButtonCadreHeight", F(GetImageButtonCadreHeight()));
 			SequenceManager.WriteAttribute(writer, "ShowImageButton", IsShowImageButton() + "");
 		}
@@ -128,14 +126,12 @@ namespace MimeVex
 			SetFontByName(rdr.GetAttribute("FontName"), false);
 			SetFontStyle((FontStyle)Enum.Parse(typeof(FontStyle), rdr.GetAttribute("FontStyle")), false);
 			SetHomFontSize(F(rdr.GetAttribute("FontSizeHom")), false);
-			string[] p = rdr.GetAttribute("PosHom").Split(';');
-			SetPositionHom(new Vector3(F(p[0]), F(p[1]), 0), false);
-			string[] s = rdr.GetAttribute("SizeHom").Split(';');
-			SetSizeHom(new Vector2(F(s[0]), F(s[1])), false);
-			SetColorText(C(rdr.GetAttribute("ColorText")), false);
-			SetColorTextBackground(C(rdr.GetAttribute("ColorTextBackground")), false);
-			SetImageButtonColorBackground(C(rdr.GetAttribute("ImageButtonColorBackground")), false);
-			SetImageButtonColorCadre(C(rdr.GetAttribute("ImageButtonColorCadre")), false);
+			SetPositionHom(SequenceManager.ReadAttribute<Vector3>(rdr, "PosHom"), false);
+			SetSizeHom(SequenceManager.ReadAttribute<Vector2>(rdr, "SizeHom"), false);
+			SetColorText(SequenceManager.ReadAttribute<Color>(rdr, "ColorText"), false);
+			SetColorTextBackground(SequenceManager.ReadAttribute<Color>(rdr, "ColorTextBackground"), false);
+			SetImageButtonColorBackground(SequenceManager.ReadAttribute<Color>(rdr, "ImageButtonColorBackground"), false);
+			SetImageButtonColorCadre(SequenceManager.ReadAttribute<Color>(rdr, "ImageButtonColorCadre"), false);
 			SetImageButtonCadreHeight(F(rdr.GetAttribute("ImageButtonCadreHeight")));
 			ShowImageButton(bool.Parse(rdr.GetAttribute("ShowImageButton")));
 		}
