@@ -253,6 +253,8 @@ public class LecteurVideoBase : MonoBehaviour, InterfaceLecteurVideo
 			mMediaPlayer.Control.Seek(ms);
 			mVideoElapsedTimeMs = mMediaPlayer.Control.GetCurrentTimeMs();
 		}
+		MimeVex.TagsManager.ResetLastPositionWithGivenTime(mVideoElapsedTimeMs);
+		MimeVex.InteractionsManager.ResetLastPositionWithGivenTime(mVideoElapsedTimeMs);
 		if (mState == eState.FinishedPlaying)
 			SetState(eState.Stopped);
 		if (customTransport != null)

@@ -255,7 +255,7 @@ namespace AldaRix
 						{
 							LecteurVideoManager.Pause();
 							if (t.HaveAssociatedClip() == false)
-								t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f, null);
+								t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+1f, null);
 							
 						}
 					}
@@ -265,7 +265,7 @@ namespace AldaRix
 						{
 							i2.mInterfaceLecteurVideo.Stop();
 							if (t.HaveAssociatedClip() == false)
-								t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f, null);
+								t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+1f, null);
 						}
 						else
 						{
@@ -324,7 +324,7 @@ namespace AldaRix
 						// The seek back to the clip start happens only for auto-launched
 						// questions; a manual click stops the video where it is.
 						if (callByAutoLaunch == true)
-							t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f, null);
+							t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+1f, null);
 					}
 
 					break;
@@ -341,7 +341,7 @@ namespace AldaRix
 						
 						t.mInterfaceLecteurVideo.Stop();
 						if (callByAutoLaunch == true)
-							t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f, null);
+							t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+1f, null);
 					}
 					break;
 				}
@@ -358,7 +358,7 @@ namespace AldaRix
 						t.mInterfaceLecteurVideo.Stop();
 						// Unlike quiz and survey, target interactions always go back to the clip
 						// start when they stop playback.
-						t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+0.0001f, null);
+						t.mInterfaceLecteurVideo.SeekAtMs(t.mClipDatas.mStartMs+1f, null);
 					}
 					break;
 				}

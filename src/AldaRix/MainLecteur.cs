@@ -4,9 +4,9 @@ using AldaRix;
 using MimeVex;
 
 /// <summary>
-/// Start class of the player. Init order follows the editor's: cache, settings and logging first,
-/// localisation before the UI builds its labels, MainLogicLecteur (which sets the Player mode)
-/// before the managers that read the mode to find their roots.
+/// Start class of the player. MainLogicLecteur sets the Player mode first, so that the settings,
+/// the log file and the managers that read the mode take the player's branch; localisation comes
+/// before the UI builds its labels.
 /// </summary>
 public class MainLecteur : MonoBehaviour
 {
@@ -21,6 +21,7 @@ public class MainLecteur : MonoBehaviour
 	void Start()
 	{
 		CacheSystem.Cache.Init();
+		MainLogicLecteur.Init(this.gameObject);
 		Settings.Init();
 		DebugLogManager.Init();
 		Localisation.ReadLanguage();
@@ -29,7 +30,6 @@ public class MainLecteur : MonoBehaviour
 		RequestManager.Init();
 		SkinManager.Init();
 
-		MainLogicLecteur.Init(this.gameObject);
 		LecteurVideoManager.Init();
 		FoldersManager.Init();
 		TagsManager.Init();

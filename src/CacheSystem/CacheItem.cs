@@ -74,7 +74,7 @@ namespace CacheSystem
 			set{filename = value;}
 		}
 
-		[XmlAttribute("type")]
+		[XmlIgnore]
 		public Type Type
 		{
 			get{return type;}

@@ -336,8 +336,9 @@ namespace MimeVex
                                     InteractionsManager.AddEvent("AutoLaunch", "OnUserClicOnInteractionToOpenQuestion");
                                     AldaRix.EventsManagerLecteur.OnUserClicOnInteractionToOpenQuestion(i, true);
                                     // Advancing mLastPosition now stops later interactions in this
-                                    // same pass from also seeing a crossing.
-                                    mLastPosition = pos; // Normalement on ne peut auto-launch qu'un tag à un moment donné
+                                    // same pass from also seeing a crossing; after a seek it is the
+                                    // seek's target.
+                                    mLastPosition = MainLogicBase.GetInterfaceLecteurVideo().GetCurrentPositionMs(); // Normalement on ne peut auto-launch qu'un tag à un moment donné
                                 }
                                 else
                                 {
@@ -374,8 +375,8 @@ namespace MimeVex
 
 
             // Stored after the loop so every interaction in one pass compares with the same
-            // previous position.
-            mLastPosition = pos;
+            // previous position; after a seek it is the seek's target.
+            mLastPosition = MainLogicBase.GetInterfaceLecteurVideo().GetCurrentPositionMs();
         }
 
         public static void ReadSequence(XmlTextReader rdr)

@@ -17,6 +17,7 @@ namespace MimeVex
 
         public override void Init(GameObject uiDisplayScreen, Action<bool> _callbackResponse, Action<bool> _callbackBtContinuer, Action _callbackBtQuitter, bool noInteractivity)
         {
+            mInteractionType = eInteractionType.Quizz;
             Init(uiDisplayScreen);
             mCallbackResponse = _callbackResponse;
             mCallbackBtContinuer = _callbackBtContinuer;

@@ -129,6 +129,7 @@ namespace MimeVex
 			mTitre = ((Component)((Component)this).transform.Find("Titre")).gameObject;
 			mButtonContinuer = ((Component)((Component)this).transform.Find("Button_Continuer")).gameObject;
 			mButtonCheck = ((Component)((Component)this).transform.Find("Button_Check")).gameObject;
+			mRootReponses = transform.Find("Reponses/Scroll View/Viewport/Content/Layout").gameObject;
 			mRootCibles = ((Component)((Component)this).transform.Find("Cibles")).gameObject;
 			mRootZones = ((Component)((Component)this).transform.Find("Zones")).gameObject;
 			mRootTitres = ((Component)((Component)this).transform.Find("Titres")).gameObject;
@@ -427,6 +428,11 @@ namespace MimeVex
 			}
 		}
 
+		public override void SetTitre(string titre)
+		{
+			mTitre.transform.Find("text").GetComponent<Text>().text = titre;
+		}
+
 		public void ReplaceLesReponses()
 		{
 			UITools.SetPosition(mRootReponses, 0f, 0f);
@@ -438,6 +444,7 @@ namespace MimeVex
 			mTitreText = ((Interaction_Cibles)it).mQuestionString;
 			mCategorie = ((Interaction_Cibles)it).mCategorie;
 			mInteraction = (Interaction_Cibles)it;
+			SetTitre(mTitreText);
 			foreach (GameObject reponse in mReponses)
 			{
 				UnityEngine.Object.Destroy(reponse);
@@ -467,6 +474,7 @@ namespace MimeVex
 			mTitreText = ((Interaction_Cibles)it).mQuestionString;
 			mCategorie = ((Interaction_Cibles)it).mCategorie;
 			mInteraction = (Interaction_Cibles)it;
+			SetTitre(mTitreText);
 			foreach (GameObject reponse in mReponses)
 			{
 				UnityEngine.Object.Destroy(reponse);

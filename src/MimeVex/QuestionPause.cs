@@ -68,6 +68,8 @@ namespace MimeVex
 		public override void BuildResponsesByInteraction(Interaction it, object obj)
 		{
 			mInteraction = (Interaction_Pause)it;
+			mId = it.mID;
+			mTitreText = it.GetQuestionString();
 			foreach (GameObject reponse in mReponses)
 			{
 				UnityEngine.Object.Destroy(reponse);

@@ -74,6 +74,8 @@ namespace MimeVex
         public override void BuildResponsesByInteraction(Interaction it, object obj)
         {
             mInteraction = it as Interaction_Saut;
+            mId = it.mID;
+            mTitreText = it.GetQuestionString();
 
 						foreach (var go in mReponses)
 					Destroy(go);

@@ -32,7 +32,8 @@ namespace MimeVex
 
         public override void Init(GameObject uiDisplayScreen, Action<bool> _callbackResponse, Action<bool> _callbackBtContinuer, Action _callbackBtQuitter, bool noInteractivity)
         {
-            // mInteractionType is not set here, unlike the other question types.
+            // A label tag is sent as a pause: one "Passed" answer.
+            mInteractionType = eInteractionType.Pause;
             Init(uiDisplayScreen);
 
             mCallbackResponse = _callbackResponse;

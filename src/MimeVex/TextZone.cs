@@ -28,6 +28,8 @@ namespace MimeVex
 			mGo.transform.SetParent(parent.transform, false);
 			UITools.ResetScale(mGo, true);
 			mTitre = mGo.GetComponent<TitreEditable>();
+			// The edit buttons and the handles show in the editor only.
+			mTitre.autorizeEditMode = MainLogicBase.GetMode() == MainLogicBase.eMode.Editor;
 			mTitre.Init();
 			mTitre.SetText(label);
 			mTitre.OnClic.AddListener((t) => { if (onClic != null) onClic(this); });

@@ -111,6 +111,8 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject mGameObject;
+        static long sNextOrder;
+        internal readonly long mOrder = sNextOrder++;   // the Starts run in the order of adding
         public GameObject gameObject => mGameObject;
         public Transform transform => mGameObject?.transform;
         public override string name { get => mGameObject?.name; set { if (mGameObject != null) mGameObject.name = value; } }

@@ -49,7 +49,7 @@ namespace UnityEngine
             {
                 try { Execute(cmd); } catch (Exception e) { Debug.LogException(e); }
             }
-            foreach (var mb in Behaviours()) if (!mb.mStarted && mb.gameObject.activeInHierarchy && !mb.mDestroyed) { mb.mStarted = true; Scene.Call(mb, "Start"); }
+            foreach (var mb in Behaviours().OrderBy(m => m.mOrder)) if (!mb.mStarted && mb.gameObject.activeInHierarchy && !mb.mDestroyed) { mb.mStarted = true; Scene.Call(mb, "Start"); }
             foreach (var mb in Behaviours()) if (mb.mStarted && mb.gameObject.activeInHierarchy && !mb.mDestroyed) Scene.Call(mb, "Update");
             foreach (var mb in Behaviours()) if (mb.mStarted && mb.gameObject.activeInHierarchy && !mb.mDestroyed) Scene.Call(mb, "LateUpdate");
             foreach (var co in Scene.sCoroutines.ToList()) if (co.mOwner == null || (!co.mOwner.mDestroyed && co.mOwner.gameObject.activeInHierarchy)) Scene.StepCoroutine(co);

@@ -130,7 +130,7 @@ public class Server
         return new JsonObject
         {
             ["code"] = (string)c["code"], ["id"] = (int)c["id"], ["date_maj"] = (string)c["date_maj"],
-            ["themes"] = new JsonArray(),
+            ["themes"] = c["themes"]?.DeepClone() ?? new JsonArray(),
             ["localisations"] = locs
         };
     }

@@ -57,10 +57,10 @@ static class TestEnv
     }
 
     /// <summary>Runs the built host with the commands on stdin and returns what it printed.</summary>
-    public static string RunHost(string app, string server, string commands, int timeoutSeconds = 60)
+    public static string RunHost(string app, string server, string commands, int timeoutSeconds = 60, string home = null, string args = "")
     {
-        string home = Path.Combine(Home, "host-" + Guid.NewGuid().ToString("N"));
-        var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" " + app + " --server " + server)
+        home ??= Path.Combine(Home, "host-" + Guid.NewGuid().ToString("N"));
+        var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" " + app + " --server " + server + " " + args)
         { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
         psi.Environment["GAME_HOME"] = home;
         using var p = Process.Start(psi);

@@ -80,7 +80,7 @@ public class PlayerTests
         });
         try
         {
-            string item = "Canvas/WindowMenuPrincipal/Root/Scroll View/Viewport/Content/ContentLayout/ItemMenu_contenu_1";
+            string item = "Canvas/WindowsMenuPrincipal/Root/Scroll View/Viewport/Content/ContentLayout/ItemMenu_contenu_1";
             string output = TestEnv.RunHost("player", server.host,
                 "wait 4\n" +
                 "type Canvas/WindowLogin/Root/Image/InputFieldUsername learner\n" +

@@ -62,14 +62,15 @@ namespace AldaRix.UsersResponsesSystem
 						break;
 						case MimeVex.eInteractionType.Pause:
 						{
-							MimeVex.QuestionPause.cResponseState statePause = (MimeVex.QuestionPause.cResponseState)state;
+							MimeVex.QuestionPause.cResponseState statePause = state as MimeVex.QuestionPause.cResponseState;
 							ResponseList.Add(new Response(entry.Key, string.Empty, state.reponseState == MimeVex.QuestionBase.eSuccessState.Success, state.hasBeenSelected));
 						}
 						break;
 						case MimeVex.eInteractionType.Quizz:
 						{
-							MimeVex.QuestionQuizz.cResponseState stateQuizz = (MimeVex.QuestionQuizz.cResponseState)state;
-							ResponseList.Add(new Response(entry.Key, stateQuizz.label, state.reponseState == MimeVex.QuestionBase.eSuccessState.Success, state.hasBeenSelected));
+							// A tag's choice question is sent as a quizz; its answers have no label.
+							MimeVex.QuestionQuizz.cResponseState stateQuizz = state as MimeVex.QuestionQuizz.cResponseState;
+							ResponseList.Add(new Response(entry.Key, stateQuizz != null ? stateQuizz.label : string.Empty, state.reponseState == MimeVex.QuestionBase.eSuccessState.Success, state.hasBeenSelected));
 						}
 						break;
 						case MimeVex.eInteractionType.Sondage:
