@@ -40,7 +40,7 @@ public class ZoneOptions : MonoBehaviour
 	{
 		mInstance = this;
 
-		mWindowFileExplorer = transform.Find( "Window_FileExplorer" ).gameObject;
+		mWindowFileExplorer = transform.Find( "FileExplorer" ).gameObject;
 		mWindowOptions = transform.Find( "Window_Options" ).gameObject;
 		mWindowOptionsContent = mWindowOptions.transform.Find( "Scroll View/Viewport/Content" ).gameObject;
 		mWindowCategories = transform.Find( "Window_Categories" ).gameObject;

@@ -72,12 +72,16 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type t)
+        /// <summary>For the start: init sets the scene values that the scene would hold, before the placeholders fill the rest.</summary>
+        internal T AddComponent<T>(Action<T> init) where T : Component => (T)AddComponent(typeof(T), c => init((T)c));
+        public Component AddComponent(Type t) => AddComponent(t, null);
+        Component AddComponent(Type t, Action<Component> init)
         {
             if (t == typeof(Transform) || t == typeof(RectTransform)) return transform;
             var c = (Component)Activator.CreateInstance(t, true);
             c.mGameObject = this;
             mComponents.Add(c);
+            init?.Invoke(c);
             if (mPlaceholder) Scene.FillSerialized(c, this);
             if (activeInHierarchy) Scene.Awaken(c);
             return c;
@@ -98,6 +102,11 @@ namespace UnityEngine
             var res = new List<T>();
             void Walk(GameObject g) { if (!includeInactive && !g.activeInHierarchy && !mIsAsset) return; res.AddRange(g.GetComponents<T>()); foreach (var ch in g.transform.mChildren.ToList()) Walk(ch.gameObject); }
             Walk(this); return res.ToArray();
+        }
+        internal Component InParent(Type t)
+        {
+            for (Transform tr = transform; tr != null; tr = tr.parent) { var c = tr.gameObject.mComponents.FirstOrDefault(x => t.IsInstanceOfType(x) && !x.mDestroyed); if (c != null) return c; }
+            return null;
         }
         public T GetComponentInParent<T>()
         {
@@ -327,6 +336,10 @@ namespace UnityEngine
                     var ft = f.FieldType;
                     if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType())) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
                     if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
+                    // A reference to a script points at the one of an enclosing object, else at the one that the scene
+                    // already holds, as a scene's reference would.
+                    var up = ft.Assembly == typeof(Object).Assembly ? null : owner.transform.parent?.gameObject.InParent(ft) ?? Object.FindObjectsOfType(ft).FirstOrDefault();
+                    if (up != null) { f.SetValue(c, up); continue; }
                     var child = owner.transform.mChildren.FirstOrDefault(x => x.name == f.Name)?.gameObject ?? MakePlaceholder(f.Name, owner.transform, owner.mFillDepth + 1);
                     if (ft == typeof(GameObject)) f.SetValue(c, child);
                     else { var comp = child.GetComponent(ft); if (comp != null) f.SetValue(c, comp); }

@@ -57,8 +57,8 @@ namespace DaldeVio.nsFileExplorer
         public static bool ExplorerIsProcessing()
         {
             // The instance is looked up lazily by the scene object name "FileExplorer", so static
-            // calls work before Start has run. Start looks it up under "Window_FileExplorer"
-            // instead. Whichever of the two runs first sets the field.
+            // calls work before Start has run. Start looks it up by the same name. Whichever of
+            // the two runs first sets the field.
             if (mInstanceFileExplorer == null) mInstanceFileExplorer = UnityEngine.GameObject.Find("FileExplorer").GetComponent<FileExplorer>();
 
             // True while any queue has work, a player open is pending, or a refresh is requested.
@@ -519,7 +519,7 @@ namespace DaldeVio.nsFileExplorer
             mp.Events.AddListener(OnVideoEvent);
             mpToExtract = _mp[1];
 
-            if (mInstanceFileExplorer == null) mInstanceFileExplorer = UnityEngine.GameObject.Find("Window_FileExplorer").GetComponent<FileExplorer>();
+            if (mInstanceFileExplorer == null) mInstanceFileExplorer = UnityEngine.GameObject.Find("FileExplorer").GetComponent<FileExplorer>();
 
             Localisation.onApplyLocalisation += (object sender, EventArgs args) => 
             {
