@@ -107,7 +107,7 @@ namespace UnityEngine.UI
             get => mValue;
             set { if (options.Count > 0) value = Mathf.Clamp(value, 0, options.Count - 1); if (mValue == value) return; mValue = value; onValueChanged.Invoke(value); }
         }
-        public void ClearOptions() { options.Clear(); mValue = 0; }
+        public void ClearOptions() => options.Clear();   // the value stays, as in the Unity 2017 that the code was written for
         public void AddOptions(List<string> o) => options.AddRange(o.Select(s => new OptionData(s)));
         public void AddOptions(List<OptionData> o) => options.AddRange(o);
         public void AddOptions(List<Sprite> o) => options.AddRange(o.Select(s => new OptionData(s)));
