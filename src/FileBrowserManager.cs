@@ -51,7 +51,7 @@ public class FileBrowserManager
 
     public static void Close()
     {
-        UITools.ShowFadingAnimated(mOpenWin, true, 0.5f, null);
+        UITools.ShowFadingAnimated(mOpenWin, false, 0.5f, null);
     }
 
     public static void onSubmit(string str)

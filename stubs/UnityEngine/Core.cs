@@ -472,7 +472,7 @@ namespace UnityEngine
                     var v = f.GetValue(src);
                     if (v is Object o && map.TryGetValue(o, out var mapped)) v = mapped;
                     else if (v is Object[] arr && arr.Any(x => x != null && map.ContainsKey(x))) { var na = (Object[])Array.CreateInstance(arr.GetType().GetElementType(), arr.Length); for (int i = 0; i < arr.Length; i++) na[i] = arr[i] != null && map.TryGetValue(arr[i], out var m) ? m : arr[i]; v = na; }
-                    else if (v is UnityEngine.Events.UnityEventBase ev) v = ev.CloneFresh();
+                    else if (v is UnityEngine.Events.UnityEventBase ev) v = ev.CloneFresh(map);
                     f.SetValue(dst, v);
                 }
             if (src is Behaviour sb) ((Behaviour)dst).mEnabled = sb.mEnabled;

@@ -14,7 +14,14 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> mListeners = new List<Delegate>();
         public void RemoveAllListeners() => mListeners.Clear();
-        internal UnityEventBase CloneFresh() => (UnityEventBase)Activator.CreateInstance(GetType(), true);
+        /// <summary>The clone's event keeps the listeners that are methods of the cloned objects, as a prefab's persistent listeners.</summary>
+        internal UnityEventBase CloneFresh(Dictionary<Object, Object> map)
+        {
+            var e = (UnityEventBase)Activator.CreateInstance(GetType(), true);
+            foreach (var d in mListeners)
+                if (d.Target is Object o && map.TryGetValue(o, out var to)) e.mListeners.Add(Delegate.CreateDelegate(d.GetType(), to, d.Method));
+            return e;
+        }
         protected void Fire(params object[] args)
         {
             foreach (var d in mListeners.ToList())

@@ -85,7 +85,7 @@ namespace UnityEngine
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
         static (string, string) Split(string rest) { int i = rest.IndexOf(' '); return i < 0 ? (rest, "") : (rest.Substring(0, i), rest.Substring(i + 1)); }
 
-        /// <summary>An existing object at the path, without making placeholders.</summary>
+        /// <summary>An existing object at the path, without making placeholders. NAME#N is the N-th (from 1) active child of that name.</summary>
         internal static GameObject Target(string path)
         {
             var parts = path.Split('/').Where(p => p.Length > 0).ToArray();
@@ -93,6 +93,12 @@ namespace UnityEngine
             foreach (var p in parts.Skip(1))
             {
                 if (cur == null) break;
+                int hash = p.LastIndexOf('#');
+                if (hash > 0 && int.TryParse(p.Substring(hash + 1), out int n))
+                {
+                    cur = cur.transform.mChildren.Select(c => c.gameObject).Where(c => c.name == p.Substring(0, hash) && c.mActiveSelf).Skip(n - 1).FirstOrDefault();
+                    continue;
+                }
                 cur = cur.transform.mChildren.Select(c => c.gameObject).FirstOrDefault(c => c.name == p && c.mActiveSelf) ?? cur.transform.mChildren.Select(c => c.gameObject).FirstOrDefault(c => c.name == p);
             }
             if (cur == null) Debug.LogWarning("no object at " + path);
