@@ -46,6 +46,7 @@ namespace UnityEngine
         internal bool mPlaceholder;
         internal int mFillDepth;
         internal bool mIsAsset;
+        internal bool mSealed;   // set by the start on a prefab whose scripts it has set: no other script is added on demand
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
@@ -91,7 +92,7 @@ namespace UnityEngine
         public Component GetComponent(Type t)
         {
             foreach (var c in mComponents) if (t.IsInstanceOfType(c) && !c.mDestroyed) return c;
-            if (mPlaceholder && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface) return AddComponent(t);
+            if (mPlaceholder && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && (!mSealed || t.Assembly == typeof(Object).Assembly)) return AddComponent(t);
             return null;
         }
         public T[] GetComponents<T>() => mComponents.Where(c => !c.mDestroyed).OfType<T>().ToArray();
@@ -456,7 +457,7 @@ namespace UnityEngine
         }
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map, bool top)
         {
-            var go = new GameObject(src.name, true) { mPlaceholder = src.mPlaceholder, mActiveSelf = src.mActiveSelf, mFillDepth = src.mFillDepth };
+            var go = new GameObject(src.name, true) { mPlaceholder = src.mPlaceholder, mActiveSelf = src.mActiveSelf, mFillDepth = src.mFillDepth, mSealed = src.mSealed };
             go.mIsAsset = false;
             map[src] = go; map[src.transform] = go.transform;
             foreach (var c in src.mComponents.Skip(1)) { var nc = (Component)Activator.CreateInstance(c.GetType(), true); nc.mGameObject = go; go.mComponents.Add(nc); map[c] = nc; }

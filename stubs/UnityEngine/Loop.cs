@@ -107,12 +107,15 @@ namespace UnityEngine
 
         static Vector2 Center(GameObject go) { var r = ((RectTransform)go.transform).ScreenRect; return r.center; }
 
+        /// <summary>The pointer is on the object's centre, or on the screen point X Y given after the path (nothing lays lists out here).</summary>
         static void Click(string path, PointerEventData.InputButton b)
         {
+            var at = System.Text.RegularExpressions.Regex.Match(path, @"^(.*) (-?[0-9.]+) (-?[0-9.]+)$");
+            if (at.Success) path = at.Groups[1].Value;
             var go = Target(path);
             if (go == null) return;
             if (!go.activeInHierarchy) { Debug.LogWarning("not active: " + path); return; }
-            var e = new PointerEventData(EventSystem.current) { button = b, position = Center(go) };
+            var e = new PointerEventData(EventSystem.current) { button = b, position = at.Success ? new Vector2(F(at.Groups[2].Value), F(at.Groups[3].Value)) : Center(go) };
             e.hovered.Add(go);
             Input.sMouse = e.position;
             var pressed = EventSystem.Execute<IPointerDownHandler>(go, h => h.OnPointerDown(e));
