@@ -15,7 +15,7 @@ public class PlayerJobTests
     const string ItemImage = Item + "/HorizontalLayout/Left_Media/HorizontalLayout/Left_Image/ImageVideo/Image";
     const string Play = "Canvas/VisuSequence/Root/Image/VideoReader/customTransport/ButtonPlay";
 
-    static string MakeVideo(int seconds)
+    internal static string MakeVideo(int seconds)
     {
         string path = Path.Combine(TestEnv.Home, "clip" + seconds + ".mp4");
         if (File.Exists(path)) return path;
