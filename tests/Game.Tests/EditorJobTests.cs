@@ -114,7 +114,7 @@ public class EditorJobTests : IDisposable
         string data = NewData(), tree = FE + "/HorizontalLayout/Part1/VerticalLayout/Tree/Scroll View/Viewport/Content", list = FE + "/HorizontalLayout/Part2/VerticalLayout";
         string import = "click " + list + "/Buttons/Button_Importer\nwait 1\ntype Canvas/FileBrowserManager(Clone)/FileBrowser_Open/InputFieldPath " + PlayerJobTests.MakeVideo(3) + "\nwait 3\n";
         string output = Run(data, NewProject + import + import + "dump Canvas/DialogBox\nclick " + Dialog + "/Down/Button_OK\n" +
-            "click " + Files + "/ContentFile(Clone)/LineOfFileList\nwait 2\ndump " + FE + "/HorizontalLayout/Part3\n" +
+            "click " + Files + "/ContentFile(Clone)/LineOfFileList\nwait 2\ndump " + FE + "/HorizontalLayout/Part3\ndump Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuChutier\n" +
             "click " + FE + "/HorizontalLayout/Part1/VerticalLayout/ZoneButton/Button_NouveauDossier\nwait 2\n" +
             "rightclick " + tree + "/ContentFilename(Clone)#2/LineOfTree 300 400\nwait 1\nclick " + Menu + "2 310 390\nwait 1\ntype " + DialogField + " Videos\nclick " + Dialog + "/Down/Button_OK\nwait 2\n" +
             "dump " + tree + "\nrightclick " + Files + "/ContentFile(Clone)/LineOfFileList 300 400\nwait 1\nclick " + Menu + "3 310 350\nwait 1\n" +
@@ -123,8 +123,9 @@ public class EditorJobTests : IDisposable
         var dumps = Dumps(output);
         Assert.Contains("il n'est pas importe", dumps[0]);
         Assert.Contains("[Text \"3.00 Sec\"]", dumps[1]);
-        Assert.Contains("[Text \"Videos\"]", dumps[2]);
-        Assert.Contains("ItemOfVigneteList", dumps[3]);
+        Assert.Contains("DurationText [Text \"00:03\"]", dumps[2]);
+        Assert.Contains("[Text \"Videos\"]", dumps[3]);
+        Assert.Contains("ItemOfVigneteList", dumps[4]);
         Assert.Contains("Thumb n'existe pas", output);
         string chutier = Chutier(data);
         Assert.True(Directory.Exists(chutier + "/Videos"));
