@@ -77,6 +77,7 @@ public class ToolbarTimeline : MonoBehaviour
 
     static public void Select(eTool tool)
     {
+        mCurrentSelectedTool = tool;
         ToolbarTimeline_Button[] buttons = mToolbar.GetComponentsInChildren<ToolbarTimeline_Button>();
         foreach (var bt in buttons)
         {

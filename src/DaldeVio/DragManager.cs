@@ -607,7 +607,7 @@ namespace DaldeVio
                         pMS = newPos;
                     }
 
-                    if (currentVideoLine.FlyingVideoItemIsDropPossibleState())
+                    if (currentVideoLine.FlyingInteractionCanBePlacedAtGivenPosition(pMS))
                     {
                         EventsManagerEditeur.OnAddByDrag_PauseQuizzJumpCibles(currentVideoLine, pMS, interaction);
                     }
@@ -839,15 +839,17 @@ namespace DaldeVio
             foreach (BaseItem bi in clip.allItemToDrag)
             {
                 float targetMs = posMs - bi.offsetDragMS;
-                // PositionneDuringDrag returns the adjusted time, which replaces the raw target.
-                targetMs = clip.PositionneDuringDrag(clip, targetMs, true);
+                // PositionneDuringDrag returns the adjusted time, which replaces the raw target; only the
+                // master snaps, as during the drag.
+                targetMs = clip.PositionneDuringDrag(bi, targetMs, (object)bi == (object)clip);
                 
                 if (clip.mNumerOfClipThatCanNotBePlacedDuringDrag > 0)
                 {
                     targetMs = bi.positionBeforeDrag;
 
-                    if (bi.baseLine != bi.baseLineAtDragStart)
-                        clip.ReplaceClipInOtherline(clip, bi.baseLineAtDragStart);
+                    // Only the master, dragged alone, can have changed line.
+                    if ((object)bi == (object)clip && clip.baseLine != clip.baseLineAtDragStart)
+                        clip.ReplaceClipInOtherline(clip, clip.baseLineAtDragStart);
                 }
 
                 bi.SetPosition(targetMs);
@@ -995,8 +997,10 @@ namespace DaldeVio
                 }
 
 
-                //Copy other param
-                if(srcClip.mInteraction!=null)
+                //Copy other param; a stand-alone marker's constructor has made its interaction already
+                if(srcClip.mInteraction!=null && copiedClip.mInteraction!=null)
+                    copiedClip.mInteraction.CopyFromSource(srcClip.mInteraction);
+                else if(srcClip.mInteraction!=null)
                     InteractionsManager.AddInteraction(srcClip.mInteraction, copiedClip);
             }
 

@@ -84,6 +84,8 @@ namespace UnityEngine
             mComponents.Add(c);
             init?.Invoke(c);
             if (mPlaceholder) Scene.FillSerialized(c, this);
+            // The art that a scene's or a prefab's image would hold is blank.
+            if (mPlaceholder && c is UnityEngine.UI.Image image) image.sprite = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
             if (activeInHierarchy) Scene.Awaken(c);
             return c;
         }

@@ -126,15 +126,18 @@ namespace UnityEngine
 
         static void Drag(string rest)
         {
-            var a = rest.Split(' ');
-            var go = Target(a[0]);
+            var a = System.Text.RegularExpressions.Regex.Match(rest, @"^(.*) (-?[0-9.]+) (-?[0-9.]+)$").Groups;
+            var go = Target(a[1].Value);
             if (go == null) return;
-            var to = new Vector2(F(a[1]), F(a[2]));
+            var to = new Vector2(F(a[2].Value), F(a[3].Value));
             var e = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = Center(go) };
             e.hovered.Add(go);
             var dragged = EventSystem.Execute<IBeginDragHandler>(go, h => h.OnBeginDrag(e)) ?? go;
             e.pointerDrag = dragged;
             e.delta = to - e.position; e.position = to; Input.sMouse = to;
+            // The pointer enters the topmost object under it that takes the enter event, and the ones holding it.
+            var over = Scene.AllObjects(true).Where(g => g.activeInHierarchy && g != dragged && g.mComponents.OfType<IPointerEnterHandler>().Any() && ((RectTransform)g.transform).ScreenRect.Contains(to)).LastOrDefault();
+            for (var t = over?.transform; t != null; t = t.parent) foreach (var h in t.gameObject.mComponents.OfType<IPointerEnterHandler>().ToList()) h.OnPointerEnter(e);
             EventSystem.Execute<IDragHandler>(dragged, h => h.OnDrag(e));
             var target = Scene.AllObjects(true).Where(g => g.activeInHierarchy && g != dragged && g.mComponents.OfType<IDropHandler>().Any() && ((RectTransform)g.transform).ScreenRect.Contains(to)).LastOrDefault();
             if (target != null) EventSystem.Execute<IDropHandler>(target, h => h.OnDrop(e));
@@ -167,3 +170,4 @@ namespace UnityEngine
         }
     }
 }
+

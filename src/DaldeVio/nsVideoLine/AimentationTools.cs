@@ -187,9 +187,8 @@ namespace DaldeVio.nsVideoLine
                     clipEndMs = clipStartMs;
                     break;
             }
-            // No clip is passed to skip, so the dragged clip's own edges stay in the targets and
-            // can match at distance near zero.
-            return AimentationOfClip(clipStartMs, clipEndMs, newPosMS, pix, out oAimentedStartPos, out oAimentedPos, null);
+            // The dragged clip is skipped, so it never snaps onto its own edges.
+            return AimentationOfClip(clipStartMs, clipEndMs, newPosMS, pix, out oAimentedStartPos, out oAimentedPos, clip);
         }
         /// <summary>
         /// Fonction appelée par les clips lors d'un déplacement

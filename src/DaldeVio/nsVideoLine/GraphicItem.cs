@@ -213,16 +213,16 @@ namespace DaldeVio.nsVideoLine
         {
             base.WriteSequence(writer);
 
-            SequenceManager.WriteAttribute<String>(writer, "mCroppingMode",  mCroppingMode.ToString());
+            SequenceManager.WriteAttribute(writer, "mCroppingMode",  mCroppingMode.ToString());
             SequenceManager.WriteAttribute<Vector2>(writer, "mCustomPosition", mCustomPosition);
             SequenceManager.WriteAttribute<Vector2>(writer, "mCustomScale", mCustomScale);
 
             // The boolean is written as "True"/"False", which bool.Parse reads back.
-            SequenceManager.WriteAttribute<String>(writer, "InteractionExist", (mInteraction != null) + "");
+            SequenceManager.WriteAttribute(writer, "InteractionExist", (mInteraction != null) + "");
             if (mInteraction != null)
             {
                 writer.WriteStartElement("INTERACTION");
-                SequenceManager.WriteAttribute<String>(writer, "InteractionType", mInteraction.mType + "");
+                SequenceManager.WriteAttribute(writer, "InteractionType", mInteraction.mType + "");
                 mInteraction.WriteSequence( writer );
                 writer.WriteEndElement();
             }

@@ -387,8 +387,9 @@ namespace DaldeVio.nsVideoLine
                     break;
             }
 
-            // An unhandled file type leaves it null, and this still adds that null to the list.
-            mAllItems.Add(it);
+            // An unhandled file type adds nothing.
+            if (it != null)
+                mAllItems.Add(it);
             timeline.OnVideosPlacementChange_ReComputeVideoMax();
             UpdateDisplay();
             return (it);
