@@ -190,6 +190,9 @@ namespace UnityEngine
             if (p == mParent && !(p is null)) return;
             bool before = gameObject.activeInHierarchy;
             Vector3 world = position;
+            // An object at the scene's root, such as a fresh clone of a prefab, keeps its prefab placement under its
+            // new parent: nothing lays lists out here, so an item sits where its parent is, not at the screen's corner.
+            if (mParent == null) worldPositionStays = false;
             if (mParent != null) mParent.mChildren.Remove(this); else Scene.sRoots.Remove(gameObject);
             mParent = p;
             if (p != null) { p.mChildren.Add(this); if (p.gameObject.mIsAsset) gameObject.mIsAsset = true; }
