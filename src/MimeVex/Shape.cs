@@ -139,10 +139,9 @@ namespace MimeVex
 		static string F(float f) { return f.ToString("R", CultureInfo.InvariantCulture); }
 		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-		/// <summary>Its own SHAPE element, with the points as "x;y" pairs separated by '|'.</summary>
+		/// <summary>Attributes of the clip's element, as the text zones write theirs, with the points as "x;y" pairs separated by '|'.</summary>
 		public void WriteSequence(XmlTextWriter writer)
 		{
-			writer.WriteStartElement("SHAPE");
 			SequenceManager.WriteAttribute(writer, "StartMs", F(mStartMs));
 			SequenceManager.WriteAttribute(writer, "EndMs", F(mEndMs));
 			SequenceManager.WriteAttribute<Color>(writer, "Color", GetColor());
@@ -150,12 +149,10 @@ namespace MimeVex
 			foreach (Vector2 p in GetPointsList())
 				pts.Add(F(p.x) + ";" + F(p.y));
 			SequenceManager.WriteAttribute(writer, "Points", string.Join("|", pts));
-			writer.WriteEndElement();
 		}
 
 		public void ReadSequence(XmlTextReader rdr)
 		{
-			SequenceManager.ReadUntilNextElement(rdr, "SHAPE");
 			mStartMs = F(rdr.GetAttribute("StartMs"));
 			mEndMs = F(rdr.GetAttribute("EndMs"));
 			SetColor(SequenceManager.ReadAttribute<Color>(rdr, "Color"));

@@ -194,7 +194,7 @@ public class ScreenItemsTests
         s.SetColor(new Color(0.2f, 0.4f, 0.6f, 0.8f));
         s.SetPointsList(new System.Collections.Generic.List<Vector2> { new Vector2(0.1f, 0.1f), new Vector2(0.9f, 0.2f), new Vector2(0.5f, 0.8f) });
 
-        var fromXml = new Shape(null, Reader(ToXml(s.WriteSequence), 1), null);
+        var fromXml = new Shape(null, Reader(ToXml(w => { w.WriteStartElement("CLIP"); s.WriteSequence(w); w.WriteEndElement(); }), 2), null);
         var ms = new MemoryStream();
         s.WriteSequence(ms);
         var fromFvo = new Shape(new MemoryStream(ms.ToArray()), null, null);
