@@ -1,0 +1,78 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+using static EditorJobTests;
+
+/// <summary>The editor's timeline from its start: at the default zoom the ruler starts at x 640 and shows 3000 ms a pixel.</summary>
+public class TimelineJobTests : System.IDisposable
+{
+    public void Dispose() => new EditorJobTests().Dispose();
+
+    const string Lines = "Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/Pistes/Scroll View/Viewport/Content";
+    const string Line0 = Lines + "/VideoLine 0";
+    const string Clip = Line0 + "/LineElements/Right/TimelineFlyingVideoItem(Clone)";
+    const string SaveAs = "click Canvas/ToolbarTimeline_OLD/Button_SaveAs\nwait 1\ntype " + DialogField + " {0}\nclick " + Dialog + "/Down/Button_OK\nwait 1\n";
+
+    /// <summary>Imports the test video and drops it at 30 s on the first line; the list's two rows (the video and the sequence) come in no set order.</summary>
+    static string DropVideo() => "click " + FE + "/HorizontalLayout/Part2/VerticalLayout/Buttons/Button_Importer\nwait 1\n" +
+        "type Canvas/FileBrowserManager(Clone)/FileBrowser_Open/InputFieldPath " + PlayerJobTests.MakeVideo(3) + "\nwait 5\n" +
+        "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 650 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 650 360\nwait 1\n";
+
+    static string Clips(string seq) => string.Join(",", Directory.GetFiles(Path.GetDirectoryName(seq), Path.GetFileName(seq)).Select(File.ReadAllText)
+        .SelectMany(s => System.Text.RegularExpressions.Regex.Matches(s, "<CLIP itemType=\"(\\w+)\"[^>]* startMS=\"(\\d+)\"").Select(m => m.Groups[1].Value + "@" + m.Groups[2].Value)));
+
+    [Fact]
+    public void AVideoIsDroppedMovedUndoneRedoneSavedAndReopened()
+    {
+        string data = NewData();
+        string output = Run(data, NewProject + NewSequence + "dump " + Line0 + "\ndump Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/LineElements\n" +
+            "dump Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuSequence/Root/Image/VideoReader/VideoBackground/VideoBackgroundGoodSize/Video\n" + DropVideo() +
+            "drag " + Clip + " 680 360\nwait 1\nkey LeftControl+S\nwait 1\nkey LeftControl+Z\nwait 1\n" + string.Format(SaveAs, "Undone") +
+            "key LeftControl+Y\nwait 1\n" + string.Format(SaveAs, "Redone") + "quit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        var dumps = output.Split("--- end of dump");
+        Assert.Contains("[Text \"Piste 1\"]", dumps[0]);
+        Assert.Contains("[Text \"05:00\"]", dumps[1]);
+        Assert.Contains("MediaPlayerForVideo 0", dumps[2]);
+        Assert.Contains("Piste_0", dumps[2]);
+        string chutier = Chutier(data);
+        Assert.Equal("Video@30000", Clips(chutier + "/Undone.seq"));
+        Assert.Equal("Video@120000", Clips(chutier + "/Redone.seq"));
+        Assert.Equal("Video@120000", Clips(chutier + "/SequenceFile_*.seq"));
+
+        foreach (var f in Directory.GetFiles(chutier, "*.seq").Where(f => !f.EndsWith("Undone.seq"))) File.Delete(f);
+        string open = "click " + Files + "/ContentFile(Clone)#{0}/LineOfFileList\nclick " + Files + "/ContentFile(Clone)#{0}/LineOfFileList\nwait 2\n";
+        output = Run(data, "wait 2\nclick " + Row + "/Button\nwait 4\n" + string.Format(open, 1) + string.Format(open, 2) + "wait 2\ndump " + Line0 + "\nquit\n");
+        Assert.Contains("TimelineFlyingVideoItem(Clone)", output.Split("--- end of dump")[0]);
+    }
+
+    [Fact]
+    public void TheToolbarAddsEachItemAtThePlayheadOnAFreeLineAndTheLinesAreShownMutedAddedAndDeleted()
+    {
+        string data = NewData(), add = string.Concat(new[] { "Text", "Shape", "Button", "Cibles", "Quizz", "Sondage", "Pause", "Saut", "Marqueur" }.Select(b => "click Canvas/ToolbarTop/Button_" + b + "\nwait 1\n"));
+        string output = Run(data, NewProject + NewSequence + add + "click Canvas/ToolbarTimeline/Button_AjoutPiste\nwait 1\n" +
+            "click " + Line0 + "/LineElements/Left/Content/BoxVisu\nclick " + Line0 + "/LineElements/Left/Content/BoxSound\nwait 1\nkey LeftControl+S\nwait 1\n" +
+            "click Canvas/ToolbarTimeline/Button_Next\nclick Canvas/ToolbarTimeline/Button_Prev\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
+        Assert.Contains("videoLinesCount=\"4\"", seq);
+        Assert.Contains("<VIDEO_LINE mIsVisualisationActive=\"False\" mIsAudioActive=\"False\"", seq);
+        foreach (var type in new[] { "TextZone", "Shape", "Bouton", "PonctualCible", "PonctualQuizz", "PonctualSondage", "PonctualPause", "PonctualSaut" })
+            Assert.Contains("<CLIP itemType=\"" + type + "\"", seq);
+        Assert.Contains("<MARKERS mNextMarkerValue=\"2\" Count=\"1\"", seq);
+    }
+
+    [Fact]
+    public void ASelectedClipShowsItsOptionsAndTheDeleteKeyRemovesIt()
+    {
+        string data = NewData();
+        string output = Run(data, NewProject + NewSequence + DropVideo() + "click " + Clip + "\nwait 1\ndump Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Options\nkey Delete\nwait 1\ndump " + Line0 + "/LineElements/Right\n" +
+            "key LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        var dumps = output.Split("--- end of dump");
+        Assert.Contains("[Text \"3.00 Sec\"]", dumps[0]);
+        Assert.Contains("line_interaction", dumps[0]);
+        Assert.DoesNotContain("TimelineFlyingVideoItem", dumps[1]);
+        Assert.Equal("", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+    }
+}
