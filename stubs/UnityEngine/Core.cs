@@ -94,6 +94,8 @@ namespace UnityEngine
         public Component GetComponent(Type t)
         {
             foreach (var c in mComponents) if (t.IsInstanceOfType(c) && !c.mDestroyed) return c;
+            // An object holds one selectable: a button is never also made an input field by a probe.
+            if (typeof(UnityEngine.UI.Selectable).IsAssignableFrom(t) && mComponents.Any(c => c is UnityEngine.UI.Selectable && !c.mDestroyed)) return null;
             if (mPlaceholder && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && (!mSealed || t.Assembly == typeof(Object).Assembly)) return AddComponent(t);
             return null;
         }

@@ -132,6 +132,8 @@ namespace UnityEngine
             var to = new Vector2(F(a[2].Value), F(a[3].Value));
             var e = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = Center(go) };
             e.hovered.Add(go);
+            Input.sMouse = e.position;
+            var pressed = EventSystem.Execute<IPointerDownHandler>(go, h => h.OnPointerDown(e));
             var dragged = EventSystem.Execute<IBeginDragHandler>(go, h => h.OnBeginDrag(e)) ?? go;
             e.pointerDrag = dragged;
             e.delta = to - e.position; e.position = to; Input.sMouse = to;
@@ -142,6 +144,7 @@ namespace UnityEngine
             var target = Scene.AllObjects(true).Where(g => g.activeInHierarchy && g != dragged && g.mComponents.OfType<IDropHandler>().Any() && ((RectTransform)g.transform).ScreenRect.Contains(to)).LastOrDefault();
             if (target != null) EventSystem.Execute<IDropHandler>(target, h => h.OnDrop(e));
             EventSystem.Execute<IEndDragHandler>(dragged, h => h.OnEndDrag(e));
+            EventSystem.Execute<IPointerUpHandler>(pressed ?? go, h => h.OnPointerUp(e));
         }
 
         internal static string Dump(string path)

@@ -75,4 +75,24 @@ public class TimelineJobTests : System.IDisposable
         Assert.DoesNotContain("TimelineFlyingVideoItem", dumps[1]);
         Assert.Equal("", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
     }
+
+    [Fact]
+    public void ZoomTrimCopySeekAndPlay()
+    {
+        // Zoomed in, the ruler shows about 647 ms a pixel: x 641 is 0.6 s.
+        string data = NewData(), ruler = "Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine";
+        string output = Run(data, NewProject + NewSequence + "drag " + ruler + "/zoomLine/LineElements/Right 600 360\nwait 1\ndump " + ruler + "/LineElements/Right\n" +
+            DropVideo().Replace(" 650 360", " 641 360") + "drag " + Clip + "/HandRight 630 360\nwait 1\n" +
+            "click Canvas/ToolbarTimeline/Button_Duplicate\ndrag " + Clip + " 700 360\nwait 1\nkey LeftControl+S\nwait 1\n" +
+            "click " + ruler + "/LineElements/Right 641.5 360\nwait 1\ndump " + ruler + "/LineElements/Left\nkey Space\nwait 1.5\nkey Space\nwait 1\ndump " + ruler + "/LineElements/Left\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        var dumps = output.Split("--- end of dump");
+        Assert.Contains("[Text \"00:33\"]", dumps[0]);
+        Assert.Contains("ZoomLine_ProgressLen", File.ReadAllText(Directory.GetFiles(Path.Combine(data, "home", "persistent")).Single()));
+        Assert.Contains("[Text \"00:00.97\"]", dumps[1]);
+        Assert.DoesNotContain("[Text \"00:00.97\"]", dumps[2]);
+        string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
+        // Trimmed to the minimum of 1000 ms, and copied with its trim.
+        Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(seq, "<CLIP itemType=\"Video\"[^>]* localStartMS=\"0\" localLenMS=\"1000[.0-9]*\"").Count);
+    }
 }
