@@ -95,4 +95,20 @@ public class TimelineJobTests : System.IDisposable
         // Trimmed to the minimum of 1000 ms, and copied with its trim.
         Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(seq, "<CLIP itemType=\"Video\"[^>]* localStartMS=\"0\" localLenMS=\"1000[.0-9]*\"").Count);
     }
+
+    [Fact]
+    public void AMarkerIsAddedAtThePlayheadAndTheToolbarSeeksToTheNextAndPreviousOne()
+    {
+        string ruler = "click Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/LineElements/Right ";
+        string time = "dump Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/LineElements/Left\n";
+        string output = Run(NewData(), NewProject + NewSequence + DropVideo() + ruler + "646.67 360\nwait 1\nclick Canvas/ToolbarTop/Button_Marqueur\nwait 1\n" +
+            ruler + "640 360\nwait 1\nclick Canvas/ToolbarTimeline/Button_Next\nwait 1\n" + time + ruler + "650.67 360\nwait 1\n" + time +
+            "click Canvas/ToolbarTimeline/Button_Prev\nwait 1\n" + time + "dump Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/markerLine\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        var dumps = output.Split("--- end of dump");
+        Assert.Contains("[Text \"00:20.00\"]", dumps[0]);
+        Assert.Contains("[Text \"00:32.", dumps[1]);
+        Assert.Contains("[Text \"00:20.00\"]", dumps[2]);
+        Assert.Contains("Marker(Clone)", dumps[3]);
+    }
 }
