@@ -111,4 +111,19 @@ public class TimelineJobTests : System.IDisposable
         Assert.Contains("[Text \"00:20.00\"]", dumps[2]);
         Assert.Contains("Marker(Clone)", dumps[3]);
     }
+
+    [Fact]
+    public void AClipsVolumeIsSetAndALineIsDeleted()
+    {
+        string data = NewData();
+        string output = Run(data, NewProject + NewSequence + DropVideo() + "click " + Clip + "/Volume 651 335\nwait 1\nclick Canvas/ToolbarTimeline/Button_AjoutPiste\nwait 1\n" +
+            "dump " + Lines + "\nclick " + Lines + "/VideoLine 1/LineElements/Left/Content/BoxDelete\nwait 1\ndump " + Lines + "\nkey LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        var dumps = output.Split("--- end of dump");
+        Assert.Contains("[Text \"Piste 2\"]", dumps[0]);
+        Assert.DoesNotContain("VideoLine 1", dumps[1]);
+        string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
+        Assert.Contains("videoLinesCount=\"1\"", seq);
+        Assert.Contains("volume=\"0.25\"", seq);
+    }
 }
