@@ -174,9 +174,9 @@ namespace UnityEngine
     /// <summary>Input as the start's commands make it: keys down for one frame, the mouse where it was moved.</summary>
     public static class Input
     {
-        internal static readonly HashSet<KeyCode> sKeys = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> sKeys = new HashSet<KeyCode>(), sHeld = new HashSet<KeyCode>();
         internal static Vector3 sMouse;
-        public static bool GetKey(KeyCode k) => sKeys.Contains(k);
+        public static bool GetKey(KeyCode k) => sKeys.Contains(k) || sHeld.Contains(k);
         public static bool GetKeyDown(KeyCode k) => sKeys.Contains(k);
         public static bool GetKeyUp(KeyCode k) => false;
         public static bool GetMouseButton(int b) => false;

@@ -74,6 +74,8 @@ namespace UnityEngine
                 case "select": { var (p, n) = Split(rest); var d = Target(p)?.GetComponent<Dropdown>(); if (d != null) d.value = int.Parse(n); break; }
                 case "drag": Drag(rest); break;
                 case "key": foreach (var k in rest.Split('+')) Input.sKeys.Add((KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)); break;
+                case "hold": foreach (var k in rest.Split('+')) Input.sHeld.Add((KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)); break;
+                case "release": Input.sHeld.Clear(); break;
                 case "mouse": { var a = rest.Split(' '); Input.sMouse = new Vector3(F(a[0]), F(a[1]), 0); break; }
                 case "gui": GUI.sPressed = rest; break;
                 case "wait": sWaitUntil = Time.time + F(rest); break;

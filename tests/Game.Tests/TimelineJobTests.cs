@@ -126,4 +126,14 @@ public class TimelineJobTests : System.IDisposable
         Assert.Contains("videoLinesCount=\"1\"", seq);
         Assert.Contains("volume=\"0.25\"", seq);
     }
+
+    [Fact]
+    public void ADropWithShiftSnapsOntoTheEndOfTheClipBefore()
+    {
+        string data = NewData();
+        string again = "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 652 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 652 360\n";
+        string output = Run(data, NewProject + NewSequence + DropVideo() + "hold LeftShift\n" + again + "release\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        Assert.Equal("Video@30000,Video@33000", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+    }
 }
