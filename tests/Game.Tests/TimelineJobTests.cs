@@ -136,4 +136,14 @@ public class TimelineJobTests : System.IDisposable
         Assert.DoesNotContain("[Exception]", output);
         Assert.Equal("Video@30000,Video@33000", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
     }
+
+    [Fact]
+    public void AClipMovedWithCtrlSnapsOntoAnotherClipNotOntoItself()
+    {
+        string data = NewData();
+        string at60 = "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 660 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 660 360\nwait 1\n";
+        string output = Run(data, NewProject + NewSequence + DropVideo() + at60 + "hold LeftControl\ndrag " + Clip + "#2 661.5 360\nrelease\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        Assert.Equal("Video@30000,Video@33000", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+    }
 }
