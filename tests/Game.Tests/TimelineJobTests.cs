@@ -146,4 +146,15 @@ public class TimelineJobTests : System.IDisposable
         Assert.DoesNotContain("[Exception]", output);
         Assert.Equal("Video@30000,Video@33000", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
     }
+
+    [Fact]
+    public void ClipsSelectedTogetherWithAltMoveTogether()
+    {
+        string data = NewData();
+        string at60 = "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 660 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 660 360\nwait 1\n";
+        string output = Run(data, NewProject + NewSequence + DropVideo() + at60 + "click " + Clip + "#1\nwait 1\nhold LeftAlt\nclick " + Clip + "#2\nrelease\nwait 1\n" +
+            "drag " + Clip + "#1 652.5 360\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        Assert.Equal("Video@37500,Video@67500", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+    }
 }
