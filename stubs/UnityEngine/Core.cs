@@ -113,11 +113,7 @@ namespace UnityEngine
             for (Transform tr = transform; tr != null; tr = tr.parent) { var c = tr.gameObject.mComponents.FirstOrDefault(x => t.IsInstanceOfType(x) && !x.mDestroyed); if (c != null) return c; }
             return null;
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponents<T>(); if (c.Length > 0) return c[0]; }
-            return default;
-        }
+        public T GetComponentInParent<T>() => (T)(object)InParent(typeof(T));
 
         public static GameObject Find(string path) => Scene.FindPath(path);
     }

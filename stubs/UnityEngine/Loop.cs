@@ -73,8 +73,8 @@ namespace UnityEngine
                 case "type": { var (p, text) = Split(rest); var f = Target(p)?.GetComponent<InputField>(); if (f == null) break; f.text = text; f.onEndEdit.Invoke(f.text); break; }
                 case "select": { var (p, n) = Split(rest); var d = Target(p)?.GetComponent<Dropdown>(); if (d != null) d.value = int.Parse(n); break; }
                 case "drag": Drag(rest); break;
-                case "key": foreach (var k in rest.Split('+')) Input.sKeys.Add((KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)); break;
-                case "hold": foreach (var k in rest.Split('+')) Input.sHeld.Add((KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)); break;
+                case "key": Input.sKeys.UnionWith(Keys(rest)); break;
+                case "hold": Input.sHeld.UnionWith(Keys(rest)); break;
                 case "release": Input.sHeld.Clear(); break;
                 case "mouse": { var a = rest.Split(' '); Input.sMouse = new Vector3(F(a[0]), F(a[1]), 0); break; }
                 case "gui": GUI.sPressed = rest; break;
@@ -86,6 +86,16 @@ namespace UnityEngine
         }
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
         static (string, string) Split(string rest) { int i = rest.IndexOf(' '); return i < 0 ? (rest, "") : (rest.Substring(0, i), rest.Substring(i + 1)); }
+        static IEnumerable<KeyCode> Keys(string rest) => rest.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true));
+        /// <summary>A path, and the screen point X Y written after it, if any.</summary>
+        static (string, Vector2?) PathAndPoint(string rest)
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(rest, @"^(.*) (-?[0-9.]+) (-?[0-9.]+)$");
+            return m.Success ? (m.Groups[1].Value, new Vector2(F(m.Groups[2].Value), F(m.Groups[3].Value))) : (rest, null);
+        }
+        /// <summary>The topmost active object under the screen point, other than except, that takes the handler T.</summary>
+        static GameObject TopmostAt<T>(Vector2 point, GameObject except) =>
+            Scene.AllObjects(true).Where(g => g.activeInHierarchy && g != except && g.mComponents.OfType<T>().Any() && ((RectTransform)g.transform).ScreenRect.Contains(point)).LastOrDefault();
 
         /// <summary>An existing object at the path, without making placeholders. NAME#N is the N-th (from 1) active child of that name.</summary>
         internal static GameObject Target(string path)
@@ -110,14 +120,13 @@ namespace UnityEngine
         static Vector2 Center(GameObject go) { var r = ((RectTransform)go.transform).ScreenRect; return r.center; }
 
         /// <summary>The pointer is on the object's centre, or on the screen point X Y given after the path (nothing lays lists out here).</summary>
-        static void Click(string path, PointerEventData.InputButton b)
+        static void Click(string rest, PointerEventData.InputButton b)
         {
-            var at = System.Text.RegularExpressions.Regex.Match(path, @"^(.*) (-?[0-9.]+) (-?[0-9.]+)$");
-            if (at.Success) path = at.Groups[1].Value;
+            var (path, at) = PathAndPoint(rest);
             var go = Target(path);
             if (go == null) return;
             if (!go.activeInHierarchy) { Debug.LogWarning("not active: " + path); return; }
-            var e = new PointerEventData(EventSystem.current) { button = b, position = at.Success ? new Vector2(F(at.Groups[2].Value), F(at.Groups[3].Value)) : Center(go) };
+            var e = new PointerEventData(EventSystem.current) { button = b, position = at ?? Center(go) };
             e.hovered.Add(go);
             Input.sMouse = e.position;
             var pressed = EventSystem.Execute<IPointerDownHandler>(go, h => h.OnPointerDown(e));
@@ -128,10 +137,10 @@ namespace UnityEngine
 
         static void Drag(string rest)
         {
-            var a = System.Text.RegularExpressions.Regex.Match(rest, @"^(.*) (-?[0-9.]+) (-?[0-9.]+)$").Groups;
-            var go = Target(a[1].Value);
+            var (path, at) = PathAndPoint(rest);
+            var go = Target(path);
             if (go == null) return;
-            var to = new Vector2(F(a[2].Value), F(a[3].Value));
+            var to = at.Value;
             var e = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = Center(go) };
             e.hovered.Add(go);
             Input.sMouse = e.position;
@@ -140,10 +149,10 @@ namespace UnityEngine
             e.pointerDrag = dragged;
             e.delta = to - e.position; e.position = to; Input.sMouse = to;
             // The pointer enters the topmost object under it that takes the enter event, and the ones holding it.
-            var over = Scene.AllObjects(true).Where(g => g.activeInHierarchy && g != dragged && g.mComponents.OfType<IPointerEnterHandler>().Any() && ((RectTransform)g.transform).ScreenRect.Contains(to)).LastOrDefault();
+            var over = TopmostAt<IPointerEnterHandler>(to, dragged);
             for (var t = over?.transform; t != null; t = t.parent) foreach (var h in t.gameObject.mComponents.OfType<IPointerEnterHandler>().ToList()) h.OnPointerEnter(e);
             EventSystem.Execute<IDragHandler>(dragged, h => h.OnDrag(e));
-            var target = Scene.AllObjects(true).Where(g => g.activeInHierarchy && g != dragged && g.mComponents.OfType<IDropHandler>().Any() && ((RectTransform)g.transform).ScreenRect.Contains(to)).LastOrDefault();
+            var target = TopmostAt<IDropHandler>(to, dragged);
             if (target != null) EventSystem.Execute<IDropHandler>(target, h => h.OnDrop(e));
             EventSystem.Execute<IEndDragHandler>(dragged, h => h.OnEndDrag(e));
             EventSystem.Execute<IPointerUpHandler>(pressed ?? go, h => h.OnPointerUp(e));
@@ -175,4 +184,3 @@ namespace UnityEngine
         }
     }
 }
-
