@@ -231,6 +231,7 @@ public class UndoManager {
 		}else if (typeof(T) == typeof(List<BaseItem>)) {
 			List<BaseItem> datasList = (List<BaseItem>)((object)obj);
 			UndoReccord rec = mList[mList.Count-1];
+				if (action == eUndoAction.Add_CLIP || action == eUndoAction.Delete_CLIP) { rec.dataEnd = rec.dataStart; return; }
 				rec.dataEnd = new List<Undo_BASE>();
 				foreach(BaseItem bit in datasList) {
 					Type typeUndo = GetUndoTypeByBaseItem(bit);	

@@ -63,53 +63,63 @@ public class TimelineJobTests : System.IDisposable
     }
 
     [Fact]
-    public void ASelectedClipShowsItsOptionsAndTheDeleteKeyRemovesIt()
+    public void ASelectedClipShowsItsOptionsAndTheDeleteKeyRemovesItThenItIsUndoneRedoneAndUndone()
     {
-        string data = NewData();
-        string output = Run(data, NewProject + NewSequence + DropVideo() + "click " + Clip + "\nwait 1\ndump Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Options\nkey Delete\nwait 1\ndump " + Line0 + "/LineElements/Right\n" +
-            "key LeftControl+S\nwait 1\nquit\n");
+        string data = NewData(), right = "dump " + Line0 + "/LineElements/Right\n";
+        string output = Run(data, NewProject + NewSequence + DropVideo() + "click " + Clip + "\nwait 1\ndump Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Options\nkey Delete\nwait 1\n" + right +
+            "key LeftControl+Z\nwait 1\n" + right + "click Canvas/ToolbarTop/Button_Redo\nwait 1\n" + right +
+            "click Canvas/BareTop/MenuItemList/BarreTop_ItemMenu_Edition\nwait 1\nclick " + Menu + "1\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
         var dumps = output.Split("--- end of dump");
         Assert.Contains("[Text \"3.00 Sec\"]", dumps[0]);
         Assert.Contains("line_interaction", dumps[0]);
         Assert.DoesNotContain("TimelineFlyingVideoItem", dumps[1]);
-        Assert.Equal("", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+        Assert.Contains("TimelineFlyingVideoItem", dumps[2]);
+        Assert.DoesNotContain("TimelineFlyingVideoItem", dumps[3]);
+        Assert.Equal("Video@30000", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
     }
 
     [Fact]
-    public void ZoomTrimCopySeekAndPlay()
+    public void ZoomTrimCopySeekPlayAndFullScreen()
     {
         // Zoomed in, the ruler shows about 647 ms a pixel: x 641 is 0.6 s.
         string data = NewData(), ruler = "Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine";
         string output = Run(data, NewProject + NewSequence + "drag " + ruler + "/zoomLine/LineElements/Right 600 360\nwait 1\ndump " + ruler + "/LineElements/Right\n" +
             DropVideo().Replace(" 650 360", " 641 360") + "drag " + Clip + "/HandRight 630 360\nwait 1\n" +
             "click Canvas/ToolbarTimeline/Button_Duplicate\ndrag " + Clip + " 700 360\nwait 1\nkey LeftControl+S\nwait 1\n" +
-            "click " + ruler + "/LineElements/Right 641.5 360\nwait 1\ndump " + ruler + "/LineElements/Left\nkey Space\nwait 1.5\nkey Space\nwait 1\ndump " + ruler + "/LineElements/Left\nquit\n");
+            "click " + ruler + "/LineElements/Right 641.5 360\nwait 1\ndump " + ruler + "/LineElements/Left\nkey Space\nwait 1.5\nkey Space\nwait 1\ndump " + ruler + "/LineElements/Left\n" +
+            "key LeftShift+Space\nwait 1\ndump Canvas/PlaceForMaximisedSequence\nkey Escape\nwait 1\ndump Canvas/PlaceForMaximisedSequence\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
         var dumps = output.Split("--- end of dump");
         Assert.Contains("[Text \"00:33\"]", dumps[0]);
         Assert.Contains("ZoomLine_ProgressLen", File.ReadAllText(Directory.GetFiles(Path.Combine(data, "home", "persistent")).Single()));
         Assert.Contains("[Text \"00:00.97\"]", dumps[1]);
         Assert.DoesNotContain("[Text \"00:00.97\"]", dumps[2]);
+        Assert.Contains("VideoReader", dumps[3]);
+        Assert.DoesNotContain("VideoReader", dumps[4]);
         string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
         // Trimmed to the minimum of 1000 ms, and copied with its trim.
         Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(seq, "<CLIP itemType=\"Video\"[^>]* localStartMS=\"0\" localLenMS=\"1000[.0-9]*\"").Count);
     }
 
     [Fact]
-    public void AMarkerIsAddedAtThePlayheadAndTheToolbarSeeksToTheNextAndPreviousOne()
+    public void AMarkerIsAddedAtThePlayheadTheToolbarSeeksToTheNextAndPreviousOneAndItIsMoved()
     {
+        string data = NewData();
         string ruler = "click Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/LineElements/Right ";
         string time = "dump Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/LineElements/Left\n";
-        string output = Run(NewData(), NewProject + NewSequence + DropVideo() + ruler + "646.67 360\nwait 1\nclick Canvas/ToolbarTop/Button_Marqueur\nwait 1\n" +
+        string output = Run(data, NewProject + NewSequence + DropVideo() + ruler + "646.67 360\nwait 1\nclick Canvas/ToolbarTop/Button_Marqueur\nwait 1\n" +
             ruler + "640 360\nwait 1\nclick Canvas/ToolbarTimeline/Button_Next\nwait 1\n" + time + ruler + "650.67 360\nwait 1\n" + time +
-            "click Canvas/ToolbarTimeline/Button_Prev\nwait 1\n" + time + "dump Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/markerLine\nquit\n");
+            "click Canvas/ToolbarTimeline/Button_Prev\nwait 1\n" + time + "dump Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/markerLine\n" +
+            "drag Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/markerLine/LineElements/Right/Marker(Clone) 653.33 360\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
         var dumps = output.Split("--- end of dump");
         Assert.Contains("[Text \"00:20.00\"]", dumps[0]);
         Assert.Contains("[Text \"00:32.", dumps[1]);
         Assert.Contains("[Text \"00:20.00\"]", dumps[2]);
         Assert.Contains("Marker(Clone)", dumps[3]);
+        // It snaps onto the end of the clip (30 s to 33 s).
+        Assert.Contains("<MARKER mStartMs=\"33000\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
     }
 
     [Fact]
@@ -148,12 +158,12 @@ public class TimelineJobTests : System.IDisposable
     }
 
     [Fact]
-    public void ClipsSelectedTogetherWithAltMoveTogether()
+    public void ClipsSelectedTogetherWithAltMoveTogetherAndCtrlDClearsTheSelection()
     {
         string data = NewData();
         string at60 = "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 660 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 660 360\nwait 1\n";
         string output = Run(data, NewProject + NewSequence + DropVideo() + at60 + "click " + Clip + "#1\nwait 1\nhold LeftAlt\nclick " + Clip + "#2\nrelease\nwait 1\n" +
-            "drag " + Clip + "#1 652.5 360\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
+            "drag " + Clip + "#1 652.5 360\nwait 1\nkey LeftControl+D\nwait 1\nkey Delete\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
         Assert.Equal("Video@37500,Video@67500", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
     }

@@ -117,13 +117,13 @@ namespace DaldeVio.nsVideoLine
                 path = localPath;
             }
 
-            // Strips the media root folder and a leading backslash, so localPath is stored
+            // Strips the media root folder and a leading separator, so localPath is stored
             // relative to the root. ReadSequence later rebuilds path as root + "/" + localPath.
             if (localPath.Contains(MimeVex.Settings.ChutierPath))
             {
                 localPath = localPath.Substring(MimeVex.Settings.ChutierPath.Length);
             }
-            if (localPath[0] == '\\')
+            if (localPath[0] == '\\' || localPath[0] == '/')
             {
                 localPath = localPath.Substring(1);
             }
@@ -215,7 +215,7 @@ namespace DaldeVio.nsVideoLine
                     {
                         localPath = localPath.Substring(MimeVex.Settings.ChutierPath.Length);
                     }
-                    if (localPath[0] == '\\')
+                    if (localPath[0] == '\\' || localPath[0] == '/')
                     {
                         localPath = localPath.Substring(1);
                     }
