@@ -18,6 +18,9 @@ public class TimelineJobTests : System.IDisposable
         "type Canvas/FileBrowserManager(Clone)/FileBrowser_Open/InputFieldPath " + PlayerJobTests.MakeVideo(3) + "\nwait 5\n" +
         "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 650 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 650 360\nwait 1\n";
 
+    /// <summary>Drops the video a second time, at 60 s on the first line.</summary>
+    const string At60 = "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 660 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 660 360\nwait 1\n";
+
     static string Clips(string seq) => string.Join(",", Directory.GetFiles(Path.GetDirectoryName(seq), Path.GetFileName(seq)).Select(File.ReadAllText)
         .SelectMany(s => System.Text.RegularExpressions.Regex.Matches(s, "<CLIP itemType=\"(\\w+)\"[^>]* startMS=\"(\\d+)\"").Select(m => m.Groups[1].Value + "@" + m.Groups[2].Value)));
 
@@ -151,8 +154,7 @@ public class TimelineJobTests : System.IDisposable
     public void AClipMovedWithCtrlSnapsOntoAnotherClipNotOntoItself()
     {
         string data = NewData();
-        string at60 = "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 660 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 660 360\nwait 1\n";
-        string output = Run(data, NewProject + NewSequence + DropVideo() + at60 + "hold LeftControl\ndrag " + Clip + "#2 661.5 360\nrelease\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
+        string output = Run(data, NewProject + NewSequence + DropVideo() + At60 + "hold LeftControl\ndrag " + Clip + "#2 661.5 360\nrelease\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
         Assert.Equal("Video@30000,Video@33000", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
     }
@@ -161,9 +163,17 @@ public class TimelineJobTests : System.IDisposable
     public void ClipsSelectedTogetherWithAltMoveTogetherAndCtrlDClearsTheSelection()
     {
         string data = NewData();
-        string at60 = "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 660 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 660 360\nwait 1\n";
-        string output = Run(data, NewProject + NewSequence + DropVideo() + at60 + "click " + Clip + "#1\nwait 1\nhold LeftAlt\nclick " + Clip + "#2\nrelease\nwait 1\n" +
+        string output = Run(data, NewProject + NewSequence + DropVideo() + At60 + "click " + Clip + "#1\nwait 1\nhold LeftAlt\nclick " + Clip + "#2\nrelease\nwait 1\n" +
             "drag " + Clip + "#1 652.5 360\nwait 1\nkey LeftControl+D\nwait 1\nkey Delete\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        Assert.Equal("Video@37500,Video@67500", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+    }
+
+    [Fact]
+    public void TheMovePisteToolMovesTheClickedClipWithTheOnesAfterItOnItsLine()
+    {
+        string data = NewData();
+        string output = Run(data, NewProject + NewSequence + DropVideo() + At60 + "click Canvas/ToolbarTimeline/Button_MovePiste\ndrag " + Clip + "#1 652.5 360\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
         Assert.Equal("Video@37500,Video@67500", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
     }
