@@ -31,12 +31,12 @@ public class Effect_CrossFade : EffectBase
 			float powerValueAtStart = mMat.GetFloat("_Power");
 			if(type == eType.In)
 			{
-				duration = duration*(1.0f-powerValueAtStart);
+				mDuration = duration*(1.0f-powerValueAtStart);
 				mStartValue = powerValueAtStart;
 			}
 			else
 			{
-				duration = duration*powerValueAtStart;
+				mDuration = duration*powerValueAtStart;
 				mStartValue = powerValueAtStart;
 			}
 

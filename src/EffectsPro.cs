@@ -199,13 +199,11 @@ public class EffectsPro : MonoBehaviour {
                 break;
 
             case eEffectType.CrossFadeAB:
-                // CrossFade takes duration before waitDuration, unlike the other effect
-                // constructors.
-                mList.Add(new Effect_CrossFade(this.gameObject, Effect_CrossFade.eType.In, duration, waitDuration, amortissement, callback));
+                mList.Add(new Effect_CrossFade(this.gameObject, Effect_CrossFade.eType.In, waitDuration, duration, amortissement, callback));
                 break;
 
             case eEffectType.CrossFadeBA:
-                mList.Add(new Effect_CrossFade(this.gameObject, Effect_CrossFade.eType.Out, duration, waitDuration, amortissement, callback));
+                mList.Add(new Effect_CrossFade(this.gameObject, Effect_CrossFade.eType.Out, waitDuration, duration, amortissement, callback));
                 break;
         }
 
@@ -343,7 +341,7 @@ public class EffectsPro : MonoBehaviour {
         // Iterating backwards lets RemoveAt run without skipping elements.
         for (int i = mList.Count - 1; i >= 0; i--)
         {
-            if (mList[i].mState == EffectBase.eState.AskRemoved)
+            if (mList[i].mState == EffectBase.eState.AskRemoved || mList[i].mState == EffectBase.eState.Terminated)
                 mList.RemoveAt(i);
         }
 

@@ -71,7 +71,7 @@ public static class Localisation
 
         }
 
-        if (langFieldList.Count == 0)
+        if (LangSections.Count == 0)
         {
             Debug.LogError("ERROR Lang file not found !!!");
             return;

@@ -46,7 +46,7 @@ public class UiFps : MonoBehaviour
 
 	public static void Init()
 	{
-		mNbFrames++;
+		mNbFrames = 0;
 		mElapsedTime = 0;		
 		mFps = 0;
 	}

@@ -431,9 +431,8 @@ namespace MyColorPicker
     // Update the text boxes with the new colour values
     public void UpdateColourNumericValues(float r, float g, float b, float h, float s, float v)
     {
-      // The branches appear swapped: in ZeroTo255 mode values are written as 0..1 with four
-      // decimals, and otherwise as floored 0..255 integers.
-      if (Mode == ScaleMode.ZeroTo255)
+      // ZeroToOne writes 0..1 with four decimals, ZeroTo255 floored 0..255 integers.
+      if (Mode == ScaleMode.ZeroToOne)
       {
         InputRed.GetComponent<InputField>().text = r.ToString("F4");
         InputGreen.GetComponent<InputField>().text = g.ToString("F4");
