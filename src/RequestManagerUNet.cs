@@ -555,7 +555,6 @@ public class RequestManagerUNet : MonoBehaviour
             }
         }), null );
         
-        mItemList.Add( req );
         return req;
     }
 
@@ -582,20 +581,19 @@ public class RequestManagerUNet : MonoBehaviour
 
         }), cbEachFrame );
 
-        mItemList.Add( req );
         return req;
     }
 
     /// <summary>
-    /// The Range header has the form bytes=start-end with end = start + len. For example, start 100
-    /// and len 50 send "bytes=100-150". A 206 reply counts as success in cRequest.Process.
+    /// The Range header has the form bytes=start-end, end inclusive: start 100 and len 50 send
+    /// "bytes=100-149". A 206 reply counts as success in cRequest.Process.
     /// </summary>
     public static cRequest DownloadPartFile( string url, int start, int len, System.Action<eRequestResult, byte[], string> cbResult, requestCallback cbEachFrame )
     {
         InitIfNecessary();
 
         var headers = new Dictionary<string, string>();
-        int end = start + len;
+        int end = start + len - 1;
         headers.Add( "Range", "bytes=" + start + "-" + (end) );
         var req = GET(url, headers, ( r =>
         {
@@ -613,7 +611,6 @@ public class RequestManagerUNet : MonoBehaviour
 
         }), cbEachFrame );
 
-        mItemList.Add( req );
         return req;
     }
 

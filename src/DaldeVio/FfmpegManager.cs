@@ -407,6 +407,7 @@ namespace DaldeVio
             // avoids quoting and length limits.
             try
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(filterPathname));
                 File.WriteAllText(filterPathname, stringTmp2);
             }
             catch (Exception e)

@@ -12,11 +12,12 @@ public class ExportJobTests : System.IDisposable
 
     internal const string ExportRow = "Canvas/WindowExport/Root/Window/Part2/Scroll View/Viewport/Content/ExportItem(Clone)";
 
-    /// <summary>A sequence with the test video at 30 s and a text at 0 s, saved, and its export window open.</summary>
+    /// <summary>A sequence with the test video at 30 s and a text at 0 s, saved.</summary>
     internal static string VideoAndText() => NewProject + NewSequence + "click " + FE + "/HorizontalLayout/Part2/VerticalLayout/Buttons/Button_Importer\nwait 1\n" +
         "type Canvas/FileBrowserManager(Clone)/FileBrowser_Open/InputFieldPath " + PlayerJobTests.MakeVideo(3) + "\nwait 5\n" +
         "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 650 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 650 360\nwait 1\n" +
-        "click Canvas/ToolbarTop/Button_Text\nwait 1\nkey LeftControl+S\nwait 1\nkey LeftControl+E\nwait 2\n";
+        "click Canvas/ToolbarTop/Button_Text\nwait 1\nkey LeftControl+S\nwait 1\n";
+    internal const string Export = "key LeftControl+E\nwait 2\nclick " + ExportRow + "/Line/Part_Export/Button_EXPORT\nwait 20\n";
 
     static double Duration(string mp4)
     {
@@ -30,11 +31,57 @@ public class ExportJobTests : System.IDisposable
     public void ASequenceIsExportedToItsDescriptionAndAnMp4OfItsLength()
     {
         string data = NewData();
-        string output = Run(data, VideoAndText() + "click " + ExportRow + "/Line/Part_Export/Button_EXPORT\nwait 20\ndump " + ExportRow + "/Line/Part_Export\nquit\n");
+        string output = Run(data, VideoAndText() + Export + "dump " + ExportRow + "/Line/Part_Export\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
         Assert.Contains("[Text \"ExportFinish\"]", output.Split("--- end of dump")[0]);
         string export = Directory.GetDirectories(Path.Combine(data, "MimeVexExport")).Single();
         Assert.True(new FileInfo(Path.Combine(export, "desc.fvo")).Length > 0);
         Assert.InRange(Duration(Path.Combine(export, "video.mp4")), 32.9, 33.2);
+    }
+
+    const string LoginFields = "Canvas/WindowLoginEditeur/Root/Window/PartLeft";
+    static string LogIn(string password) => "click Canvas/BareTop/bt_login\nwait 1\ntype " + LoginFields + "/InputFieldUsername editor\ntype " + LoginFields + "/InputFieldPassword " + password +
+        "\nclick " + LoginFields + "/ButtonConnecter\nwait 2\n";
+
+    [Fact]
+    public void AWrongPasswordGetsItsDialogThenTheEditorLogsInAndOut()
+    {
+        var server = TestEnv.StartServer();
+        try
+        {
+            string output = Run(NewData(), "wait 2\n" + LogIn("wrong") + "dump Canvas/DialogBox\nclick " + Dialog + "/Down/Button_OK\n" +
+                "type " + LoginFields + "/InputFieldPassword editor-pass\nclick " + LoginFields + "/ButtonConnecter\nwait 2\ndump Canvas/WindowLoginEditeur\n" +
+                "click Canvas/BareTop/bt_login\nwait 2\nclick Canvas/BareTop/bt_login\nwait 1\ndump Canvas/WindowLoginEditeur\nquit\n", server.host);
+            Assert.DoesNotContain("[Exception]", output);
+            var dumps = output.Split("--- end of dump");
+            Assert.Contains("[Text \"Erreur de connexion\"]", dumps[0]);
+            Assert.DoesNotContain("ButtonConnecter", dumps[1]);
+            Assert.Contains("ButtonConnecter", dumps[2]);
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
+
+    [Fact]
+    public void AnExportIsUploadedAndThePlayerDownloadsAndPlaysIt()
+    {
+        var server = TestEnv.StartServer();
+        try
+        {
+            string output = Run(NewData(), VideoAndText() + LogIn("editor-pass") + Export +
+                "click " + ExportRow + "/Line/Part_Upload/Button_UPLOAD\nwait 10\ndump " + ExportRow + "/Line/Part_Export\nquit\n", server.host);
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("[Text \"UploadFinish\"]", output);
+            Assert.Contains("\"titre\": \"Safety\"", File.ReadAllText(Path.Combine(server.data, "contents.json")));
+            foreach (var f in new[] { "video.mp4", "desc.fvo" }) Assert.True(File.Exists(Path.Combine(server.data, "mimevexdata", "contenu_1", "French", f)));
+
+            string item = "Canvas/WindowsMenuPrincipal/Root/Scroll View/Viewport/Content/ContentLayout/ItemMenu_contenu_1", image = item + "/HorizontalLayout/Left_Media/HorizontalLayout/Left_Image/ImageVideo/Image";
+            output = TestEnv.RunHost("player", server.host, "wait 4\ntype Canvas/WindowLogin/Root/Image/InputFieldUsername learner\ntype Canvas/WindowLogin/Root/Image/InputFieldPassword learner-pass\n" +
+                "click Canvas/WindowLogin/Root/Image/ButtonEnter\nwait 3\nclick " + image + "\nwait 3\ndump " + item + "\nclick " + image + "\nwait 4\nclick Canvas/VisuSequence/Root/Image/VideoReader/customTransport/ButtonPlay\nwait 2\ndump Canvas/VisuSequence\nquit\n");
+            var dumps = output.Split("--- end of dump");
+            Assert.Contains("[Text \"Fire drill\"]", dumps[0]);
+            Assert.Contains("[Text \"100%\"]", dumps[0]);
+            Assert.Matches("DurationText \\[Text \"00:3[23]\"\\]", dumps[1]);
+        }
+        finally { server.app.StopAsync().Wait(); }
     }
 }

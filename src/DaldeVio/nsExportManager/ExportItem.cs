@@ -1164,7 +1164,10 @@ namespace DaldeVio.nsExportManager
                 // =======================================
                 AsynchronousTaskManager.AddSubTask("Upload", "Create_Contenu_Langue", (subTask, frameCount, elapsedTime, datas) =>        
                 {
-                    if (newContenu.LangueExist(mLangue) == false)
+                    if (newContenu == null || newContenu.LangueExist(mLangue))
+                    {
+                        return AsynchronousTaskManager.eSubTaskReturn.Terminate;
+                    }
                     {
                         SessionManager.CreateContenuLangue(mContenuToken, mLangue, res =>                              // on créée la nouvelle langue
                         {
