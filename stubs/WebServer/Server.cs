@@ -32,7 +32,9 @@ public class Server
         string seed = Path.Combine(AppContext.BaseDirectory, "users.json");
         if (!File.Exists(Users)) File.Copy(seed, Users);
         if (!File.Exists(Contents)) File.WriteAllText(Contents, "[]");
-        mSettings = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "settings.json"))).AsObject();
+        string settings = Path.Combine(mData, "settings.json");
+        if (!File.Exists(settings)) File.Copy(Path.Combine(AppContext.BaseDirectory, "settings.json"), settings);
+        mSettings = JsonNode.Parse(File.ReadAllText(settings)).AsObject();
     }
 
     string Users => Path.Combine(mData, "users.json");
@@ -225,7 +227,7 @@ public class Server
                 list.Add(new JsonObject
                 {
                     ["path"] = "chutier/" + Path.GetFileName(f), ["dateModification"] = File.GetLastWriteTimeUtc(f).ToString("yyyy-MM-dd HH:mm:ss"),
-                    ["nom"] = Path.GetFileName(f), ["size"] = (int)new FileInfo(f).Length, ["thumb"] = "", ["description"] = ""
+                    ["nom"] = Path.GetFileNameWithoutExtension(f), ["size"] = (int)new FileInfo(f).Length, ["thumb"] = "", ["description"] = ""
                 });
             return Ok(new JsonObject { ["chutier"] = list });
         });

@@ -84,4 +84,50 @@ public class ExportJobTests : System.IDisposable
         }
         finally { server.app.StopAsync().Wait(); }
     }
+
+    [Fact]
+    public void ExportDirectlyExportsAndUploads()
+    {
+        var server = TestEnv.StartServer();
+        try
+        {
+            string output = Run(NewData(), VideoAndText() + LogIn("editor-pass") + "hold LeftControl\nclick Canvas/ToolbarTop/Button_Export\nrelease\nwait 25\nquit\n", server.host);
+            Assert.DoesNotContain("[Exception]", output);
+            foreach (var f in new[] { "video.mp4", "desc.fvo" }) Assert.True(File.Exists(Path.Combine(server.data, "mimevexdata", "contenu_1", "French", f)));
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
+
+    [Fact]
+    public void AnUploadTooBigForTheServerIsRefused()
+    {
+        var server = TestEnv.StartServer(data =>
+        {
+            var settings = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "settings.json")));
+            settings["maxUploadSize"] = 1000;
+            File.WriteAllText(Path.Combine(data, "settings.json"), settings.ToJsonString());
+        });
+        try
+        {
+            string output = Run(NewData(), VideoAndText() + LogIn("editor-pass") + Export + "click " + ExportRow + "/Line/Part_Upload/Button_UPLOAD\nwait 3\ndump Canvas/DialogBox\nquit\n", server.host);
+            Assert.Contains("l'export est trop gros", output.Split("--- end of dump")[0]);
+            Assert.Equal("[]", File.ReadAllText(Path.Combine(server.data, "contents.json")));
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
+
+    [Fact]
+    public void AFileOfTheServersMediaBinIsDownloadedIntoTheMediaBin()
+    {
+        var server = TestEnv.StartServer(data => { Directory.CreateDirectory(Path.Combine(data, "chutier")); File.Copy(PlayerJobTests.MakeVideo(3), Path.Combine(data, "chutier", "remote.mp4")); });
+        try
+        {
+            string data = NewData();
+            string output = Run(data, NewProject + LogIn("editor-pass") + "click " + FE + "/HorizontalLayout/Part2/VerticalLayout/Buttons/Button_Download\nwait 2\n" +
+                "click Canvas/WindowUploadFile/Root/Window/Part2/Scroll View/Viewport/Content/Item/LineOfFileList/Button\nwait 4\nquit\n", server.host);
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Equal(new FileInfo(Path.Combine(server.data, "chutier", "remote.mp4")).Length, new FileInfo(Path.Combine(Chutier(data), "remote.mp4")).Length);
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
 }
