@@ -68,9 +68,12 @@ public class ExportJobTests : System.IDisposable
         try
         {
             string output = Run(NewData(), VideoAndText() + LogIn("editor-pass") + Export +
-                "click " + ExportRow + "/Line/Part_Upload/Button_UPLOAD\nwait 10\ndump " + ExportRow + "/Line/Part_Export\nquit\n", server.host);
+                "click " + ExportRow + "/Line/Part_Upload/Button_UPLOAD\nwait 10\ndump " + ExportRow + "/Line/Part_Export\n" +
+                "click " + ExportRow + "/Line/Part_Buttons/ButtonOpenCloud\nclick " + ExportRow + "/Line/Part_Buttons/ButtonOpenFolder\nwait 1\nquit\n", server.host);
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("[Text \"UploadFinish\"]", output);
+            string token = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(server.data, "contents.json")))[0]["token"].ToString();
+            Assert.Contains("OpenURL http://" + server.host + "/api/login-ok?url=video#" + token, output);
             Assert.Contains("\"titre\": \"Safety\"", File.ReadAllText(Path.Combine(server.data, "contents.json")));
             foreach (var f in new[] { "video.mp4", "desc.fvo" }) Assert.True(File.Exists(Path.Combine(server.data, "mimevexdata", "contenu_1", "French", f)));
 
