@@ -146,13 +146,13 @@ public class ZoneOptions_Cibles : ZoneOptions_base
 		dp.onValueChanged.AddListener((int val)=>
 		{
 			dp								= Dropdown_ActionOk.GetComponent<Dropdown>();
-			mInteraction.mActionOnAllCorrect	= dp.options[val].text;
+			mInteraction.mActionOnAllCorrect	= val==0 ? string.Empty : dp.options[val].text;
 		});
 		dp									= Dropdown_ActionBad.GetComponent<Dropdown>();
 		dp.onValueChanged.AddListener((int val)=>
 		{
 			dp								= Dropdown_ActionBad.GetComponent<Dropdown>();
-			mInteraction.mActionOnError		= dp.options[val].text;
+			mInteraction.mActionOnError		= val==0 ? string.Empty : dp.options[val].text;
 		});
 
 		Button_CreerZone.GetComponent<Button>().onClick.AddListener(()=>

@@ -121,18 +121,17 @@ public class ZoneOptions_Quizz : ZoneOptions_base
 
         // Set Listerneners
         dp = Dropdown_ActionOk.GetComponent<Dropdown>();
-        // The listener stores the option text even for index 0, unlike the empty string written
-        // during Init.
+        // Index 0 ("none") stores the empty string, as Init does.
         dp.onValueChanged.AddListener((int val) =>
         {
             dp = Dropdown_ActionOk.GetComponent<Dropdown>();
-            (mClipItem.mInteraction as Interaction_Quizz).mActionOnAllCorrect = dp.options[val].text;
+            (mClipItem.mInteraction as Interaction_Quizz).mActionOnAllCorrect = (val == 0) ? string.Empty : dp.options[val].text;
         });
         dp = Dropdown_ActionBad.GetComponent<Dropdown>();
         dp.onValueChanged.AddListener((int val) =>
         {
             dp = Dropdown_ActionBad.GetComponent<Dropdown>();
-            (mClipItem.mInteraction as Interaction_Quizz).mActionOnError = dp.options[val].text;
+            (mClipItem.mInteraction as Interaction_Quizz).mActionOnError = (val == 0) ? string.Empty : dp.options[val].text;
         });
 
         // Set Question TxT

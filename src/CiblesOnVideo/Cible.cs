@@ -54,9 +54,8 @@ namespace CiblesOnVideo {
 			mCbDeletedFunction = cbOnDelete;
 			mZonesList = zoneList;
 
-			// A fresh id is assigned on every construction, overwriting any id already on the
-			// interaction object.
-			mInteractionCible.id = Guid.NewGuid().ToString();
+			// A new target gets a fresh id; a loaded one keeps its own.
+			if (string.IsNullOrEmpty(mInteractionCible.id)) mInteractionCible.id = Guid.NewGuid().ToString();
 
 			mUiLifeSpace = uiLifeSpace;
 

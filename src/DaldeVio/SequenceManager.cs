@@ -451,8 +451,8 @@ namespace DaldeVio
 		public static void WriteString(MemoryStream ms, string value)
 		{
 			// UTF-8 byte count, not character count, goes into the prefix, so a two-byte character
-			// such as "é" counts as 2.
-			byte[] buff = Encoding.UTF8.GetBytes(value);
+			// such as "é" counts as 2. A null string is written empty.
+			byte[] buff = Encoding.UTF8.GetBytes(value ?? string.Empty);
 
 			WriteBuffer(ms, buff);
 		}

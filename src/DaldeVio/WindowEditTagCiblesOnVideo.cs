@@ -411,7 +411,7 @@ namespace DaldeVio
         //--------------------------------------
         public static void AddZone( string statements = "" )
         {
-            Zone z = new Zone( mRootZoneVideo, null,
+            Zone z = new Zone( mRootZoneVideo, new Interaction_Cibles.cZone(),
                 ( Zone tmp ) => // on deleting current zone
                 {
                     tmp.Destroy();
@@ -459,7 +459,7 @@ namespace DaldeVio
             Color c = mUnusedColors.Count > 0 ? mUnusedColors[0] : Color.black;
             mUnusedColors.Remove( c );
 
-            Cible cible = new Cible( mRootCibles, null, mRootCiblesVideo, mBackgroundGoodSize, c, true, mZonesList, false, false,
+            Cible cible = new Cible( mRootCibles, new Interaction_Cibles.cCible(), mRootCiblesVideo, mBackgroundGoodSize, c, true, mZonesList, false, false,
             ( Cible tmp ) =>
             {
                 // remove zones same color
@@ -709,18 +709,19 @@ namespace DaldeVio
             // Statements
             string statements = string.Empty;
             // The text is written in the same order UpdateFromTag reads it: zones, cibles, then
-            // titres, each with a "name=count" header. Only titres add one line each, so a stored
-            // zone or cible count above zero is followed by no lines for it.
+            // titres, each with a "name=count" header and one line each.
             statements += "Zones count=" + mZonesList.Count;
             int ind = 0;
             foreach ( Zone z in mZonesList )
             {
+                statements += "\nZone " + ind;
                 ind++;
             }
             statements += "\nCibles count=" + mCiblesList.Count;
             ind = 0;
             foreach ( Cible c in mCiblesList )
             {
+                statements += "\nCible " + ind;
                 ind++;
             }
             statements += "\nTitres count=" + mTitresList.Count;

@@ -46,12 +46,9 @@ namespace MimeVex
 		{
 		}
 
-        /// <summary>
-        /// Nothing is written, not even the base fields, while ReadSequence(MemoryStream) still
-        /// calls base.ReadSequence.
-        /// </summary>
         public override void WriteSequence(MemoryStream ms)
         {
+            base.WriteSequence(ms);
         }
         public override void ReadSequence(MemoryStream ms)
         {

@@ -75,6 +75,18 @@ public class SequenceTests
     }
 
     [Fact]
+    public void AnInteractionOfNoKindAndAJumpWithNoDestinationComeBackFromTheFvo()
+    {
+        var no = new Interaction_No(500f, null) { mAutoLaunchContent = true };
+        var saut = new Interaction_Saut(2000f, null) { mLoopVideoDuringUserResponse = true };
+        var ms = ToStream(m => { no.WriteSequence(m); saut.WriteSequence(m); });
+        Assert.Equal(Fields(no), Fields(new Interaction_No(ms)));
+        var back = new Interaction_Saut(ms);
+        Assert.Equal(Fields(saut), Fields(back));
+        Assert.Equal("", back.mMarqueurDest);
+    }
+
+    [Fact]
     public void TargetsZonesAndTitlesComeBackFromBothFormats()
     {
         var c = new Interaction_Cibles(0f, null);
