@@ -70,8 +70,8 @@ namespace UnityEngine
             {
                 case "click": Click(rest, PointerEventData.InputButton.Left); break;
                 case "rightclick": Click(rest, PointerEventData.InputButton.Right); break;
-                case "type": { var (p, text) = Split(rest); var f = Target(p)?.GetComponent<InputField>(); if (f == null) break; f.text = text; f.onEndEdit.Invoke(f.text); break; }
-                case "select": { var (p, n) = Split(rest); var d = Target(p)?.GetComponent<Dropdown>(); if (d != null) d.value = int.Parse(n); break; }
+                case "type": { var (p, text) = PathAndText(rest); var f = Target(p)?.GetComponent<InputField>(); if (f == null) break; f.text = text; f.onEndEdit.Invoke(f.text); break; }
+                case "select": { var (p, n) = PathAndText(rest); var d = Target(p)?.GetComponent<Dropdown>(); if (d != null) d.value = int.Parse(n); break; }
                 case "drag": Drag(rest); break;
                 case "key": Input.sKeys.UnionWith(Keys(rest)); break;
                 case "hold": Input.sHeld.UnionWith(Keys(rest)); break;
@@ -87,6 +87,13 @@ namespace UnityEngine
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
         static (string, string) Split(string rest) { int i = rest.IndexOf(' '); return i < 0 ? (rest, "") : (rest.Substring(0, i), rest.Substring(i + 1)); }
         static IEnumerable<KeyCode> Keys(string rest) => rest.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true));
+        /// <summary>A path that may hold spaces (the shortest one naming an object), and the text after it.</summary>
+        static (string, string) PathAndText(string rest)
+        {
+            for (int i = rest.IndexOf(' '); i >= 0; i = rest.IndexOf(' ', i + 1))
+                if (Target(rest.Substring(0, i)) != null) return (rest.Substring(0, i), rest.Substring(i + 1));
+            return Split(rest);
+        }
         /// <summary>A path, and the screen point X Y written after it, if any.</summary>
         static (string, Vector2?) PathAndPoint(string rest)
         {
