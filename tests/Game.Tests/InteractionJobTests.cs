@@ -23,4 +23,17 @@ public class InteractionJobTests : System.IDisposable
         Assert.Contains("mQuestion=\"Capital?\" mCategorie=\"\" mCategorieID=\"\" mAutorizeUserAbord=\"True\" mMinimalResponsesCount=\"1\" mMaximalResponsesCount=\"2\" Count=\"2\">", seq);
         Assert.Contains("<REPONSE label=\"Paris\" isTrue=\"True\" />\n        <REPONSE label=\"Lyon\" isTrue=\"False\" />", seq.Replace("\r", ""));
     }
+
+    [Fact]
+    public void AClipGetsAPauseWhoseFlagsAreSavedAndUndone()
+    {
+        string data = NewData(), i = Panel + "Line_base(Clone)/Right/Interactivitee";
+        string output = Run(data, NewProject + NewSequence + TimelineJobTests.DropVideo() + "click " + TimelineJobTests.Clip + "\nwait 1\nselect " + i + "/line_interaction/Dropdown 1\nwait 1\n" +
+            "select " + i + "/line_launchOption/Dropdown 1\nclick " + i + "/line_infiniteWakeUp/Toggle\nwait 1\nkey LeftControl+S\nwait 1\nkey LeftControl+Z\nwait 1\n" +
+            string.Format(TimelineJobTests.SaveAs, "Undone") + "quit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        string interaction = "<INTERACTION InteractionType=\"Pause\" HideClipWhenInteractionActivated=\"False\" InfiniteWakeUp=\"{0}\" AutoLaunchContent=\"True\"";
+        Assert.Contains(string.Format(interaction, "True"), File.ReadAllText(Directory.GetFiles(Chutier(data), "SequenceFile_*.seq").Single()));
+        Assert.Contains(string.Format(interaction, "False"), File.ReadAllText(Path.Combine(Chutier(data), "Undone.seq")));
+    }
 }

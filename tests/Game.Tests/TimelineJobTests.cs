@@ -10,11 +10,11 @@ public class TimelineJobTests : System.IDisposable
 
     const string Lines = "Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/Pistes/Scroll View/Viewport/Content";
     const string Line0 = Lines + "/VideoLine 0";
-    const string Clip = Line0 + "/LineElements/Right/TimelineFlyingVideoItem(Clone)";
-    const string SaveAs = "click Canvas/ToolbarTimeline_OLD/Button_SaveAs\nwait 1\ntype " + DialogField + " {0}\nclick " + Dialog + "/Down/Button_OK\nwait 1\n";
+    internal const string Clip = Line0 + "/LineElements/Right/TimelineFlyingVideoItem(Clone)";
+    internal const string SaveAs = "click Canvas/ToolbarTimeline_OLD/Button_SaveAs\nwait 1\ntype " + DialogField + " {0}\nclick " + Dialog + "/Down/Button_OK\nwait 1\n";
 
     /// <summary>Imports the test video and drops it at 30 s on the first line; the list's two rows (the video and the sequence) come in no set order.</summary>
-    static string DropVideo() => "click " + FE + "/HorizontalLayout/Part2/VerticalLayout/Buttons/Button_Importer\nwait 1\n" +
+    internal static string DropVideo() => "click " + FE + "/HorizontalLayout/Part2/VerticalLayout/Buttons/Button_Importer\nwait 1\n" +
         "type Canvas/FileBrowserManager(Clone)/FileBrowser_Open/InputFieldPath " + PlayerJobTests.MakeVideo(3) + "\nwait 5\n" +
         "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 650 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 650 360\nwait 1\n";
 
