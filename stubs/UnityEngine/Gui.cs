@@ -12,6 +12,8 @@ namespace UnityEngine
     public static class GUI
     {
         internal static string sPressed;
+        /// <summary>The labels shown by the last frame's OnGUI.</summary>
+        internal static readonly System.Collections.Generic.List<string> sLabels = new System.Collections.Generic.List<string>();
         internal static bool Take(string label)
         {
             if (sPressed == null || label != sPressed) return false;
@@ -29,8 +31,8 @@ namespace UnityEngine
     {
         public static GUILayoutOption Width(float w) => new GUILayoutOption();
         public static GUILayoutOption Height(float h) => new GUILayoutOption();
-        public static void Label(string text, params GUILayoutOption[] o) { }
-        public static void Label(string text, GUIStyle s, params GUILayoutOption[] o) { }
+        public static void Label(string text, params GUILayoutOption[] o) => GUI.sLabels.Add(text);
+        public static void Label(string text, GUIStyle s, params GUILayoutOption[] o) => GUI.sLabels.Add(text);
         public static bool Button(string text, params GUILayoutOption[] o) => GUI.Take(text);
         public static bool Toggle(bool value, string text, params GUILayoutOption[] o) => GUI.Take(text) ? !value : value;
         public static string TextArea(string text, params GUILayoutOption[] o) => text;

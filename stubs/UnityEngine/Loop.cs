@@ -53,6 +53,7 @@ namespace UnityEngine
             foreach (var mb in Behaviours()) if (mb.mStarted && mb.gameObject.activeInHierarchy && !mb.mDestroyed) Scene.Call(mb, "Update");
             foreach (var mb in Behaviours()) if (mb.mStarted && mb.gameObject.activeInHierarchy && !mb.mDestroyed) Scene.Call(mb, "LateUpdate");
             foreach (var co in Scene.sCoroutines.ToList()) if (co.mOwner == null || (!co.mOwner.mDestroyed && co.mOwner.gameObject.activeInHierarchy)) Scene.StepCoroutine(co);
+            GUI.sLabels.Clear();
             foreach (var mb in Behaviours()) if (mb.gameObject.activeInHierarchy && !mb.mDestroyed) Scene.Call(mb, "OnGUI");
             GUI.sPressed = null;
             var pending = Scene.sPendingDestroy.ToList(); Scene.sPendingDestroy.Clear();
@@ -77,7 +78,7 @@ namespace UnityEngine
                 case "hold": Input.sHeld.UnionWith(Keys(rest)); break;
                 case "release": Input.sHeld.Clear(); break;
                 case "mouse": { var a = rest.Split(' '); Input.sMouse = new Vector3(F(a[0]), F(a[1]), 0); break; }
-                case "gui": GUI.sPressed = rest; break;
+                case "gui": if (rest.Length > 0) GUI.sPressed = rest; else foreach (var l in GUI.sLabels) Console.Out.WriteLine("[GUI \"" + l.Replace("\n", "\\n") + "\"]"); break;
                 case "wait": sWaitUntil = Time.time + F(rest); break;
                 case "dump": Console.Out.Write(Dump(rest)); Console.Out.Flush(); break;
                 case "quit": Application.Quit(); break;

@@ -45,18 +45,12 @@ public class LecteurVideoTests
 public class MainDebugTests
 {
     [Fact]
-    public void TheDebugButtonsLoadAndPlayTheContentVideo()
+    public void TheDebugSceneOfMainLoadsAndPlaysTheContentVideo()
     {
-        string path = MimeVex.Settings.LecteurDataPath + "/contenu_18/French/video.mp4";
+        string home = Path.Combine(TestEnv.Home, "debug-main"), path = Path.Combine(home, "cache", "MimeVexData", "contenu_18", "French", "video.mp4");
         Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.Copy(LecteurVideoTests.MakeVideo(), path, true);
-        var main = GameObject.Find("Canvas/TestMain").AddComponent<MAIN>();
-        main.lecteurVideo = GameObject.Find("Canvas/TestMain/VideoReader").AddComponent<LecteurVideo>();
-
-        Loop.Execute("gui Load new AV in UI");
-        TestEnv.FramesUntil(() => main.lecteurVideo.GetState() == LecteurVideoBase.eState.Stopped);
-        Loop.Execute("gui Play");
-        Loop.Frame();
-        Assert.Equal(LecteurVideoBase.eState.Playing, main.lecteurVideo.GetState());
+        File.Copy(PlayerJobTests.MakeVideo(3), path, true);
+        string output = TestEnv.RunHost("debug MAIN", "127.0.0.1:1/none", "wait 1\ngui Load new AV in UI\nwait 2\ngui Play\nwait 1\ngui\nquit\n", home: home);
+        Assert.Contains("[GUI \"Lecteur: not null  -  Playing", output);
     }
 }
