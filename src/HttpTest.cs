@@ -18,6 +18,8 @@ public class HttpTest : MonoBehaviour
     public Image        gauge;
     public Image        imageFinale;
     public Text         infos;
+    // Where the upload button sends Test3.png; the scene, or a test, points it at a server of this machine.
+    public string       uploadUrl = "http://www.upload-server.example/A/receive.php";
 
     private RequestManagerUNet.cRequest       mRequest;
     private FileRequestManager.cFileDownload  mFileDownload;
@@ -60,7 +62,7 @@ public class HttpTest : MonoBehaviour
       });
       uploadFileButton.onClick.AddListener(()=>
       {
-        StartUpload(Application.dataPath + "/Test3.png", "http://www.upload-server.example/A/receive.php");
+        StartUpload(Application.dataPath + "/Test3.png", uploadUrl);
       });
       gauge.fillAmount = 0;
     }
