@@ -137,19 +137,20 @@ public class PlayerJobTests
     }
 
     [Fact]
-    public void ADownloadedContentIsDeletedAfterTheConfirm()
+    public void ADownloadedContentStaysOnEscapeAndIsDeletedOnReturn()
     {
         var server = Server(MakeVideo(3), null);
         try
         {
             string output = TestEnv.RunHost("player", server.host,
                 "wait 4\n" + Login + "wait 3\nclick " + ItemImage + "\nwait 3\ndump " + Item + "\nclick " + Item + "/HorizontalLayout/Right_Trash/ButtonDelete\nwait 1\n" +
-                "dump Canvas/DialogBox\nclick Canvas/DialogBox/DialogBox_GenericOk(Clone)/Win/Down/Button_OK\nwait 1\ndump " + Item + "\nquit\n");
+                "key Escape\nwait 1\ndump Canvas/DialogBox\nclick " + Item + "/HorizontalLayout/Right_Trash/ButtonDelete\nwait 1\ndump Canvas/DialogBox\nkey Return\nwait 1\ndump " + Item + "\nquit\n");
             var dumps = output.Split("--- end of dump");
             Assert.Contains("[Text \"100%\"]", dumps[0]);
-            Assert.Contains("[Text \"Supprimer cet element ?\"]", dumps[1]);
-            Assert.Contains("[Text \"A telecharger\"]", dumps[2]);
-            Assert.Contains("[Text \"0%\"]", dumps[2]);
+            Assert.DoesNotContain("Supprimer", dumps[1]);
+            Assert.Contains("[Text \"Supprimer cet element ?\"]", dumps[2]);
+            Assert.Contains("[Text \"A telecharger\"]", dumps[3]);
+            Assert.Contains("[Text \"0%\"]", dumps[3]);
         }
         finally { server.app.StopAsync().Wait(); }
     }
