@@ -159,11 +159,12 @@ public class EditorJobTests : IDisposable
     }
 
     [Fact]
-    public void TheTopMenusOpenAndReachTheirHandlers()
+    public void TheTopMenusOpenAndReachTheirHandlersAndTheLanguageSwitches()
     {
         string bar = "click Canvas/BareTop/MenuItemList/BarreTop_ItemMenu_";
         string output = Run(NewData(), "wait 2\nclick " + Projects + "/BarreDown/Button_CANCEL\nwait 1\n" +
-            bar + "Fichier\nwait 1\ndump Canvas/ContextualMenu\nclick " + Menu + "8\nwait 1\ndump Canvas/WindowParametres\nclick Canvas/WindowParametres/Root/Window/Down/buttons/Button_Close\nwait 1\n" +
+            bar + "Fichier\nwait 1\ndump Canvas/ContextualMenu\nclick " + Menu + "8\nwait 1\ndump Canvas/WindowParametres\n" +
+            "select Canvas/WindowParametres/Root/Window/Middle/line_language/Dropdown 1\nclick Canvas/WindowParametres/Root/Window/Down/buttons/Button_Close\nwait 1\n" +
             bar + "Edition\nwait 1\ndump Canvas/ContextualMenu\nclick " + Menu + "1\nwait 1\n" +
             bar + "Affichage\nwait 1\ndump Canvas/ContextualMenu\nclick " + Menu + "2\nwait 1\ndump Canvas/Layout2\n" +
             bar + "Aide\nwait 1\ndump Canvas/ContextualMenu\nclick " + Menu + "3\nwait 1\ndump Canvas/WindowAbout\nquit\n");
@@ -171,12 +172,26 @@ public class EditorJobTests : IDisposable
         var dumps = Dumps(output);
         Assert.Contains("[Text \"Quitter\"]", dumps[0]);
         Assert.Contains("line_DataPath", dumps[1]);
-        Assert.Contains("[Text \"Refaire\"]", dumps[2]);
-        Assert.Contains("[Text \"Affichage 2\"]", dumps[3]);
+        // The language switched to English in the settings window.
+        Assert.Contains("[Text \"Redo\"]", dumps[2]);
+        Assert.Contains("[Text \"Layout 2\"]", dumps[3]);
         Assert.Contains("Content_Screen", dumps[4]);
-        Assert.Contains("[Text \"A propos\"]", dumps[5]);
+        Assert.Contains("[Text \"About\"]", dumps[5]);
         Assert.Contains("Root", dumps[6]);
         Assert.Contains("Done Action: Annuler", output);
+    }
+
+    [Fact]
+    public void ASplitterDraggedResizesTheLayoutWhichComesBackAtTheNextStart()
+    {
+        string data = NewData();
+        string leftPart() => File.ReadAllLines(Path.Combine(data, "home", "persistent", "PlayerPrefs.txt")).Single(l => l.StartsWith("Layout1_LeftPart\t"));
+        NoException(Run(data, "wait 2\nclick " + Projects + "/BarreDown/Button_CANCEL\nwait 1\ndrag Canvas/Layout1/TopPart/HorizontalLayout/Hand 900 360\nwait 1\nquit\n"));
+        // The splitter's row starts at x 690 on the placeholders' screen: the left part is 210 wide.
+        Assert.Equal("Layout1_LeftPart\t210", leftPart());
+        // The start reads it back, and saves it again as it shows the layout.
+        NoException(Run(data, "wait 2\nquit\n"));
+        Assert.Equal("Layout1_LeftPart\t210", leftPart());
     }
 
     [Fact]

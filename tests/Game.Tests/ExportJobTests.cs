@@ -74,6 +74,7 @@ public class ExportJobTests : System.IDisposable
             Assert.Contains("[Text \"UploadFinish\"]", output);
             string token = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(server.data, "contents.json")))[0]["token"].ToString();
             Assert.Contains("OpenURL http://" + server.host + "/api/login-ok?url=video#" + token, output);
+            Assert.Contains("EditorOnExportSuccess", File.ReadAllText(Path.Combine(server.data, "collect.log")));
             Assert.Contains("\"titre\": \"Safety\"", File.ReadAllText(Path.Combine(server.data, "contents.json")));
             foreach (var f in new[] { "video.mp4", "desc.fvo" }) Assert.True(File.Exists(Path.Combine(server.data, "mimevexdata", "contenu_1", "French", f)));
 
