@@ -187,11 +187,11 @@ public class EditorJobTests : IDisposable
         string data = NewData();
         string leftPart() => File.ReadAllLines(Path.Combine(data, "home", "persistent", "PlayerPrefs.txt")).Single(l => l.StartsWith("Layout1_LeftPart\t"));
         NoException(Run(data, "wait 2\nclick " + Projects + "/BarreDown/Button_CANCEL\nwait 1\ndrag Canvas/Layout1/TopPart/HorizontalLayout/Hand 900 360\nwait 1\nquit\n"));
-        // The splitter's row starts at x 690 on the placeholders' screen: the left part is 210 wide.
-        Assert.Equal("Layout1_LeftPart\t210", leftPart());
+        // The splitter's row starts at x 640 on the placeholders' screen: the left part is 260 wide.
+        Assert.Equal("Layout1_LeftPart\t260", leftPart());
         // The start reads it back, and saves it again as it shows the layout.
         NoException(Run(data, "wait 2\nquit\n"));
-        Assert.Equal("Layout1_LeftPart\t210", leftPart());
+        Assert.Equal("Layout1_LeftPart\t260", leftPart());
     }
 
     [Fact]

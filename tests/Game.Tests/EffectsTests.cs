@@ -6,6 +6,7 @@ public class EffectsTests
     [Fact]
     public void ACrossFadeFromHalfWayWaitsThenTakesHalfItsDuration()
     {
+        Loop.Frame(); // the frame time counts from the last frame, which an earlier test may have run long ago
         var go = new GameObject("fade");
         go.AddComponent<Renderer>().sharedMaterial.SetFloat("_Power", 0.5f);
         float start = Time.time, ended = -1;

@@ -77,16 +77,16 @@ namespace DaldeVio.nsVideoLine
             }
             #endregion
             #region TAGS
-            // Tags use their interaction clip's cropped position, which is the position the client
-            // sees.
+            // Tags use their marker's position: the tag's own, or its interaction clip's cropped
+            // position, which is the position the client sees.
             if (typeOfObj != eTypeOfObjectToAimentated.Tag)
             {
                 foreach (TagItem t in MainLogicEditeur.mTimeLine.tagsLine.mAllItems)
                 {
-                    dist = t.interaction.mClip.GetPosition(true) - newPosMS;
+                    dist = t.GetPosition(true) - newPosMS;
                     if (Mathf.Abs(dist) < posMinMs)
                     {
-                        allEligiblesPosMs.Add(new sAimentationInfo(t.interaction.mClip.GetPosition(true), dist));
+                        allEligiblesPosMs.Add(new sAimentationInfo(t.GetPosition(true), dist));
                     }
                 }
             }
@@ -248,15 +248,15 @@ namespace DaldeVio.nsVideoLine
             //On s'aimente par rapport les tags
             foreach (TagItem t in MainLogicEditeur.mTimeLine.tagsLine.mAllItems)
             {
-                dist = t.interaction.mClip.GetPosition(true) - clipStartMs;
+                dist = t.GetPosition(true) - clipStartMs;
                 if (Mathf.Abs(dist) < posMinMs)
                 {
-                    allEligiblesPosMs.Add(new sAimentationInfo(t.interaction.mClip.GetPosition(true), dist));
+                    allEligiblesPosMs.Add(new sAimentationInfo(t.GetPosition(true), dist));
                 }
-                dist = t.interaction.mClip.GetPosition(true) - clipEndMs;
+                dist = t.GetPosition(true) - clipEndMs;
                 if (Mathf.Abs(dist) < posMinMs)
                 {
-                    allEligiblesPosMs.Add(new sAimentationInfo(t.interaction.mClip.GetPosition(true), dist));
+                    allEligiblesPosMs.Add(new sAimentationInfo(t.GetPosition(true), dist));
                 }
             }
             #endregion

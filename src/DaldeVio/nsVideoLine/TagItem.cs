@@ -19,12 +19,23 @@ namespace DaldeVio.nsVideoLine
         public TagsLine tagsLine;
         public GameObject go;
         public MimeVex.Interaction interaction;
+        /// <summary>The old screen tag that the marker shows, when it shows no interaction.</summary>
+        public MimeVex.Tag tag;
+
+        float PosMs { get { return interaction != null ? interaction.mClip.GetPosition(true) : tag.mStartMs; } }
+        float LenMs { get { return interaction != null ? interaction.mClip.GetLocalLenMS() : tag.mEndMs - tag.mStartMs; } }
 
 
         public TagItem(MimeVex.Interaction _interaction, TagsLine _tagsLine) :base(eLineItemType.Tag, _tagsLine)
         {
             Init(_interaction, _tagsLine);
 
+        }
+
+        public TagItem(MimeVex.Tag _tag, TagsLine _tagsLine) : base(eLineItemType.Tag, _tagsLine)
+        {
+            tag = _tag;
+            Init(null, _tagsLine);
         }
 
         /// <summary>
@@ -66,11 +77,11 @@ namespace DaldeVio.nsVideoLine
 
 
             bool border;
-            float logicalPositionMS = interaction.mClip.GetPosition(true);
-            float clipPositionToPix = tagsLine.PositionMsToPix(interaction.mClip.GetPosition(true), out border);
+            float logicalPositionMS = PosMs;
+            float clipPositionToPix = tagsLine.PositionMsToPix(PosMs, out border);
             UITools.SetPosition(go, clipPositionToPix, 0);
             // The marker is hidden while the clip lies outside the visible part of the timeline.
-            go.SetActive( tagsLine.ClipIsVisibleInTimeline( interaction.mClip.GetPosition(true), interaction.mClip.GetLocalLenMS() ) );
+            go.SetActive( tagsLine.ClipIsVisibleInTimeline( PosMs, LenMs ) );
         }
 
 
@@ -108,7 +119,7 @@ namespace DaldeVio.nsVideoLine
         /// </summary>
         override public float GetPosition(bool takeInCoutCropOnClips)
         {
-            return this.interaction.mClip.GetPosition(true);
+            return PosMs;
 
         }
         override public float GetLocalStartMs()
@@ -121,7 +132,7 @@ namespace DaldeVio.nsVideoLine
         }
         override public float GetLocalLenMS()
         {
-            return this.interaction.mClip.GetLocalLenMS();
+            return LenMs;
         }
         override public bool ItemCanBePlacedAtGivenPosition(float posMs)
         {
@@ -144,14 +155,14 @@ namespace DaldeVio.nsVideoLine
         public void UpdateDisplay()
         {
             bool border;
-            float clipPositionToPix = tagsLine.PositionMsToPix(interaction.mClip.GetPosition(true), out border);
+            float clipPositionToPix = tagsLine.PositionMsToPix(PosMs, out border);
             UITools.SetPosition(go, clipPositionToPix, 0);
 
             if (go == null)
             {
                 Debug.LogError("UpdateDisplay GO NULL !!!");
             }
-            go.SetActive(tagsLine.ClipIsVisibleInTimeline( interaction.mClip.GetPosition(true), interaction.mClip.GetLocalLenMS() ) );
+            go.SetActive(tagsLine.ClipIsVisibleInTimeline( PosMs, LenMs ) );
         }
 
 
@@ -168,7 +179,7 @@ namespace DaldeVio.nsVideoLine
                         // not jump to the cursor, for example with the mouse at 5200 ms and the
                         // clip at 5000 ms the offset is 200 ms.
                         float AsmsMouse = tagsLine.ConvertMousePositionToMs();
-                        offsetDragMS =  AsmsMouse- interaction.mClip.GetPosition(true);
+                        offsetDragMS =  AsmsMouse- PosMs;
                     }
                     break;
                 case GenericEventsController.eEventType.Down:
@@ -221,7 +232,7 @@ namespace DaldeVio.nsVideoLine
 
         public bool TagIsVisibleInTimeline()
         {
-          return   tagsLine.ClipIsVisibleInTimeline(interaction.mClip.GetPosition(true), interaction.mClip.GetLocalLenMS());
+          return   tagsLine.ClipIsVisibleInTimeline(PosMs, LenMs);
         }
 
         override public void ReadSequence(XmlTextReader rdr)

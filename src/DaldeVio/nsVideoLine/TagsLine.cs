@@ -136,13 +136,13 @@ namespace DaldeVio.nsVideoLine
 
 
         /// <summary>
-        /// obj must be an Interaction, otherwise the cast throws; posMS is not used because the tag
-        /// always takes its clip's position.
+        /// obj is an old screen Tag or an Interaction; posMS is not used because the marker always
+        /// takes its tag's or its clip's position.
         /// </summary>
         override public BaseItem AddItemInLine(float posMS, object obj)
         {
             // creation
-            TagItem newItem = new TagItem((Interaction)obj, this);
+            TagItem newItem = obj is Tag ? new TagItem((Tag)obj, this) : new TagItem((Interaction)obj, this);
             mAllItems.Add(newItem);
 
             // update
