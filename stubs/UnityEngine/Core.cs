@@ -338,7 +338,7 @@ namespace UnityEngine
                 {
                     if (!IsSerialized(f) || f.GetValue(c) != null) continue;
                     var ft = f.FieldType;
-                    if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType())) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
+                    if (ft.IsArray) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
                     if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
                     // A reference to a script points at the one of an enclosing object, else at the one that the scene
                     // already holds, as a scene's reference would.

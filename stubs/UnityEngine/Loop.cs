@@ -92,7 +92,7 @@ namespace UnityEngine
         static (string, string) PathAndText(string rest)
         {
             for (int i = rest.IndexOf(' '); i >= 0; i = rest.IndexOf(' ', i + 1))
-                if (Target(rest.Substring(0, i)) != null) return (rest.Substring(0, i), rest.Substring(i + 1));
+                if (Target(rest.Substring(0, i), false) != null) return (rest.Substring(0, i), rest.Substring(i + 1));
             return Split(rest);
         }
         /// <summary>A path, and the screen point X Y written after it, if any.</summary>
@@ -105,8 +105,8 @@ namespace UnityEngine
         static GameObject TopmostAt<T>(Vector2 point, GameObject except) =>
             Scene.AllObjects(true).Where(g => g.activeInHierarchy && g != except && g.mComponents.OfType<T>().Any() && ((RectTransform)g.transform).ScreenRect.Contains(point)).LastOrDefault();
 
-        /// <summary>An existing object at the path, without making placeholders. NAME#N is the N-th (from 1) active child of that name.</summary>
-        internal static GameObject Target(string path)
+        /// <summary>An existing object at the path, without making placeholders. NAME#N is the N-th (from 1) active child of that name, #N of any name.</summary>
+        internal static GameObject Target(string path, bool warn = true)
         {
             var parts = path.Split('/').Where(p => p.Length > 0).ToArray();
             var cur = Scene.sRoots.FirstOrDefault(g => g.name == parts[0] && g.mActiveSelf) ?? Scene.sRoots.FirstOrDefault(g => g.name == parts[0]);
@@ -114,14 +114,14 @@ namespace UnityEngine
             {
                 if (cur == null) break;
                 int hash = p.LastIndexOf('#');
-                if (hash > 0 && int.TryParse(p.Substring(hash + 1), out int n))
+                if (hash >= 0 && int.TryParse(p.Substring(hash + 1), out int n))
                 {
-                    cur = cur.transform.mChildren.Select(c => c.gameObject).Where(c => c.name == p.Substring(0, hash) && c.mActiveSelf).Skip(n - 1).FirstOrDefault();
+                    cur = cur.transform.mChildren.Select(c => c.gameObject).Where(c => (hash == 0 || c.name == p.Substring(0, hash)) && c.mActiveSelf).Skip(n - 1).FirstOrDefault();
                     continue;
                 }
                 cur = cur.transform.mChildren.Select(c => c.gameObject).FirstOrDefault(c => c.name == p && c.mActiveSelf) ?? cur.transform.mChildren.Select(c => c.gameObject).FirstOrDefault(c => c.name == p);
             }
-            if (cur == null) Debug.LogWarning("no object at " + path);
+            if (cur == null && warn) Debug.LogWarning("no object at " + path);
             return cur;
         }
 

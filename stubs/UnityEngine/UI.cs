@@ -85,7 +85,7 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public bool readOnly { get; set; }
         public bool isFocused => EventSystem.current.currentSelectedGameObject == gameObject;
-        public string text { get => mText; set { value ??= ""; if (mText == value) return; mText = value; onValueChanged.Invoke(value); } }
+        public string text { get => mText; set { value ??= ""; if (mText == value) return; mText = value; if (gameObject.mPlaceholder) transform.Find("Text").GetComponent<Text>().text = value; onValueChanged.Invoke(value); } }
     }
 
     public class Dropdown : Selectable

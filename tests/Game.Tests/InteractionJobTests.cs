@@ -36,4 +36,21 @@ public class InteractionJobTests : System.IDisposable
         Assert.Contains(string.Format(interaction, "True"), File.ReadAllText(Directory.GetFiles(Chutier(data), "SequenceFile_*.seq").Single()));
         Assert.Contains(string.Format(interaction, "False"), File.ReadAllText(Path.Combine(Chutier(data), "Undone.seq")));
     }
+
+    [Fact]
+    public void AnOldLabelTagIsAddedAndEditedItsBadTimeRefused()
+    {
+        string data = NewData(), w = "Canvas/Windows/WindowEditTagSimple/Window/VerticalLayout/Part1/HorizontalLayout/", start = w + "Part2_etape2/VertivalLayout/Part2/Display Time/InputField_TimeStart/Foreground/InputField";
+        string done = "click " + w + "Part3_etape3/VertivalLayout/Part3/HorizontalLayout/Button_Done\nwait 1\ndump Canvas/Windows/WindowEditTagSimple\n";
+        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTags/Button_Simple\nwait 1\n" +
+            "click Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuSequence/Root/Image/VideoReader/VideoBackground/VideoBackgroundGoodSize/Video/RootTags/#1/TagIcones/Edit\nwait 1\n" +
+            "type " + w + "Part1_etape1/VertivalLayout/Part2/Text Label/Field_Text/Foreground/InputField Exit\ntype " + start + " zz\n" + done +
+            "type " + start + " 00:01.00\n" + done + "key LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        var dumps = output.Split("--- end of dump");
+        Assert.Contains("Button_Done", dumps[0]);
+        Assert.DoesNotContain("Button_Done", dumps[1]);
+        Assert.Contains("Type=\"Label\" Label=\"Exit\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+        Assert.Contains("StartMs=\"1000\" EndMs=\"2000\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+    }
 }
