@@ -53,4 +53,18 @@ public class InteractionJobTests : System.IDisposable
         Assert.Contains("Type=\"Label\" Label=\"Exit\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
         Assert.Contains("StartMs=\"1000\" EndMs=\"2000\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
     }
+
+    [Fact]
+    public void AJumpGetsItsDestinationMarkerAndAStandAlonePauseHidesClicToPlay()
+    {
+        string data = NewData();
+        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Marqueur\nwait 1\nclick Canvas/ToolbarTop/Button_Saut\nwait 1\n" +
+            "select " + Panel + "Line_Saut(Clone)/line_marqueur/Dropdown 1\nwait 1\nclick Canvas/ToolbarTop/Button_Pause\nwait 1\ndump " + Panel + "\nkey LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        Assert.Contains("Line_Pause(Clone)", output.Split("--- end of dump")[0]);
+        Assert.DoesNotContain("Toggle", output.Split("--- end of dump")[0]);
+        string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
+        Assert.Matches("<CLIP itemType=\"PonctualSaut\"[^>]* mMarqueurDest=\"1\"", seq);
+        Assert.Matches("<CLIP itemType=\"PonctualPause\"[^>]* mClicToPlay=\"False\"", seq);
+    }
 }
