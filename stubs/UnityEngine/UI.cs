@@ -22,7 +22,8 @@ namespace UnityEngine.UI
 
     public class Text : MaskableGraphic
     {
-        public string text { get; set; } = "";
+        string mText = "";
+        public string text { get => mText; set => mText = value ?? ""; }
         public int fontSize { get; set; } = 14;
         public FontStyle fontStyle { get; set; }
         public Font font { get; set; }

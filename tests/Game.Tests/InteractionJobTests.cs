@@ -67,4 +67,17 @@ public class InteractionJobTests : System.IDisposable
         Assert.Matches("<CLIP itemType=\"PonctualSaut\"[^>]* mMarqueurDest=\"1\"", seq);
         Assert.Matches("<CLIP itemType=\"PonctualPause\"[^>]* mClicToPlay=\"False\"", seq);
     }
+
+    [Fact]
+    public void TargetsGetTheirQuestionAZoneAndANamedTarget()
+    {
+        string data = NewData(), c = Panel + "Line_Cibles(Clone)";
+        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Cibles\nwait 2\ntype " + c + "/LineA/line_question/TextField/InputField Sort them\n" +
+            "click " + c + "/LineC/Left/LineA/Button_AddZone\nwait 1\nclick " + c + "/LineC/Left/LineB/Button_AddCible\nwait 1\n" +
+            "type " + c + "/LineC/Left/Scroll View/Viewport/Content/#1/inputField Cat\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
+        Assert.Matches("<CLIP itemType=\"PonctualCible\"[^>]* mQuestion=\"Sort them\"[^>]* CountZones=\"1\" CountCibles=\"1\"", seq);
+        Assert.Matches("<CIBLE id=\"[-0-9a-f]+\" label=\"Cat\"", seq);
+    }
 }
