@@ -52,6 +52,12 @@ public class InteractionJobTests : System.IDisposable
         Assert.DoesNotContain("Button_Done", dumps[1]);
         Assert.Contains("Type=\"Label\" Label=\"Exit\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
         Assert.Contains("StartMs=\"1000\" EndMs=\"2000\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+
+        // Reopened, the tag is back on the tags line.
+        string open = "click " + Files + "/ContentFile(Clone)/LineOfFileList\n";
+        output = Run(data, "wait 2\nclick " + Row + "/Button\nwait 4\n" + open + open + "wait 2\ndump Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/tagsLine\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        Assert.Contains("TagMarker(Clone)", output.Split("--- end of dump")[0]);
     }
 
     [Fact]
