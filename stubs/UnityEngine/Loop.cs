@@ -74,6 +74,7 @@ namespace UnityEngine
                 case "type": { var (p, text) = PathAndText(rest); var f = Target(p)?.GetComponent<InputField>(); if (f == null) break; f.text = text; f.onEndEdit.Invoke(f.text); break; }
                 case "select": { var (p, n) = PathAndText(rest); var d = Target(p)?.GetComponent<Dropdown>(); if (d != null) d.value = int.Parse(n); break; }
                 case "drag": Drag(rest); break;
+                case "hover": Hover(rest); break;
                 case "key": Input.sKeys.UnionWith(Keys(rest)); break;
                 case "hold": Input.sHeld.UnionWith(Keys(rest)); break;
                 case "release": Input.sHeld.Clear(); break;
@@ -141,6 +142,18 @@ namespace UnityEngine
             EventSystem.Execute<IPointerUpHandler>(pressed ?? go, h => h.OnPointerUp(e));
             EventSystem.Execute<IPointerClickHandler>(go, h => h.OnPointerClick(e));
             if (go.mComponents.OfType<Selectable>().Any()) EventSystem.current.SetSelectedGameObject(go);
+        }
+
+        static GameObject sHovered;
+        /// <summary>The pointer leaves the object that it was over and rests on the centre of this one.</summary>
+        static void Hover(string path)
+        {
+            var go = Target(path);
+            if (go == null) return;
+            var e = new PointerEventData(EventSystem.current) { position = Center(go) };
+            if (sHovered != null) EventSystem.Execute<IPointerExitHandler>(sHovered, h => h.OnPointerExit(e));
+            Input.sMouse = e.position;
+            EventSystem.Execute<IPointerEnterHandler>(sHovered = go, h => h.OnPointerEnter(e));
         }
 
         static void Drag(string rest)

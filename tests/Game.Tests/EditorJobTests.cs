@@ -195,6 +195,16 @@ public class EditorJobTests : IDisposable
     }
 
     [Fact]
+    public void AToolbarButtonsTooltipShowsWhileThePointerRestsOnIt()
+    {
+        string output = Run(NewData(), "wait 2\nclick " + Projects + "/BarreDown/Button_CANCEL\nhover Canvas/ToolbarTop/Button_Text\nwait 0.5\ndump Canvas/Tooltips\n" +
+            "hover Canvas/BareTop\nwait 0.5\ndump Canvas/Tooltips\nquit\n");
+        NoException(output);
+        Assert.Contains("[Text \"Ajouter un texte\"]", Dumps(output)[0]);
+        Assert.DoesNotContain("Text", Dumps(output)[1]);
+    }
+
+    [Fact]
     public void HelpAndTheLogsFolderOpenAndQuitAsksFirst()
     {
         string output = Run(NewData(), "wait 2\nclick " + Projects + "/BarreDown/Button_CANCEL\nclick Canvas/BareTop/bt_help\n" +
