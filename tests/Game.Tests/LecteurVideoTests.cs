@@ -53,4 +53,15 @@ public class MainDebugTests
         string output = TestEnv.RunHost("debug MAIN", "127.0.0.1:1/none", "wait 1\ngui Load new AV in UI\nwait 2\ngui Play\nwait 1\ngui\nquit\n", home: home);
         Assert.Contains("[GUI \"Lecteur: not null  -  Playing", output);
     }
+
+    [Fact]
+    public void TheDebugSceneOfTestShowsTheLogsInTheLogViewer()
+    {
+        string output = TestEnv.RunHost("debug Test", "127.0.0.1:1/none", "wait 1\ngui LogManager\nwait 1\ngui Add Log\nwait 1\ndump Canvas_LogManager\n" +
+            "click Canvas_LogManager/LogManager(Clone)/Button_Quit\nwait 1\ndump Canvas_LogManager\nquit\n");
+        var dumps = output.Split("--- end of dump");
+        Assert.Contains("[Text \"mon log ", dumps[0]);
+        Assert.Contains("[Text \"ma Cat\"]", dumps[0]);
+        Assert.DoesNotContain("ItemLog", dumps[1]);
+    }
 }
