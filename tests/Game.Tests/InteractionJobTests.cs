@@ -86,4 +86,18 @@ public class InteractionJobTests : System.IDisposable
         Assert.Matches("<CLIP itemType=\"PonctualCible\"[^>]* mQuestion=\"Sort them\"[^>]* CountZones=\"1\" CountCibles=\"1\"", seq);
         Assert.Matches("<CIBLE id=\"[-0-9a-f]+\" label=\"Cat\"", seq);
     }
+
+    [Fact]
+    public void ACategoryIsAddedAndASecondOfTheSameNameRefused()
+    {
+        string data = NewData(), list = "Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Categories/Scroll View/Viewport/Content/Layout";
+        string add = "wait 1\ntype " + DialogField + " Fire\nclick " + Dialog + "/Down/Button_OK\nwait 1\n";
+        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Categorie\nwait 1\nclick " + list + "/CategorieItem_Add(Clone)/Button_Add\n" + add +
+            "dump " + list + "\nclick " + list + "/CategorieItem_Add(Clone)#2/Button_Add\n" + add + "dump Canvas/DialogBox\nkey LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        var dumps = output.Split("--- end of dump");
+        Assert.Contains("[Text \"Fire\"]", dumps[0]);
+        Assert.Contains("[Text \"Une categorie de ce nom existe deja.\"]", dumps[1]);
+        Assert.Matches("<CATEGORIES Count=\"1\">\\s*<CATEGORIE mLabel=\"Fire\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+    }
 }
