@@ -13,10 +13,7 @@ public class ExportJobTests : System.IDisposable
     internal const string ExportRow = "Canvas/WindowExport/Root/Window/Part2/Scroll View/Viewport/Content/ExportItem(Clone)";
 
     /// <summary>A sequence with the test video at 30 s and a text at 0 s, saved.</summary>
-    internal static string VideoAndText() => NewProject + NewSequence + "click " + FE + "/HorizontalLayout/Part2/VerticalLayout/Buttons/Button_Importer\nwait 1\n" +
-        "type Canvas/FileBrowserManager(Clone)/FileBrowser_Open/InputFieldPath " + PlayerJobTests.MakeVideo(3) + "\nwait 5\n" +
-        "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 650 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 650 360\nwait 1\n" +
-        "click Canvas/ToolbarTop/Button_Text\nwait 1\nkey LeftControl+S\nwait 1\n";
+    internal static string VideoAndText() => NewProject + NewSequence + TimelineJobTests.DropVideo() + "click Canvas/ToolbarTop/Button_Text\nwait 1\nkey LeftControl+S\nwait 1\n";
     internal const string Export = "key LeftControl+E\nwait 2\nclick " + ExportRow + "/Line/Part_Export/Button_EXPORT\nwait 20\n";
 
     static double Duration(string mp4)

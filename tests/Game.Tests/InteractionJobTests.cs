@@ -19,7 +19,7 @@ public class InteractionJobTests : System.IDisposable
             "type " + choice + "#1/InputField Paris\nclick " + choice + "#1/Check_vrai/Toggle\nclick " + choice + "#2/Button_Add\nwait 1\ntype " + choice + "#2/InputField Lyon\n" +
             "click " + choice + "#3/Button_Delete\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
-        string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
+        string seq = SavedSequence(data);
         Assert.Contains("mQuestion=\"Capital?\" mCategorie=\"\" mCategorieID=\"\" mAutorizeUserAbord=\"True\" mMinimalResponsesCount=\"1\" mMaximalResponsesCount=\"2\" Count=\"2\">", seq);
         Assert.Contains("<REPONSE label=\"Paris\" isTrue=\"True\" />\n        <REPONSE label=\"Lyon\" isTrue=\"False\" />", seq.Replace("\r", ""));
     }
@@ -50,8 +50,8 @@ public class InteractionJobTests : System.IDisposable
         var dumps = output.Split("--- end of dump");
         Assert.Contains("Button_Done", dumps[0]);
         Assert.DoesNotContain("Button_Done", dumps[1]);
-        Assert.Contains("Type=\"Label\" Label=\"Exit\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
-        Assert.Contains("StartMs=\"1000\" EndMs=\"2000\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+        Assert.Contains("Type=\"Label\" Label=\"Exit\"", SavedSequence(data));
+        Assert.Contains("StartMs=\"1000\" EndMs=\"2000\"", SavedSequence(data));
 
         // Reopened, the tag is back on the tags line.
         string open = "click " + Files + "/ContentFile(Clone)/LineOfFileList\n";
@@ -69,7 +69,7 @@ public class InteractionJobTests : System.IDisposable
         Assert.DoesNotContain("[Exception]", output);
         Assert.Contains("Line_Pause(Clone)", output.Split("--- end of dump")[0]);
         Assert.DoesNotContain("Toggle", output.Split("--- end of dump")[0]);
-        string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
+        string seq = SavedSequence(data);
         Assert.Matches("<CLIP itemType=\"PonctualSaut\"[^>]* mMarqueurDest=\"1\"", seq);
         Assert.Matches("<CLIP itemType=\"PonctualPause\"[^>]* mClicToPlay=\"False\"", seq);
     }
@@ -82,7 +82,7 @@ public class InteractionJobTests : System.IDisposable
             "click " + c + "/LineC/Left/LineA/Button_AddZone\nwait 1\nclick " + c + "/LineC/Left/LineB/Button_AddCible\nwait 1\n" +
             "type " + c + "/LineC/Left/Scroll View/Viewport/Content/#1/inputField Cat\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
-        string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
+        string seq = SavedSequence(data);
         Assert.Matches("<CLIP itemType=\"PonctualCible\"[^>]* mQuestion=\"Sort them\"[^>]* CountZones=\"1\" CountCibles=\"1\"", seq);
         Assert.Matches("<CIBLE id=\"[-0-9a-f]+\" label=\"Cat\"", seq);
     }
@@ -98,6 +98,6 @@ public class InteractionJobTests : System.IDisposable
         var dumps = output.Split("--- end of dump");
         Assert.Contains("[Text \"Fire\"]", dumps[0]);
         Assert.Contains("[Text \"Une categorie de ce nom existe deja.\"]", dumps[1]);
-        Assert.Matches("<CATEGORIES Count=\"1\">\\s*<CATEGORIE mLabel=\"Fire\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+        Assert.Matches("<CATEGORIES Count=\"1\">\\s*<CATEGORIE mLabel=\"Fire\"", SavedSequence(data));
     }
 }

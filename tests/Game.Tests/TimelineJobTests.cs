@@ -13,16 +13,18 @@ public class TimelineJobTests : System.IDisposable
     internal const string Clip = Line0 + "/LineElements/Right/TimelineFlyingVideoItem(Clone)";
     internal const string SaveAs = "click Canvas/ToolbarTimeline_OLD/Button_SaveAs\nwait 1\ntype " + DialogField + " {0}\nclick " + Dialog + "/Down/Button_OK\nwait 1\n";
 
-    /// <summary>Imports the test video and drops it at 30 s on the first line; the list's two rows (the video and the sequence) come in no set order.</summary>
-    internal static string DropVideo() => "click " + FE + "/HorizontalLayout/Part2/VerticalLayout/Buttons/Button_Importer\nwait 1\n" +
-        "type Canvas/FileBrowserManager(Clone)/FileBrowser_Open/InputFieldPath " + PlayerJobTests.MakeVideo(3) + "\nwait 5\n" +
-        "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 650 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 650 360\nwait 1\n";
+    /// <summary>Drags the media bin's two rows (the video and the sequence) to x on the first line: they come in no set order, and the sequence's row drops nothing.</summary>
+    static string Drop(int x) => "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList " + x + " 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList " + x + " 360\n";
+
+    /// <summary>Imports the test video and drops it at x on the first line, by default at 30 s.</summary>
+    internal static string DropVideo(int x = 650) => "click " + FE + "/HorizontalLayout/Part2/VerticalLayout/Buttons/Button_Importer\nwait 1\n" +
+        "type Canvas/FileBrowserManager(Clone)/FileBrowser_Open/InputFieldPath " + PlayerJobTests.MakeVideo(3) + "\nwait 5\n" + Drop(x) + "wait 1\n";
 
     /// <summary>Drops the video a second time, at 60 s on the first line.</summary>
-    const string At60 = "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 660 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 660 360\nwait 1\n";
+    static readonly string At60 = Drop(660) + "wait 1\n";
 
-    static string Clips(string seq) => string.Join(",", Directory.GetFiles(Path.GetDirectoryName(seq), Path.GetFileName(seq)).Select(File.ReadAllText)
-        .SelectMany(s => System.Text.RegularExpressions.Regex.Matches(s, "<CLIP itemType=\"(\\w+)\"[^>]* startMS=\"(\\d+)\"").Select(m => m.Groups[1].Value + "@" + m.Groups[2].Value)));
+    static string Clips(string seq) => string.Join(",", System.Text.RegularExpressions.Regex.Matches(seq, "<CLIP itemType=\"(\\w+)\"[^>]* startMS=\"(\\d+)\"")
+        .Select(m => m.Groups[1].Value + "@" + m.Groups[2].Value));
 
     [Fact]
     public void AVideoIsDroppedMovedUndoneRedoneSavedAndReopened()
@@ -39,9 +41,9 @@ public class TimelineJobTests : System.IDisposable
         Assert.Contains("MediaPlayerForVideo 0", dumps[2]);
         Assert.Contains("Piste_0", dumps[2]);
         string chutier = Chutier(data);
-        Assert.Equal("Video@30000", Clips(chutier + "/Undone.seq"));
-        Assert.Equal("Video@120000", Clips(chutier + "/Redone.seq"));
-        Assert.Equal("Video@120000", Clips(chutier + "/SequenceFile_*.seq"));
+        Assert.Equal("Video@30000", Clips(File.ReadAllText(chutier + "/Undone.seq")));
+        Assert.Equal("Video@120000", Clips(File.ReadAllText(chutier + "/Redone.seq")));
+        Assert.Equal("Video@120000", Clips(File.ReadAllText(Directory.GetFiles(chutier, "SequenceFile_*.seq").Single())));
 
         foreach (var f in Directory.GetFiles(chutier, "*.seq").Where(f => !f.EndsWith("Undone.seq"))) File.Delete(f);
         string open = "click " + Files + "/ContentFile(Clone)#{0}/LineOfFileList\nclick " + Files + "/ContentFile(Clone)#{0}/LineOfFileList\nwait 2\n";
@@ -57,7 +59,7 @@ public class TimelineJobTests : System.IDisposable
             "click " + Line0 + "/LineElements/Left/Content/BoxVisu\nclick " + Line0 + "/LineElements/Left/Content/BoxSound\nwait 1\nkey LeftControl+S\nwait 1\n" +
             "click Canvas/ToolbarTimeline/Button_Next\nclick Canvas/ToolbarTimeline/Button_Prev\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
-        string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
+        string seq = SavedSequence(data);
         Assert.Contains("videoLinesCount=\"4\"", seq);
         Assert.Contains("<VIDEO_LINE mIsVisualisationActive=\"False\" mIsAudioActive=\"False\"", seq);
         foreach (var type in new[] { "TextZone", "Shape", "Bouton", "PonctualCible", "PonctualQuizz", "PonctualSondage", "PonctualPause", "PonctualSaut" })
@@ -79,7 +81,7 @@ public class TimelineJobTests : System.IDisposable
         Assert.DoesNotContain("TimelineFlyingVideoItem", dumps[1]);
         Assert.Contains("TimelineFlyingVideoItem", dumps[2]);
         Assert.DoesNotContain("TimelineFlyingVideoItem", dumps[3]);
-        Assert.Equal("Video@30000", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+        Assert.Equal("Video@30000", Clips(SavedSequence(data)));
     }
 
     [Fact]
@@ -88,7 +90,7 @@ public class TimelineJobTests : System.IDisposable
         // Zoomed in, the ruler shows about 647 ms a pixel: x 641 is 0.6 s.
         string data = NewData(), ruler = "Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine";
         string output = Run(data, NewProject + NewSequence + "drag " + ruler + "/zoomLine/LineElements/Right 600 360\nwait 1\ndump " + ruler + "/LineElements/Right\n" +
-            DropVideo().Replace(" 650 360", " 641 360") + "drag " + Clip + "/HandRight 630 360\nwait 1\n" +
+            DropVideo(641) + "drag " + Clip + "/HandRight 630 360\nwait 1\n" +
             "click Canvas/ToolbarTimeline/Button_Duplicate\ndrag " + Clip + " 700 360\nwait 1\nkey LeftControl+S\nwait 1\n" +
             "click " + ruler + "/LineElements/Right 641.5 360\nwait 1\ndump " + ruler + "/LineElements/Left\nkey Space\nwait 1.5\nkey Space\nwait 1\ndump " + ruler + "/LineElements/Left\n" +
             "key LeftShift+Space\nwait 1\ndump Canvas/PlaceForMaximisedSequence\nkey Escape\nwait 1\ndump Canvas/PlaceForMaximisedSequence\nquit\n");
@@ -100,7 +102,7 @@ public class TimelineJobTests : System.IDisposable
         Assert.DoesNotContain("[Text \"00:00.97\"]", dumps[2]);
         Assert.Contains("VideoReader", dumps[3]);
         Assert.DoesNotContain("VideoReader", dumps[4]);
-        string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
+        string seq = SavedSequence(data);
         // Trimmed to the minimum of 1000 ms, and copied with its trim.
         Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(seq, "<CLIP itemType=\"Video\"[^>]* localStartMS=\"0\" localLenMS=\"1000[.0-9]*\"").Count);
     }
@@ -122,7 +124,7 @@ public class TimelineJobTests : System.IDisposable
         Assert.Contains("[Text \"00:20.00\"]", dumps[2]);
         Assert.Contains("Marker(Clone)", dumps[3]);
         // It snaps onto the end of the clip (30 s to 33 s).
-        Assert.Contains("<MARKER mStartMs=\"33000\"", File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+        Assert.Contains("<MARKER mStartMs=\"33000\"", SavedSequence(data));
     }
 
     [Fact]
@@ -135,7 +137,7 @@ public class TimelineJobTests : System.IDisposable
         var dumps = output.Split("--- end of dump");
         Assert.Contains("[Text \"Piste 2\"]", dumps[0]);
         Assert.DoesNotContain("VideoLine 1", dumps[1]);
-        string seq = File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
+        string seq = SavedSequence(data);
         Assert.Contains("videoLinesCount=\"1\"", seq);
         Assert.Contains("volume=\"0.25\"", seq);
     }
@@ -144,10 +146,9 @@ public class TimelineJobTests : System.IDisposable
     public void ADropWithShiftSnapsOntoTheEndOfTheClipBefore()
     {
         string data = NewData();
-        string again = "drag " + Files + "/ContentFile(Clone)#1/LineOfFileList 652 360\ndrag " + Files + "/ContentFile(Clone)#2/LineOfFileList 652 360\n";
-        string output = Run(data, NewProject + NewSequence + DropVideo() + "hold LeftShift\n" + again + "release\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
+        string output = Run(data, NewProject + NewSequence + DropVideo() + "hold LeftShift\n" + Drop(652) + "release\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
-        Assert.Equal("Video@30000,Video@33000", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+        Assert.Equal("Video@30000,Video@33000", Clips(SavedSequence(data)));
     }
 
     [Fact]
@@ -156,7 +157,7 @@ public class TimelineJobTests : System.IDisposable
         string data = NewData();
         string output = Run(data, NewProject + NewSequence + DropVideo() + At60 + "hold LeftControl\ndrag " + Clip + "#2 661.5 360\nrelease\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
-        Assert.Equal("Video@30000,Video@33000", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+        Assert.Equal("Video@30000,Video@33000", Clips(SavedSequence(data)));
     }
 
     [Fact]
@@ -166,7 +167,7 @@ public class TimelineJobTests : System.IDisposable
         string output = Run(data, NewProject + NewSequence + DropVideo() + At60 + "click " + Clip + "#1\nwait 1\nhold LeftAlt\nclick " + Clip + "#2\nrelease\nwait 1\n" +
             "drag " + Clip + "#1 652.5 360\nwait 1\nkey LeftControl+D\nwait 1\nkey Delete\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
-        Assert.Equal("Video@37500,Video@67500", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+        Assert.Equal("Video@37500,Video@67500", Clips(SavedSequence(data)));
     }
 
     [Fact]
@@ -175,6 +176,6 @@ public class TimelineJobTests : System.IDisposable
         string data = NewData();
         string output = Run(data, NewProject + NewSequence + DropVideo() + At60 + "click Canvas/ToolbarTimeline/Button_MovePiste\ndrag " + Clip + "#1 652.5 360\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
-        Assert.Equal("Video@37500,Video@67500", Clips(Directory.GetFiles(Chutier(data), "*.seq").Single()));
+        Assert.Equal("Video@37500,Video@67500", Clips(SavedSequence(data)));
     }
 }
