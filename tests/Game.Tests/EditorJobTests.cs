@@ -209,7 +209,8 @@ public class EditorJobTests : IDisposable
     [Fact]
     public void HelpAndTheLogsFolderOpenAndQuitAsksFirst()
     {
-        string output = Run(NewData(), "wait 2\nclick " + Projects + "/BarreDown/Button_CANCEL\nclick Canvas/BareTop/bt_help\n" +
+        string data = NewData();
+        string output = Run(data, "wait 2\nclick " + Projects + "/BarreDown/Button_CANCEL\nclick Canvas/BareTop/bt_help\n" +
             "click Canvas/BareTop/MenuItemList/BarreTop_ItemMenu_Aide\nwait 1\nclick " + Menu + "2\nwait 1\n" +
             "click Canvas/BareTop/bt_close\nwait 1\ndump Canvas/DialogBox\nclick " + Dialog + "/Down/Button_CANCEL\nwait 1\n" +
             "key LeftControl+Q\nwait 1\nclick " + Dialog + "/Down/Button_OK\nwait 2\ndump Canvas/BareTop\n");
@@ -219,6 +220,10 @@ public class EditorJobTests : IDisposable
         Assert.Equal(2, dumps.Length);
         Assert.Contains("OpenURL " + MimeVex.Settings.UrlForHelpEditeur, output);
         Assert.Contains("Done Action: OpenLogsFolder", output);
+        // The run's log file, under the settings' data folder, holds its lines.
+        string log = Directory.GetFiles(MimeVex.Settings.DataPath + "/Logs", "LogCustomMimevexEditeur_*.txt")
+            .Select(File.ReadAllText).Single(t => t.Contains("LogCustom create on " + data));
+        Assert.Contains("[Log]", log.Split('\n').Single(l => l.EndsWith("Done Action: OpenLogsFolder")));
     }
 
     [Fact]
