@@ -9,6 +9,7 @@ public class InteractionJobTests : System.IDisposable
     public void Dispose() => new EditorJobTests().Dispose();
 
     const string Panel = "Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Options/Scroll View/Viewport/Content/";
+    const string Categories = "Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Categories/Scroll View/Viewport/Content/Layout";
 
     [Fact]
     public void AQuizzsQuestionOptionsAndAnswersAreEditedAndSaved()
@@ -22,6 +23,23 @@ public class InteractionJobTests : System.IDisposable
         string seq = SavedSequence(data);
         Assert.Contains("mQuestion=\"Capital?\" mCategorie=\"\" mCategorieID=\"\" mAutorizeUserAbord=\"True\" mMinimalResponsesCount=\"1\" mMaximalResponsesCount=\"2\" Count=\"2\">", seq);
         Assert.Contains("<REPONSE label=\"Paris\" isTrue=\"True\" />\n        <REPONSE label=\"Lyon\" isTrue=\"False\" />", seq.Replace("\r", ""));
+    }
+
+    [Fact]
+    public void ASondageGetsItsCategoryQuestionOptionsAndAnswers()
+    {
+        string data = NewData(), q = Panel + "Line_Sondage(Clone)", choice = q + "/LineC/Quizz_line_choix/Scroll View/Viewport/Content/line_sondage_choix(Clone)";
+        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Categorie\nwait 1\nclick " + Categories + "/CategorieItem_Add(Clone)/Button_Add\n" +
+            "wait 1\ntype " + DialogField + " Fire\nclick " + Dialog + "/Down/Button_OK\nwait 1\nclick Canvas/ToolbarTop/Button_Sondage\nwait 1\n" +
+            "select " + q + "/LineA/line_categorie/Dropdown 1\ntype " + q + "/LineA/line_question/InputField Favourite?\nclick " + q + "/LineB/Options/line_autorizeAbord/Toggle\n" +
+            "type " + q + "/LineB/Options/line_minimalResponse/InputField 3\ntype " + q + "/LineB/Options/line_maximalResponse/InputField 2\n" +
+            "type " + choice + "#1/InputField Red\nclick " + choice + "#2/Button_Add\nwait 1\ntype " + choice + "#3/InputField Blue\nclick " + choice + "#1/Button_Delete\nwait 1\n" +
+            "key LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        string seq = SavedSequence(data);
+        // A maximum below the minimum comes back to the minimum.
+        Assert.Matches("mQuestion=\"Favourite\\?\" mCategorie=\"Fire\" mCategorieID=\"[-0-9a-f]+\" mAutorizeUserAbord=\"True\" mMinimalResponsesCount=\"3\" mMaximalResponsesCount=\"3\" Count=\"2\">", seq);
+        Assert.Contains("<REPONSE label=\"\" />\n        <REPONSE label=\"Blue\" />", seq.Replace("\r", ""));
     }
 
     [Fact]
@@ -90,7 +108,7 @@ public class InteractionJobTests : System.IDisposable
     [Fact]
     public void ACategoryIsAddedAndASecondOfTheSameNameRefused()
     {
-        string data = NewData(), list = "Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Categories/Scroll View/Viewport/Content/Layout";
+        string data = NewData(), list = Categories;
         string add = "wait 1\ntype " + DialogField + " Fire\nclick " + Dialog + "/Down/Button_OK\nwait 1\n";
         string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Categorie\nwait 1\nclick " + list + "/CategorieItem_Add(Clone)/Button_Add\n" + add +
             "dump " + list + "\nclick " + list + "/CategorieItem_Add(Clone)#2/Button_Add\n" + add + "dump Canvas/DialogBox\nkey LeftControl+S\nwait 1\nquit\n");

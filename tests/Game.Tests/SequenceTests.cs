@@ -75,6 +75,22 @@ public class SequenceTests
     }
 
     [Fact]
+    public void ASondageComesBackFromBothFormats()
+    {
+        var s = new Interaction_Sondage(800f, null) { mQuestionString = "Favourite?", mCategorie = "Fire", mCategorieID = "f1", mAutorizeUserAbord = true, mMinimalResponsesCount = 2 };
+        s.AddReponse().label = "Red";
+        s.AddReponse().label = "Blue";
+        var fromXml = new Interaction_Sondage(FromXml(ToXml(w => { w.WriteStartElement("INTERACTION"); s.WriteSequence(w); w.WriteEndElement(); })), null);
+        var fromFvo = new Interaction_Sondage(ToStream(s.WriteSequence));
+
+        foreach (var r in new[] { fromXml, fromFvo })
+        {
+            Assert.Equal(Fields(s), Fields(r));
+            Assert.Equal(new[] { "Red", "Blue" }, r.mReponsesList.Select(x => x.label));
+        }
+    }
+
+    [Fact]
     public void AnInteractionOfNoKindAndAJumpWithNoDestinationComeBackFromTheFvo()
     {
         var no = new Interaction_No(500f, null) { mAutoLaunchContent = true };
