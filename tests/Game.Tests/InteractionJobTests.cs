@@ -78,6 +78,27 @@ public class InteractionJobTests : System.IDisposable
         Assert.Contains("TagMarker(Clone)", output.Split("--- end of dump")[0]);
     }
 
+    [Theory]
+    [InlineData("SingleChoise", "ChoixSimple", "QuestionChoixSimple")]
+    [InlineData("MultiChoise", "ChoixMultiple", "QuestionChoixMultiples")]
+    public void AnOldChoiceTagIsRefusedWithoutItsLabelOrWithABadActionThenSaved(string button, string window, string type)
+    {
+        string data = NewData(), w = "Canvas/Windows/WindowEditTag" + window + "/Window/VerticalLayout/";
+        string label = w + "Part1/HorizontalLayout/Part1_etape1/VertivalLayout/Part2/Text Label/Field_Text/Foreground/InputField";
+        string action = w + "Part1/HorizontalLayout/Part3_etape3/VertivalLayout/Part2/Action On All Correct/InputField_Time/Foreground/InputField";
+        string done = "click " + w + "Part3/HorizontalLayout/Button_Done\nwait 1\ndump Canvas/Windows/WindowEditTag" + window + "\n";
+        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTags/Button_" + button + "\nwait 1\n" +
+            "click Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuSequence/Root/Image/VideoReader/VideoBackground/VideoBackgroundGoodSize/Video/RootTags/#1/TagIcones/Edit\nwait 1\n" +
+            done + "type " + label + " Colour\ntype " + action + " zz\n" + done + "type " + action + " 00:05.00\n" +
+            "type " + w + "Part2/HorizontalLayout/Part1_etape4/VertivalLayout/Part2/Statements/Field_Text/Foreground/InputField Red\n" + done + "key LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        var dumps = output.Split("--- end of dump");
+        Assert.Contains("Button_Done", dumps[0]);
+        Assert.Contains("Button_Done", dumps[1]);
+        Assert.DoesNotContain("Button_Done", dumps[2]);
+        Assert.Matches("Type=\"" + type + "\" Label=\"Colour\" Intro=\"\" Statements=\"Red\"[^>]* ActionOnAllCorrect=\"00:05.00\"", SavedSequence(data));
+    }
+
     [Fact]
     public void AJumpGetsItsDestinationMarkerAndAStandAlonePauseHidesClicToPlay()
     {
