@@ -100,6 +100,23 @@ public class InteractionJobTests : System.IDisposable
     }
 
     [Fact]
+    public void AnOldTargetsTagRefusesTwoTargetsOfOneLabelThenSavesItsZoneAndTargets()
+    {
+        string data = NewData(), w = "Canvas/Windows/WindowEditTagCiblesOnVideo/Window/VerticalLayout/", step4 = w + "Part2/HorizontalLayout/Part1_etape4/VertivalLayout/Part2/";
+        string done = "click " + w + "Part3/HorizontalLayout/Button_Done\nwait 1\ndump Canvas/Windows\n";
+        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTags/Button_Cibles\nwait 1\n" +
+            "click Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuSequence/Root/Image/VideoReader/VideoBackground/VideoBackgroundGoodSize/Video/RootTags/#1/TagIcones/Edit\nwait 1\n" +
+            "type " + w + "Part1/HorizontalLayout/Part1_etape1/VertivalLayout/Part2/Text Label/Field_Text/Foreground/InputField Sort\n" +
+            "click " + step4 + "Add Zone\nclick " + step4 + "Add Cible\nclick " + step4 + "Add Cible\nwait 1\ntype " + step4 + "Cibles/GridLayout/#1/inputField Cat\n" +
+            "type " + step4 + "Cibles/GridLayout/#2/inputField Cat\n" + done + "type " + step4 + "Cibles/GridLayout/#2/inputField Dog\n" + done + "key LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        var dumps = output.Split("--- end of dump");
+        Assert.Contains("WindowEditTagCiblesOnVideo", dumps[0]);
+        Assert.DoesNotContain("WindowEditTagCiblesOnVideo", dumps[1]);
+        Assert.Contains("Type=\"CiblesOnVideo\" Label=\"Sort\" Intro=\"\" Statements=\"Zones count=1&#xA;Zone 0&#xA;Cibles count=2&#xA;Cible 0&#xA;Cible 1&#xA;Titres count=0\"", SavedSequence(data));
+    }
+
+    [Fact]
     public void AJumpGetsItsDestinationMarkerAndAStandAlonePauseHidesClicToPlay()
     {
         string data = NewData();
