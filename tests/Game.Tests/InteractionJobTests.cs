@@ -149,16 +149,24 @@ public class InteractionJobTests : System.IDisposable
     }
 
     [Fact]
-    public void ACategoryIsAddedAndASecondOfTheSameNameRefused()
+    public void CategoriesAreAddedRenamedAndDeletedTheirBadNamesRefusedAndUndone()
     {
         string data = NewData(), list = Categories;
-        string add = "wait 1\ntype " + DialogField + " Fire\nclick " + Dialog + "/Down/Button_OK\nwait 1\n";
-        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Categorie\nwait 1\nclick " + list + "/CategorieItem_Add(Clone)/Button_Add\n" + add +
-            "dump " + list + "\nclick " + list + "/CategorieItem_Add(Clone)#2/Button_Add\n" + add + "dump Canvas/DialogBox\nkey LeftControl+S\nwait 1\nquit\n");
+        string Name(string button, string name) => "click " + list + button + "\nwait 1\ntype " + DialogField + " " + name + "\nclick " + Dialog + "/Down/Button_OK\nwait 1\n";
+        string Add(int n, string name) => Name("/CategorieItem_Add(Clone)#" + n + "/Button_Add", name);
+        string Edit(string name) => Name("/CategorieItem(Clone)#1/Button_Edit", name);
+        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Categorie\nwait 1\n" + Add(1, "Fire") + "dump " + list + "\n" +
+            Add(2, "Fire") + "dump Canvas/DialogBox\nclick " + Dialog + "/Down/Button_OK\nwait 1\n" + Add(1, "Smoke") +
+            Edit("Fire/x") + "dump Canvas/DialogBox\nclick " + Dialog + "/Down/Button_OK\nwait 1\n" + Edit("Flood") +
+            "click " + list + "/CategorieItem(Clone)#2/Button_Supp\nwait 1\nkey LeftControl+S\nwait 1\nkey LeftControl+Z\nwait 1\ndump " + list + "\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
         var dumps = output.Split("--- end of dump");
         Assert.Contains("[Text \"Fire\"]", dumps[0]);
         Assert.Contains("[Text \"Une categorie de ce nom existe deja.\"]", dumps[1]);
-        Assert.Matches("<CATEGORIES Count=\"1\">\\s*<CATEGORIE mLabel=\"Fire\"", SavedSequence(data));
+        Assert.Contains("[Text \"Ce nom de categorie n'est pas valide.\"]", dumps[2]);
+        // The child is back on undo.
+        Assert.Contains("[Text \"Flood\"]", dumps[3]);
+        Assert.Contains("[Text \"Smoke\"]", dumps[3]);
+        Assert.Matches("<CATEGORIES Count=\"1\">\\s*<CATEGORIE mLabel=\"Flood\" mID=\"[-0-9a-f]+\" Count=\"0\" />", SavedSequence(data));
     }
 }
