@@ -149,6 +149,8 @@ namespace UnityEngine
         {
             string key = t.Name + ":" + path;
             if (sCache.TryGetValue(key, out var o) && o) return o;
+            // A prefab asked for as an Object is the one asked for as a GameObject.
+            if (t == typeof(Object) && sCache.TryGetValue("GameObject:" + path, out o) && o) return o;
             string file = Directory.Exists(Path.GetDirectoryName(Path.Combine(Folder, path)) ?? Folder)
                 ? Directory.GetFiles(Path.GetDirectoryName(Path.Combine(Folder, path)), Path.GetFileName(path) + ".*").FirstOrDefault() : null;
             if (t == typeof(TextAsset) || (t == typeof(Object) && file != null && !IsImage(file)))
@@ -162,6 +164,7 @@ namespace UnityEngine
             else if (t == typeof(Material)) o = new Material((Shader)null) { name = Path.GetFileName(path) };
             else o = new GameObject(Path.GetFileName(path), true) { mPlaceholder = true };
             sCache[key] = o;
+            if (o is GameObject) sCache["GameObject:" + path] = o;
             return o;
         }
         static bool IsImage(string f) => f.EndsWith(".png", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase);

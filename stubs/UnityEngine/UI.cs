@@ -12,7 +12,9 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public virtual Material material { get; set; }
+        Material mMaterial;
+        /// <summary>A graphic with no material of its own draws with the default one, as in Unity.</summary>
+        public virtual Material material { get => mMaterial ??= new Material((Shader)null); set => mMaterial = value; }
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => (RectTransform)transform;
         public virtual void SetVerticesDirty() { }

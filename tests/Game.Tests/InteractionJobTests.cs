@@ -43,6 +43,20 @@ public class InteractionJobTests : System.IDisposable
     }
 
     [Fact]
+    public void ATextsColourIsPickedInTheColourPickerAndSaved()
+    {
+        string data = NewData(), picker = "Canvas/vc3ColourPicker(Clone)";
+        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Text\nwait 1\nclick " + Panel + "Line_base(Clone)/Left/Outil_Texte/TextField/Butons/Button_Color\nwait 1\n" +
+            "dump " + picker + "\ntype " + picker + "/InputRed 0\nclick " + picker + "/OkButton\nwait 1\ndump " + picker + "\nkey LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        var dumps = output.Split("--- end of dump");
+        // The picker opens on the text's white, and closes on OK.
+        Assert.Contains("InputHex [InputField \"FFFFFF\"]", dumps[0]);
+        Assert.DoesNotContain("OkButton", dumps[1]);
+        Assert.Contains("ColorText=\"0;1;1;1\"", SavedSequence(data));
+    }
+
+    [Fact]
     public void AClipGetsAPauseWhoseFlagsAreSavedAndUndone()
     {
         string data = NewData(), i = Panel + "Line_base(Clone)/Right/Interactivitee";
