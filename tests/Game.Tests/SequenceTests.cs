@@ -103,6 +103,50 @@ public class SequenceTests
     }
 
     [Fact]
+    public void APauseAndAJumpComeBackFromTheSeqAndAPauseOfAnOldFileKeepsItsClicToPlay()
+    {
+        var pause = new Interaction_Pause(1000f, null) { mClicToPlay = true };
+        var saut = new Interaction_Saut(2000f, null) { mMarqueurDest = "3" };
+        string Xml(Interaction i) => ToXml(w => { w.WriteStartElement("INTERACTION"); i.WriteSequence(w); w.WriteEndElement(); });
+        float version = DaldeVio.SequenceManager.mCurrentSequenceFileVersion;
+        try
+        {
+            DaldeVio.SequenceManager.mCurrentSequenceFileVersion = Settings.EDITOR_SEQUENCE_FILE_VERSION;
+            Assert.Equal(Fields(pause), Fields(new Interaction_Pause(FromXml(Xml(pause)), null)));
+            Assert.Equal(Fields(saut), Fields(new Interaction_Saut(FromXml(Xml(saut)), null)));
+            // Files before 2.3 had no click-to-play.
+            DaldeVio.SequenceManager.mCurrentSequenceFileVersion = 2.2f;
+            Assert.False(new Interaction_Pause(FromXml(Xml(pause)), null).mClicToPlay);
+        }
+        finally { DaldeVio.SequenceManager.mCurrentSequenceFileVersion = version; }
+    }
+
+    [Fact]
+    public void ACategoryAndItsChildComeBackFromBothFormats()
+    {
+        float version = DaldeVio.SequenceManager.mCurrentSequenceFileVersion;
+        DaldeVio.SequenceManager.mCurrentSequenceFileVersion = Settings.EDITOR_SEQUENCE_FILE_VERSION;
+        CategoriesManager.Clean();
+        var fire = CategoriesManager.AddCategorie(null, "Fire");
+        var smoke = CategoriesManager.AddCategorie(fire, "Smoke");
+        string xml = ToXml(fire.WriteSequence);
+        var ms = ToStream(fire.WriteSequence);
+        try
+        {
+            foreach (Func<Categorie> read in new Func<Categorie>[] { () => new Categorie(FromXml(xml, false), null), () => new Categorie(ms, null) })
+            {
+                CategoriesManager.Clean();
+                var back = read();
+                Assert.Equal((fire.mID, "Fire"), (back.mID, back.mLabel));
+                var child = back.mChilds["Smoke"];
+                Assert.Equal((smoke.mID, back), (child.mID, child.mParent));
+                Assert.Same(child, CategoriesManager.mAllCategoriesByID[smoke.mID]);
+            }
+        }
+        finally { DaldeVio.SequenceManager.mCurrentSequenceFileVersion = version; }
+    }
+
+    [Fact]
     public void TargetsZonesAndTitlesComeBackFromBothFormats()
     {
         var c = new Interaction_Cibles(0f, null);
