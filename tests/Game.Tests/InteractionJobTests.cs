@@ -70,20 +70,25 @@ public class InteractionJobTests : System.IDisposable
     }
 
     [Fact]
-    public void AnOldLabelTagIsAddedAndEditedItsBadTimeRefused()
+    public void AnOldLabelTagIsAddedAndEditedItsBadTimeAndMissingImageRefused()
     {
         string data = NewData(), w = "Canvas/Windows/WindowEditTagSimple/Window/VerticalLayout/Part1/HorizontalLayout/", start = w + "Part2_etape2/VertivalLayout/Part2/Display Time/InputField_TimeStart/Foreground/InputField";
+        string label = w + "Part1_etape1/VertivalLayout/Part2/", png = "Canvas/DialogBox/DialogBox_SelectImage(Clone)/Win/";
         string done = "click " + w + "Part3_etape3/VertivalLayout/Part3/HorizontalLayout/Button_Done\nwait 1\ndump Canvas/Windows/WindowEditTagSimple\n";
+        // Shown as an image, the tag needs one: it is picked among the tag images in the SelectPng dialog.
         string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTags/Button_Simple\nwait 1\n" +
             "click Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuSequence/Root/Image/VideoReader/VideoBackground/VideoBackgroundGoodSize/Video/RootTags/#1/TagIcones/Edit\nwait 1\n" +
-            "type " + w + "Part1_etape1/VertivalLayout/Part2/Text Label/Field_Text/Foreground/InputField Exit\ntype " + start + " zz\n" + done +
-            "type " + start + " 00:01.00\n" + done + "key LeftControl+S\nwait 1\nquit\n");
+            "type " + label + "Text Label/Field_Text/Foreground/InputField Exit\nclick " + label + "Option Label/Toggle_UseImage\n" + done +
+            "type " + start + " zz\nclick " + label + "Option Label/Button_SelectImage\nwait 1\nclick " + png + "Middle/PartSelectPng/Scroll View/Viewport/Content/Layout/DialogBoxSelectFileItemFile(Clone)\n" +
+            "click " + png + "Down/Button_OK\nwait 1\n" + done + "type " + start + " 00:01.00\n" + done + "key LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
         var dumps = output.Split("--- end of dump");
         Assert.Contains("Button_Done", dumps[0]);
-        Assert.DoesNotContain("Button_Done", dumps[1]);
+        Assert.Contains("Button_Done", dumps[1]);
+        Assert.DoesNotContain("Button_Done", dumps[2]);
         Assert.Contains("Type=\"Label\" Label=\"Exit\"", SavedSequence(data));
         Assert.Contains("StartMs=\"1000\" EndMs=\"2000\"", SavedSequence(data));
+        Assert.Contains("UseTextureInsteadLabel=\"True\" TextureFileName=\"blank.png\"", SavedSequence(data));
 
         // Reopened, the tag is back on the tags line.
         string open = "click " + Files + "/ContentFile(Clone)/LineOfFileList\n";
