@@ -156,16 +156,19 @@ public class PlayerJobTests
     }
 
     [Fact]
-    public void TheDebugWindowOpensAndCloses()
+    public void TheDebugWindowAndTheRequestsPanelOpenAndClose()
     {
         var server = TestEnv.StartServer();
         try
         {
-            string debug = "click Canvas/WindowBarre/Root/HorizontalLayer/Right/Button_Debug\nwait 1\ndump Canvas/WindowDebug\n";
-            string output = TestEnv.RunHost("player", server.host, "wait 4\n" + debug + debug + "quit\n");
+            string debug = "click Canvas/WindowBarre/Root/HorizontalLayer/Right/Button_Debug\nwait 1\ndump Canvas/WindowDebug\n", requests = "key LeftControl+Alpha1\nwait 0.5\ngui\n";
+            string output = TestEnv.RunHost("player", server.host, "wait 4\n" + debug + debug + requests + requests + "quit\n");
             var dumps = output.Split("--- end of dump");
             Assert.Contains("CadreOther", dumps[0]);
             Assert.DoesNotContain("CadreOther", dumps[1]);
+            // Ctrl+1 shows the IMGUI panel of the requests made, and hides it again.
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(dumps[2], "\\[GUI \"REQUEST\"\\]"));
+            Assert.Contains("[GUI \"0 ---------------------------------------\"]", dumps[2]);
         }
         finally { server.app.StopAsync().Wait(); }
     }
