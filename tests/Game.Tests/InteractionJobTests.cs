@@ -57,16 +57,23 @@ public class InteractionJobTests : System.IDisposable
     }
 
     [Fact]
-    public void AClipGetsAPauseWhoseFlagsAreSavedAndUndone()
+    public void AClipGetsAnInteractionWhoseFlagsAreSavedAndUndone()
     {
         string data = NewData(), i = Panel + "Line_base(Clone)/Right/Interactivitee";
-        string output = Run(data, NewProject + NewSequence + TimelineJobTests.DropVideo() + "click " + TimelineJobTests.Clip + "\nwait 1\nselect " + i + "/line_interaction/Dropdown 1\nwait 1\n" +
-            "select " + i + "/line_launchOption/Dropdown 1\nclick " + i + "/line_infiniteWakeUp/Toggle\nwait 1\nkey LeftControl+S\nwait 1\nkey LeftControl+Z\nwait 1\n" +
-            string.Format(TimelineJobTests.SaveAs, "Undone") + "quit\n");
+        string flags = "select " + i + "/line_launchOption/Dropdown 1\nclick " + i + "/line_neverDie/Toggle\nclick " + i + "/line_loop/Toggle\nclick " + i + "/line_infiniteWakeUp/Toggle\nwait 1\n";
+        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Text\nwait 1\nselect " + i + "/line_interaction/Dropdown 3\nwait 1\n" + flags +
+            "key LeftControl+S\nwait 1\nkey LeftControl+Z\nwait 1\n" + string.Format(TimelineJobTests.SaveAs, "Undone") + "quit\n");
         Assert.DoesNotContain("[Exception]", output);
-        string interaction = "<INTERACTION InteractionType=\"Pause\" HideClipWhenInteractionActivated=\"False\" InfiniteWakeUp=\"{0}\" AutoLaunchContent=\"True\"";
+        string interaction = "<INTERACTION InteractionType=\"Quizz\" HideClipWhenInteractionActivated=\"True\" InfiniteWakeUp=\"{0}\" AutoLaunchContent=\"True\" LoopVideoDuringUserResponse=\"True\"";
         Assert.Contains(string.Format(interaction, "True"), File.ReadAllText(Directory.GetFiles(Chutier(data), "SequenceFile_*.seq").Single()));
         Assert.Contains(string.Format(interaction, "False"), File.ReadAllText(Path.Combine(Chutier(data), "Undone.seq")));
+
+        // A video clip is never hidden by its interaction, and only a question loops the video.
+        data = NewData();
+        output = Run(data, NewProject + NewSequence + TimelineJobTests.DropVideo() + "click " + TimelineJobTests.Clip + "\nwait 1\nselect " + i + "/line_interaction/Dropdown 1\nwait 1\n" +
+            flags + "key LeftControl+S\nwait 1\nquit\n");
+        Assert.DoesNotContain("[Exception]", output);
+        Assert.Contains("<INTERACTION InteractionType=\"Pause\" HideClipWhenInteractionActivated=\"False\" InfiniteWakeUp=\"True\" AutoLaunchContent=\"True\" LoopVideoDuringUserResponse=\"False\"", SavedSequence(data));
     }
 
     [Fact]
