@@ -48,13 +48,28 @@ namespace MimeVex
 				mTitre.SetSizeHom(end);
 				OnSomethingChange.Invoke(this, false, eTypeChange.TextZoneSize);
 			});
+			// Edits made on the zone itself (its text, its font size buttons, its colour pickers) are reported once made.
+			mTitre.OnTextChange.AddListener((t, s) => Edited(eTypeChange.Text));
+			mTitre.OnFontSizeChange.AddListener((t, v) => Edited(eTypeChange.FontSize));
+			mTitre.OnColorTextChange.AddListener((t, c) => Edited(eTypeChange.Color));
+			mTitre.OnColorBackgroundChange.AddListener((t, c) => Edited(eTypeChange.Color));
 		}
 
+		bool mSetting;
 		void Change(bool notify, eTypeChange type, Action set)
 		{
 			if (notify) OnSomethingChange.Invoke(this, true, type);
+			mSetting = true;
 			set();
+			mSetting = false;
 			if (notify) OnSomethingChange.Invoke(this, false, type);
+		}
+		/// <summary>A change that the zone's own controls made; the ones made through the setters above are reported by them.</summary>
+		void Edited(eTypeChange type)
+		{
+			if (mSetting) return;
+			OnSomethingChange.Invoke(this, true, type);
+			OnSomethingChange.Invoke(this, false, type);
 		}
 
 		public string GetText() { return mTitre.GetText(); }

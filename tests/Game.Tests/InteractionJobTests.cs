@@ -163,7 +163,7 @@ public class InteractionJobTests : System.IDisposable
         // The pointer rests on the zone, and the target's flying copy is dropped there (the placeholders lay nothing out, so the drop point is the zone's).
         string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Cibles\nwait 2\ntype " + c + "/LineA/line_question/TextField/InputField Sort them\n" +
             "click " + c + "/LineC/Left/LineA/Button_AddZone\nwait 1\nclick " + c + "/LineC/Left/LineB/Button_AddCible\nwait 1\n" +
-            "type " + c + "/LineC/Left/Scroll View/Viewport/Content/#1/inputField Cat\nhover " + screen + "RootZones/Zone\ndrag " + c + "/LineC/Left/Scroll View/Viewport/Content/#1 690 410\n" +
+            "type " + c + "/LineC/Left/Scroll View/Viewport/Content/#1/inputField Cat\ntype " + screen + "RootTitres/TitreEditable(Clone)/InputField Animals\nhover " + screen + "RootZones/Zone\ndrag " + c + "/LineC/Left/Scroll View/Viewport/Content/#1 690 410\n" +
             "wait 1\ndump " + screen + "RootQuestions\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.DoesNotContain("[Exception]", output);
         string preview = output.Split("--- end of dump")[0];
@@ -172,6 +172,7 @@ public class InteractionJobTests : System.IDisposable
         string seq = SavedSequence(data);
         Assert.Matches("<CLIP itemType=\"PonctualCible\"[^>]* mQuestion=\"Sort them\"[^>]* CountZones=\"1\" CountCibles=\"1\"", seq);
         Assert.Matches("<ZONE id=\"([-0-9a-f]+)\"[^>]*/>\\s*<CIBLE id=\"[-0-9a-f]+\" label=\"Cat\" mInstanceCount=\"1\" zoneAssociees=\"\\1\"", seq);
+        Assert.Matches("<TITRE id=\"[-0-9a-f]+\" Text=\"Animals\"", seq);
     }
 
     [Fact]
