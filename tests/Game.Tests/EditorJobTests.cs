@@ -184,15 +184,19 @@ public class EditorJobTests : IDisposable
     }
 
     [Fact]
-    public void ASplitterDraggedResizesTheLayoutWhichComesBackAtTheNextStart()
+    public void ASplitterDraggedAndTheLayoutChosenComeBackAtTheNextStart()
     {
         string data = NewData();
         string leftPart() => File.ReadAllLines(Path.Combine(data, "home", "persistent", "PlayerPrefs.txt")).Single(l => l.StartsWith("Layout1_LeftPart\t"));
-        NoException(Run(data, "wait 2\nclick " + Projects + "/BarreDown/Button_CANCEL\nwait 1\ndrag Canvas/Layout1/TopPart/HorizontalLayout/Hand 900 360\nwait 1\nquit\n"));
+        NoException(Run(data, "wait 2\nclick " + Projects + "/BarreDown/Button_CANCEL\nwait 1\ndrag Canvas/Layout1/TopPart/HorizontalLayout/Hand 900 360\nwait 1\n" +
+            "click Canvas/BareTop/MenuItemList/BarreTop_ItemMenu_Affichage\nwait 1\nclick " + Menu + "2\nwait 1\nquit\n"));
         // The splitter's row starts at x 640 on the placeholders' screen: the left part is 260 wide.
         Assert.Equal("Layout1_LeftPart\t260", leftPart());
-        // The start reads it back, and saves it again as it shows the layout.
-        NoException(Run(data, "wait 2\nquit\n"));
+        // The start reads them back, shows the second layout, and saves the size again as it shows the layout.
+        string output = Run(data, "wait 2\nclick " + Projects + "/BarreDown/Button_CANCEL\nwait 1\ndump Canvas/Layout2\ndump Canvas/Layout1\nquit\n");
+        NoException(output);
+        Assert.Contains("Content_Screen", Dumps(output)[0]);
+        Assert.DoesNotContain("Content_Screen", Dumps(output)[1]);
         Assert.Equal("Layout1_LeftPart\t260", leftPart());
     }
 
