@@ -45,21 +45,21 @@ public class WebServiceTests
     }
 
     [Fact]
-    public void ALearnerLogsInToThePlayersMainMenu()
+    public void ALearnerLogsInToThePlayersMainMenuAfterAWrongPasswordSentToTheAnalytics()
     {
         var server = TestEnv.StartServer();
         try
         {
-            string output = TestEnv.RunHost("player", server.host,
-                "wait 4\n" +
-                "type Canvas/WindowLogin/Root/Image/InputFieldUsername learner\n" +
-                "type Canvas/WindowLogin/Root/Image/InputFieldPassword learner-pass\n" +
-                "click Canvas/WindowLogin/Root/Image/ButtonEnter\n" +
-                "wait 2\ndump Canvas/WindowBarre\nquit\n");
+            string login = "type Canvas/WindowLogin/Root/Image/InputFieldUsername learner\ntype Canvas/WindowLogin/Root/Image/InputFieldPassword {0}\nclick Canvas/WindowLogin/Root/Image/ButtonEnter\nwait 2\n";
+            string output = TestEnv.RunHost("player", server.host, "wait 4\n" + string.Format(login, "wrong") + "click Canvas/DialogBox/DialogBox_GenericOk(Clone)/Win/Down/Button_OK\nwait 1\n" +
+                string.Format(login, "learner-pass") + "dump Canvas/WindowBarre\nquit\n");
             string bar = output.Substring(output.LastIndexOf("WindowBarre"));
             Assert.Contains("Button_Logout", bar);
             Assert.DoesNotContain("Button_Settings", bar);
-            Assert.True(File.Exists(Path.Combine(server.data, "collect.log")));
+            // The error logged is sent as an event, and the dialog shown as a screen.
+            string collect = File.ReadAllText(Path.Combine(server.data, "collect.log"));
+            Assert.Contains("t=event&ec=Error&ea=IsStatusOk%20error%3A%20Bad%20login%20or%20password", collect);
+            Assert.Contains("t=appview&dh=DialogBox_Message", collect);
         }
         finally { server.app.StopAsync().Wait(); }
     }
