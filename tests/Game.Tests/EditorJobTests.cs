@@ -37,8 +37,8 @@ public class EditorJobTests : IDisposable
     internal static string Chutier(string data) => Directory.GetDirectories(Path.Combine(data, "Project")).Single() + "/Chutier";
     /// <summary>The text of the project's one saved sequence.</summary>
     internal static string SavedSequence(string data) => File.ReadAllText(Directory.GetFiles(Chutier(data), "*.seq").Single());
-    static string[] Dumps(string output) => output.Split("--- end of dump");
-    static void NoException(string output) => Assert.DoesNotContain("[Exception]", output);
+    internal static string[] Dumps(string output) => output.Split("--- end of dump");
+    internal static void NoException(string output) => Assert.DoesNotContain("[Exception]", output);
 
     [Fact]
     public void TheEditorStartsToTheProjectsWindow()

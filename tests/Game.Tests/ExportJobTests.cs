@@ -29,8 +29,8 @@ public class ExportJobTests : System.IDisposable
     {
         string data = NewData();
         string output = Run(data, VideoAndText() + Export + "dump " + ExportRow + "/Line/Part_Export\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        Assert.Contains("[Text \"ExportFinish\"]", output.Split("--- end of dump")[0]);
+        NoException(output);
+        Assert.Contains("[Text \"ExportFinish\"]", Dumps(output)[0]);
         string export = Directory.GetDirectories(Path.Combine(data, "MimeVexExport")).Single();
         Assert.True(new FileInfo(Path.Combine(export, "desc.fvo")).Length > 0);
         Assert.InRange(Duration(Path.Combine(export, "video.mp4")), 32.9, 33.2);
@@ -49,8 +49,8 @@ public class ExportJobTests : System.IDisposable
             string output = Run(NewData(), "wait 2\n" + LogIn("wrong") + "dump Canvas/DialogBox\nclick " + Dialog + "/Down/Button_OK\n" +
                 "type " + LoginFields + "/InputFieldPassword editor-pass\nclick " + LoginFields + "/ButtonConnecter\nwait 2\ndump Canvas/WindowLoginEditeur\n" +
                 "click Canvas/BareTop/bt_login\nwait 2\nclick Canvas/BareTop/bt_login\nwait 1\ndump Canvas/WindowLoginEditeur\nquit\n", server.host);
-            Assert.DoesNotContain("[Exception]", output);
-            var dumps = output.Split("--- end of dump");
+            NoException(output);
+            var dumps = Dumps(output);
             Assert.Contains("[Text \"Erreur de connexion\"]", dumps[0]);
             Assert.DoesNotContain("ButtonConnecter", dumps[1]);
             Assert.Contains("ButtonConnecter", dumps[2]);
@@ -67,7 +67,7 @@ public class ExportJobTests : System.IDisposable
             string output = Run(NewData(), VideoAndText() + LogIn("editor-pass") + Export +
                 "click " + ExportRow + "/Line/Part_Upload/Button_UPLOAD\nwait 10\ndump " + ExportRow + "/Line/Part_Export\n" +
                 "click " + ExportRow + "/Line/Part_Buttons/ButtonOpenCloud\nclick " + ExportRow + "/Line/Part_Buttons/ButtonOpenFolder\nwait 1\nquit\n", server.host);
-            Assert.DoesNotContain("[Exception]", output);
+            NoException(output);
             Assert.Contains("[Text \"UploadFinish\"]", output);
             string token = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(server.data, "contents.json")))[0]["token"].ToString();
             Assert.Contains("OpenURL http://" + server.host + "/api/login-ok?url=video#" + token, output);
@@ -78,7 +78,7 @@ public class ExportJobTests : System.IDisposable
             string item = "Canvas/WindowsMenuPrincipal/Root/Scroll View/Viewport/Content/ContentLayout/ItemMenu_contenu_1", image = item + "/HorizontalLayout/Left_Media/HorizontalLayout/Left_Image/ImageVideo/Image";
             output = TestEnv.RunHost("player", server.host, "wait 4\ntype Canvas/WindowLogin/Root/Image/InputFieldUsername learner\ntype Canvas/WindowLogin/Root/Image/InputFieldPassword learner-pass\n" +
                 "click Canvas/WindowLogin/Root/Image/ButtonEnter\nwait 3\nclick " + image + "\nwait 3\ndump " + item + "\nclick " + image + "\nwait 4\nclick Canvas/VisuSequence/Root/Image/VideoReader/customTransport/ButtonPlay\nwait 2\ndump Canvas/VisuSequence\nquit\n");
-            var dumps = output.Split("--- end of dump");
+            var dumps = Dumps(output);
             Assert.Contains("[Text \"Fire drill\"]", dumps[0]);
             Assert.Contains("[Text \"100%\"]", dumps[0]);
             Assert.Matches("DurationText \\[Text \"00:3[23]\"\\]", dumps[1]);
@@ -93,7 +93,7 @@ public class ExportJobTests : System.IDisposable
         try
         {
             string output = Run(NewData(), VideoAndText() + LogIn("editor-pass") + "hold LeftControl\nclick Canvas/ToolbarTop/Button_Export\nrelease\nwait 25\nquit\n", server.host);
-            Assert.DoesNotContain("[Exception]", output);
+            NoException(output);
             foreach (var f in new[] { "video.mp4", "desc.fvo" }) Assert.True(File.Exists(Path.Combine(server.data, "mimevexdata", "contenu_1", "French", f)));
         }
         finally { server.app.StopAsync().Wait(); }
@@ -111,7 +111,7 @@ public class ExportJobTests : System.IDisposable
         try
         {
             string output = Run(NewData(), VideoAndText() + LogIn("editor-pass") + Export + "click " + ExportRow + "/Line/Part_Upload/Button_UPLOAD\nwait 3\ndump Canvas/DialogBox\nquit\n", server.host);
-            Assert.Contains("l'export est trop gros", output.Split("--- end of dump")[0]);
+            Assert.Contains("l'export est trop gros", Dumps(output)[0]);
             Assert.Equal("[]", File.ReadAllText(Path.Combine(server.data, "contents.json")));
         }
         finally { server.app.StopAsync().Wait(); }
@@ -126,7 +126,7 @@ public class ExportJobTests : System.IDisposable
             string data = NewData();
             string output = Run(data, NewProject + LogIn("editor-pass") + "click " + FE + "/HorizontalLayout/Part2/VerticalLayout/Buttons/Button_Download\nwait 2\n" +
                 "click Canvas/WindowUploadFile/Root/Window/Part2/Scroll View/Viewport/Content/Item/LineOfFileList/Button\nwait 4\nquit\n", server.host);
-            Assert.DoesNotContain("[Exception]", output);
+            NoException(output);
             Assert.Equal(new FileInfo(Path.Combine(server.data, "chutier", "remote.mp4")).Length, new FileInfo(Path.Combine(Chutier(data), "remote.mp4")).Length);
         }
         finally { server.app.StopAsync().Wait(); }

@@ -9,6 +9,8 @@ public class InteractionJobTests : System.IDisposable
     public void Dispose() => new EditorJobTests().Dispose();
 
     const string Panel = "Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Options/Scroll View/Viewport/Content/";
+    /// <summary>The Edit button of the tag just added, on the sequence's screen.</summary>
+    const string EditTag = "click Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuSequence/Root/Image/VideoReader/VideoBackground/VideoBackgroundGoodSize/Video/RootTags/#1/TagIcones/Edit\nwait 1\n";
     const string Categories = "Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Categories/Scroll View/Viewport/Content/Layout";
 
     [Fact]
@@ -19,7 +21,7 @@ public class InteractionJobTests : System.IDisposable
             "click " + q + "/LineB/Options/line_autorizeAbord/Toggle\ntype " + q + "/LineB/Options/line_maximalResponse/InputField 2\n" +
             "type " + choice + "#1/InputField Paris\nclick " + choice + "#1/Check_vrai/Toggle\nclick " + choice + "#2/Button_Add\nwait 1\ntype " + choice + "#2/InputField Lyon\n" +
             "click " + choice + "#3/Button_Delete\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
+        NoException(output);
         string seq = SavedSequence(data);
         Assert.Contains("mQuestion=\"Capital?\" mCategorie=\"\" mCategorieID=\"\" mAutorizeUserAbord=\"True\" mMinimalResponsesCount=\"1\" mMaximalResponsesCount=\"2\" Count=\"2\">", seq);
         Assert.Contains("<REPONSE label=\"Paris\" isTrue=\"True\" />\n        <REPONSE label=\"Lyon\" isTrue=\"False\" />", seq.Replace("\r", ""));
@@ -35,7 +37,7 @@ public class InteractionJobTests : System.IDisposable
             "type " + q + "/LineB/Options/line_minimalResponse/InputField 3\ntype " + q + "/LineB/Options/line_maximalResponse/InputField 2\n" +
             "type " + choice + "#1/InputField Red\nclick " + choice + "#2/Button_Add\nwait 1\ntype " + choice + "#3/InputField Blue\nclick " + choice + "#1/Button_Delete\nwait 1\n" +
             "key LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
+        NoException(output);
         string seq = SavedSequence(data);
         // A maximum below the minimum comes back to the minimum.
         Assert.Matches("mQuestion=\"Favourite\\?\" mCategorie=\"Fire\" mCategorieID=\"[-0-9a-f]+\" mAutorizeUserAbord=\"True\" mMinimalResponsesCount=\"3\" mMaximalResponsesCount=\"3\" Count=\"2\">", seq);
@@ -48,8 +50,8 @@ public class InteractionJobTests : System.IDisposable
         string data = NewData(), picker = "Canvas/vc3ColourPicker(Clone)";
         string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Text\nwait 1\nclick " + Panel + "Line_base(Clone)/Left/Outil_Texte/TextField/Butons/Button_Color\nwait 1\n" +
             "dump " + picker + "\ntype " + picker + "/InputRed 0\nclick " + picker + "/OkButton\nwait 1\ndump " + picker + "\nkey LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        var dumps = output.Split("--- end of dump");
+        NoException(output);
+        var dumps = Dumps(output);
         // The picker opens on the text's white, and closes on OK.
         Assert.Contains("InputHex [InputField \"FFFFFF\"]", dumps[0]);
         Assert.DoesNotContain("OkButton", dumps[1]);
@@ -63,7 +65,7 @@ public class InteractionJobTests : System.IDisposable
         string flags = "select " + i + "/line_launchOption/Dropdown 1\nclick " + i + "/line_neverDie/Toggle\nclick " + i + "/line_loop/Toggle\nclick " + i + "/line_infiniteWakeUp/Toggle\nwait 1\n";
         string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Text\nwait 1\nselect " + i + "/line_interaction/Dropdown 3\nwait 1\n" + flags +
             "key LeftControl+S\nwait 1\nkey LeftControl+Z\nwait 1\n" + string.Format(TimelineJobTests.SaveAs, "Undone") + "quit\n");
-        Assert.DoesNotContain("[Exception]", output);
+        NoException(output);
         string interaction = "<INTERACTION InteractionType=\"Quizz\" HideClipWhenInteractionActivated=\"True\" InfiniteWakeUp=\"{0}\" AutoLaunchContent=\"True\" LoopVideoDuringUserResponse=\"True\"";
         Assert.Contains(string.Format(interaction, "True"), File.ReadAllText(Directory.GetFiles(Chutier(data), "SequenceFile_*.seq").Single()));
         Assert.Contains(string.Format(interaction, "False"), File.ReadAllText(Path.Combine(Chutier(data), "Undone.seq")));
@@ -72,7 +74,7 @@ public class InteractionJobTests : System.IDisposable
         data = NewData();
         output = Run(data, NewProject + NewSequence + TimelineJobTests.DropVideo() + "click " + TimelineJobTests.Clip + "\nwait 1\nselect " + i + "/line_interaction/Dropdown 1\nwait 1\n" +
             flags + "key LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
+        NoException(output);
         Assert.Contains("<INTERACTION InteractionType=\"Pause\" HideClipWhenInteractionActivated=\"False\" InfiniteWakeUp=\"True\" AutoLaunchContent=\"True\" LoopVideoDuringUserResponse=\"False\"", SavedSequence(data));
     }
 
@@ -84,12 +86,12 @@ public class InteractionJobTests : System.IDisposable
         string done = "click " + w + "Part3_etape3/VertivalLayout/Part3/HorizontalLayout/Button_Done\nwait 1\ndump Canvas/Windows/WindowEditTagSimple\n";
         // Shown as an image, the tag needs one: it is picked among the tag images in the SelectPng dialog.
         string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTags/Button_Simple\nwait 1\n" +
-            "click Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuSequence/Root/Image/VideoReader/VideoBackground/VideoBackgroundGoodSize/Video/RootTags/#1/TagIcones/Edit\nwait 1\n" +
+            EditTag +
             "type " + label + "Text Label/Field_Text/Foreground/InputField Exit\nclick " + label + "Option Label/Toggle_UseImage\n" + done +
             "type " + start + " zz\nclick " + label + "Option Label/Button_SelectImage\nwait 1\nclick " + png + "Middle/PartSelectPng/Scroll View/Viewport/Content/Layout/DialogBoxSelectFileItemFile(Clone)\n" +
             "click " + png + "Down/Button_OK\nwait 1\n" + done + "type " + start + " 00:01.00\n" + done + "key LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        var dumps = output.Split("--- end of dump");
+        NoException(output);
+        var dumps = Dumps(output);
         Assert.Contains("Button_Done", dumps[0]);
         Assert.Contains("Button_Done", dumps[1]);
         Assert.DoesNotContain("Button_Done", dumps[2]);
@@ -100,8 +102,8 @@ public class InteractionJobTests : System.IDisposable
         // Reopened, the tag is back on the tags line.
         string open = "click " + Files + "/ContentFile(Clone)/LineOfFileList\n";
         output = Run(data, "wait 2\nclick " + Row + "/Button\nwait 4\n" + open + open + "wait 2\ndump Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/tagsLine\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        Assert.Contains("TagMarker(Clone)", output.Split("--- end of dump")[0]);
+        NoException(output);
+        Assert.Contains("TagMarker(Clone)", Dumps(output)[0]);
     }
 
     [Theory]
@@ -114,11 +116,11 @@ public class InteractionJobTests : System.IDisposable
         string action = w + "Part1/HorizontalLayout/Part3_etape3/VertivalLayout/Part2/Action On All Correct/InputField_Time/Foreground/InputField";
         string done = "click " + w + "Part3/HorizontalLayout/Button_Done\nwait 1\ndump Canvas/Windows/WindowEditTag" + window + "\n";
         string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTags/Button_" + button + "\nwait 1\n" +
-            "click Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuSequence/Root/Image/VideoReader/VideoBackground/VideoBackgroundGoodSize/Video/RootTags/#1/TagIcones/Edit\nwait 1\n" +
+            EditTag +
             done + "type " + label + " Colour\ntype " + action + " zz\n" + done + "type " + action + " 00:05.00\n" +
             "type " + w + "Part2/HorizontalLayout/Part1_etape4/VertivalLayout/Part2/Statements/Field_Text/Foreground/InputField Red\n" + done + "key LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        var dumps = output.Split("--- end of dump");
+        NoException(output);
+        var dumps = Dumps(output);
         Assert.Contains("Button_Done", dumps[0]);
         Assert.Contains("Button_Done", dumps[1]);
         Assert.DoesNotContain("Button_Done", dumps[2]);
@@ -131,12 +133,12 @@ public class InteractionJobTests : System.IDisposable
         string data = NewData(), w = "Canvas/Windows/WindowEditTagCiblesOnVideo/Window/VerticalLayout/", step4 = w + "Part2/HorizontalLayout/Part1_etape4/VertivalLayout/Part2/";
         string done = "click " + w + "Part3/HorizontalLayout/Button_Done\nwait 1\ndump Canvas/Windows\n";
         string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTags/Button_Cibles\nwait 1\n" +
-            "click Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuSequence/Root/Image/VideoReader/VideoBackground/VideoBackgroundGoodSize/Video/RootTags/#1/TagIcones/Edit\nwait 1\n" +
+            EditTag +
             "type " + w + "Part1/HorizontalLayout/Part1_etape1/VertivalLayout/Part2/Text Label/Field_Text/Foreground/InputField Sort\n" +
             "click " + step4 + "Add Zone\nclick " + step4 + "Add Cible\nclick " + step4 + "Add Cible\nwait 1\ntype " + step4 + "Cibles/GridLayout/#1/inputField Cat\n" +
             "type " + step4 + "Cibles/GridLayout/#2/inputField Cat\n" + done + "type " + step4 + "Cibles/GridLayout/#2/inputField Dog\n" + done + "key LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        var dumps = output.Split("--- end of dump");
+        NoException(output);
+        var dumps = Dumps(output);
         Assert.Contains("WindowEditTagCiblesOnVideo", dumps[0]);
         Assert.DoesNotContain("WindowEditTagCiblesOnVideo", dumps[1]);
         Assert.Contains("Type=\"CiblesOnVideo\" Label=\"Sort\" Intro=\"\" Statements=\"Zones count=1&#xA;Zone 0&#xA;Cibles count=2&#xA;Cible 0&#xA;Cible 1&#xA;Titres count=0\"", SavedSequence(data));
@@ -148,9 +150,9 @@ public class InteractionJobTests : System.IDisposable
         string data = NewData();
         string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Marqueur\nwait 1\nclick Canvas/ToolbarTop/Button_Saut\nwait 1\n" +
             "select " + Panel + "Line_Saut(Clone)/line_marqueur/Dropdown 1\nwait 1\nclick Canvas/ToolbarTop/Button_Pause\nwait 1\ndump " + Panel + "\nkey LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        Assert.Contains("Line_Pause(Clone)", output.Split("--- end of dump")[0]);
-        Assert.DoesNotContain("Toggle", output.Split("--- end of dump")[0]);
+        NoException(output);
+        Assert.Contains("Line_Pause(Clone)", Dumps(output)[0]);
+        Assert.DoesNotContain("Toggle", Dumps(output)[0]);
         string seq = SavedSequence(data);
         Assert.Matches("<CLIP itemType=\"PonctualSaut\"[^>]* mMarqueurDest=\"1\"", seq);
         Assert.Matches("<CLIP itemType=\"PonctualPause\"[^>]* mClicToPlay=\"False\"", seq);
@@ -165,8 +167,8 @@ public class InteractionJobTests : System.IDisposable
             "click " + c + "/LineC/Left/LineA/Button_AddZone\nwait 1\nclick " + c + "/LineC/Left/LineB/Button_AddCible\nwait 1\n" +
             "type " + c + "/LineC/Left/Scroll View/Viewport/Content/#1/inputField Cat\ntype " + screen + "RootTitres/TitreEditable(Clone)/InputField Animals\nhover " + screen + "RootZones/Zone\ndrag " + c + "/LineC/Left/Scroll View/Viewport/Content/#1 690 410\n" +
             "wait 1\ndump " + screen + "RootQuestions\nkey LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        string preview = output.Split("--- end of dump")[0];
+        NoException(output);
+        string preview = Dumps(output)[0];
         Assert.Contains("text [Text \"Sort them\"]", preview);
         Assert.Contains("text [Text \"Cat\"]", preview);
         string seq = SavedSequence(data);
@@ -186,8 +188,8 @@ public class InteractionJobTests : System.IDisposable
             Add(2, "Fire") + "dump Canvas/DialogBox\nclick " + Dialog + "/Down/Button_OK\nwait 1\n" + Add(1, "Smoke") +
             Edit("Fire/x") + "dump Canvas/DialogBox\nclick " + Dialog + "/Down/Button_OK\nwait 1\n" + Edit("Flood") +
             "click " + list + "/CategorieItem(Clone)#2/Button_Supp\nwait 1\nkey LeftControl+S\nwait 1\nkey LeftControl+Z\nwait 1\ndump " + list + "\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        var dumps = output.Split("--- end of dump");
+        NoException(output);
+        var dumps = Dumps(output);
         Assert.Contains("[Text \"Fire\"]", dumps[0]);
         Assert.Contains("[Text \"Une categorie de ce nom existe deja.\"]", dumps[1]);
         Assert.Contains("[Text \"Ce nom de categorie n'est pas valide.\"]", dumps[2]);

@@ -34,8 +34,8 @@ public class TimelineJobTests : System.IDisposable
             "dump Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuSequence/Root/Image/VideoReader/VideoBackground/VideoBackgroundGoodSize/Video\n" + DropVideo() +
             "drag " + Clip + " 680 360\nwait 1\nkey LeftControl+S\nwait 1\nkey LeftControl+Z\nwait 1\n" + string.Format(SaveAs, "Undone") +
             "key LeftControl+Y\nwait 1\n" + string.Format(SaveAs, "Redone") + "quit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        var dumps = output.Split("--- end of dump");
+        NoException(output);
+        var dumps = Dumps(output);
         Assert.Contains("[Text \"Piste 1\"]", dumps[0]);
         Assert.Contains("[Text \"05:00\"]", dumps[1]);
         Assert.Contains("MediaPlayerForVideo 0", dumps[2]);
@@ -48,7 +48,7 @@ public class TimelineJobTests : System.IDisposable
         foreach (var f in Directory.GetFiles(chutier, "*.seq").Where(f => !f.EndsWith("Undone.seq"))) File.Delete(f);
         string open = "click " + Files + "/ContentFile(Clone)#{0}/LineOfFileList\nclick " + Files + "/ContentFile(Clone)#{0}/LineOfFileList\nwait 2\n";
         output = Run(data, "wait 2\nclick " + Row + "/Button\nwait 4\n" + string.Format(open, 1) + string.Format(open, 2) + "wait 2\ndump " + Line0 + "\nquit\n");
-        Assert.Contains("TimelineFlyingVideoItem(Clone)", output.Split("--- end of dump")[0]);
+        Assert.Contains("TimelineFlyingVideoItem(Clone)", Dumps(output)[0]);
     }
 
     [Fact]
@@ -58,7 +58,7 @@ public class TimelineJobTests : System.IDisposable
         string output = Run(data, NewProject + NewSequence + add + "click Canvas/ToolbarTimeline/Button_AjoutPiste\nwait 1\n" +
             "click " + Line0 + "/LineElements/Left/Content/BoxVisu\nclick " + Line0 + "/LineElements/Left/Content/BoxSound\nwait 1\nkey LeftControl+S\nwait 1\n" +
             "click Canvas/ToolbarTimeline/Button_Next\nclick Canvas/ToolbarTimeline/Button_Prev\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
+        NoException(output);
         string seq = SavedSequence(data);
         Assert.Contains("videoLinesCount=\"4\"", seq);
         Assert.Contains("<VIDEO_LINE mIsVisualisationActive=\"False\" mIsAudioActive=\"False\"", seq);
@@ -74,8 +74,8 @@ public class TimelineJobTests : System.IDisposable
         string output = Run(data, NewProject + NewSequence + DropVideo() + "click " + Clip + "\nwait 1\ndump Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Options\nkey Delete\nwait 1\n" + right +
             "key LeftControl+Z\nwait 1\n" + right + "click Canvas/ToolbarTop/Button_Redo\nwait 1\n" + right +
             "click Canvas/BareTop/MenuItemList/BarreTop_ItemMenu_Edition\nwait 1\nclick " + Menu + "1\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        var dumps = output.Split("--- end of dump");
+        NoException(output);
+        var dumps = Dumps(output);
         Assert.Contains("[Text \"3.00 Sec\"]", dumps[0]);
         Assert.Contains("line_interaction", dumps[0]);
         Assert.DoesNotContain("TimelineFlyingVideoItem", dumps[1]);
@@ -94,8 +94,8 @@ public class TimelineJobTests : System.IDisposable
             "click Canvas/ToolbarTimeline/Button_Duplicate\ndrag " + Clip + " 700 360\nwait 1\nkey LeftControl+S\nwait 1\n" +
             "click " + ruler + "/LineElements/Right 641.5 360\nwait 1\ndump " + ruler + "/LineElements/Left\nkey Space\nwait 1.5\nkey Space\nwait 1\ndump " + ruler + "/LineElements/Left\n" +
             "key LeftShift+Space\nwait 1\ndump Canvas/PlaceForMaximisedSequence\nkey Escape\nwait 1\ndump Canvas/PlaceForMaximisedSequence\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        var dumps = output.Split("--- end of dump");
+        NoException(output);
+        var dumps = Dumps(output);
         Assert.Contains("[Text \"00:33\"]", dumps[0]);
         Assert.Contains("ZoomLine_ProgressLen", File.ReadAllText(Directory.GetFiles(Path.Combine(data, "home", "persistent")).Single()));
         Assert.Contains("[Text \"00:00.97\"]", dumps[1]);
@@ -117,8 +117,8 @@ public class TimelineJobTests : System.IDisposable
             ruler + "640 360\nwait 1\nclick Canvas/ToolbarTimeline/Button_Next\nwait 1\n" + time + ruler + "650.67 360\nwait 1\n" + time +
             "click Canvas/ToolbarTimeline/Button_Prev\nwait 1\n" + time + "dump Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/markerLine\n" +
             "drag Canvas/Layout1/DownPart/Content_Timeline/Timeline/VerticalLayout/TimeLine/markerLine/LineElements/Right/Marker(Clone) 653.33 360\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        var dumps = output.Split("--- end of dump");
+        NoException(output);
+        var dumps = Dumps(output);
         Assert.Contains("[Text \"00:20.00\"]", dumps[0]);
         Assert.Contains("[Text \"00:32.", dumps[1]);
         Assert.Contains("[Text \"00:20.00\"]", dumps[2]);
@@ -133,8 +133,8 @@ public class TimelineJobTests : System.IDisposable
         string data = NewData();
         string output = Run(data, NewProject + NewSequence + DropVideo() + "click " + Clip + "/Volume 651 335\nwait 1\nclick Canvas/ToolbarTimeline/Button_AjoutPiste\nwait 1\n" +
             "dump " + Lines + "\nclick " + Lines + "/VideoLine 1/LineElements/Left/Content/BoxDelete\nwait 1\ndump " + Lines + "\nkey LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
-        var dumps = output.Split("--- end of dump");
+        NoException(output);
+        var dumps = Dumps(output);
         Assert.Contains("[Text \"Piste 2\"]", dumps[0]);
         Assert.DoesNotContain("VideoLine 1", dumps[1]);
         string seq = SavedSequence(data);
@@ -147,7 +147,7 @@ public class TimelineJobTests : System.IDisposable
     {
         string data = NewData();
         string output = Run(data, NewProject + NewSequence + DropVideo() + "hold LeftShift\n" + Drop(652) + "release\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
+        NoException(output);
         Assert.Equal("Video@30000,Video@33000", Clips(SavedSequence(data)));
     }
 
@@ -156,7 +156,7 @@ public class TimelineJobTests : System.IDisposable
     {
         string data = NewData();
         string output = Run(data, NewProject + NewSequence + DropVideo() + At60 + "hold LeftControl\ndrag " + Clip + "#2 661.5 360\nrelease\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
+        NoException(output);
         Assert.Equal("Video@30000,Video@33000", Clips(SavedSequence(data)));
     }
 
@@ -166,7 +166,7 @@ public class TimelineJobTests : System.IDisposable
         string data = NewData();
         string output = Run(data, NewProject + NewSequence + DropVideo() + At60 + "click " + Clip + "#1\nwait 1\nhold LeftAlt\nclick " + Clip + "#2\nrelease\nwait 1\n" +
             "drag " + Clip + "#1 652.5 360\nwait 1\nkey LeftControl+D\nwait 1\nkey Delete\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
+        NoException(output);
         Assert.Equal("Video@37500,Video@67500", Clips(SavedSequence(data)));
     }
 
@@ -175,7 +175,7 @@ public class TimelineJobTests : System.IDisposable
     {
         string data = NewData();
         string output = Run(data, NewProject + NewSequence + DropVideo() + At60 + "click Canvas/ToolbarTimeline/Button_MovePiste\ndrag " + Clip + "#1 652.5 360\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
-        Assert.DoesNotContain("[Exception]", output);
+        NoException(output);
         Assert.Equal("Video@37500,Video@67500", Clips(SavedSequence(data)));
     }
 }
