@@ -18,7 +18,7 @@ public class HttpTest : MonoBehaviour
     public Image        gauge;
     public Image        imageFinale;
     public Text         infos;
-    // Where the upload button sends Test3.png; the scene, or a test, points it at a server of this machine.
+    // Where the upload button sends Test3.png; the debug start points it at the server stand-in.
     public string       uploadUrl = "http://www.upload-server.example/A/receive.php";
 
     private RequestManagerUNet.cRequest       mRequest;

@@ -116,6 +116,12 @@ namespace DaldeVio
 						string lFileContent = File.ReadAllText(pathname);
 						bool lOutHasIncoherenceInCategorys;
 						UpdateByXmlSequence(lFileContent, out lOutHasIncoherenceInCategorys);
+						// A refused file keeps the mask and gets no path, so no save writes over it.
+						if(mCurrentSequenceFileVersion < Settings.EDITOR_SUPPORTED_MINIMAL_SEQUENCE_FILE_VERSION)
+						{
+							Sablier.StopSablier();
+							return;
+						}
 						MainLogicEditeur.mTimeLine.ShowMaskNoSequence(false);
 
 						// On regle le texte de nom
@@ -126,8 +132,7 @@ namespace DaldeVio
 						DialogBox.Open(DialogBox.eType.Message, DialogBox.eInfoType.Error, null, new object[1]{Localisation.GetString("Dialog_ERROR_023")+"\nDaldeVio.SequenceManager.Load\n"+pathname+"\n"+e.Message});
 					}
 					
-					// The path is set even when reading failed, so a later Save would overwrite
-					// that file with whatever state was loaded.
+					// The path is set even when the file could not be read.
 					SetSequencePathfile(pathname);
 					Sablier.StopSablier();
 				});

@@ -116,6 +116,8 @@ namespace MimeVex
 		{
 			mClip = clipParent;
 			mClipDatas = new cClipDatas(clipParent);
+			// With no clip of its own there is nothing on screen to click: it opens by itself.
+			mAutoLaunchContent = !mClipDatas.mHaveClip;
 			if (clipParent != null)
 				clipParent.SetInteraction(this);
 		}

@@ -293,6 +293,13 @@ public class Server
             return Results.Ok();
         });
 
+        // HttpTest's upload: the file PUT is kept as it comes.
+        app.MapPut("/A/receive.php", async (HttpRequest r) =>
+        {
+            using (var fs = File.Create(Path.Combine(mData, "received"))) await r.Body.CopyToAsync(fs);
+            return Results.Ok();
+        });
+
         // Files: the contents under mimevexdata/, the media bin and its thumbnails; HEAD and ranges are served.
         app.MapMethods(Root + "/{**path}", new[] { "GET", "HEAD" }, (HttpRequest r, string path) =>
         {

@@ -104,10 +104,12 @@ public class EditorJobTests : IDisposable
 
         File.WriteAllText(chutier + "/Old.seq", File.ReadAllText(chutier + "/Named.seq").Replace("SequenceFileVersion=\"2.6\"", "SequenceFileVersion=\"2.0\"").Replace("Fire drill 2", "Old one"));
         File.Delete(chutier + "/Named.seq");
+        string old = File.ReadAllText(chutier + "/Old.seq");
         output = Run(data, "wait 2\nclick " + Row + "/Button\nwait 3\nclick " + Files + "/ContentFile(Clone)/LineOfFileList\nclick " + Files + "/ContentFile(Clone)/LineOfFileList\n" +
-            "wait 2\ndump Canvas/DialogBox\ndump Canvas/BareTop\nquit\n");
+            "wait 2\ndump Canvas/DialogBox\ndump Canvas/BareTop\nclick " + Dialog + "/Down/Button_OK\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
         Assert.Contains("n'est pas lu par cet editeur", Dumps(output)[0]);
         Assert.DoesNotContain("Old one", Dumps(output)[1]);
+        Assert.Equal(old, File.ReadAllText(chutier + "/Old.seq"));
     }
 
     [Fact]

@@ -64,7 +64,7 @@ public class ExportJobTests : System.IDisposable
         var server = TestEnv.StartServer();
         try
         {
-            string output = Run(NewData(), VideoAndText() + LogIn("editor-pass") + Export +
+            string output = Run(NewData(), VideoAndText() + "click Canvas/ToolbarTop/Button_Quizz\nwait 1\nkey LeftControl+S\nwait 1\n" + LogIn("editor-pass") + Export +
                 "click " + ExportRow + "/Line/Part_Upload/Button_UPLOAD\nwait 10\ndump " + ExportRow + "/Line/Part_Export\n" +
                 "click " + ExportRow + "/Line/Part_Buttons/ButtonOpenCloud\nclick " + ExportRow + "/Line/Part_Buttons/ButtonOpenFolder\nwait 1\nquit\n", server.host);
             NoException(output);
@@ -82,6 +82,8 @@ public class ExportJobTests : System.IDisposable
             Assert.Contains("[Text \"Fire drill\"]", dumps[0]);
             Assert.Contains("[Text \"100%\"]", dumps[0]);
             Assert.Matches("DurationText \\[Text \"00:3[23]\"\\]", dumps[1]);
+            // The stand-alone quiz made in the editor opens by itself.
+            Assert.Contains("QuestionQuizz(Clone)", dumps[1]);
         }
         finally { server.app.StopAsync().Wait(); }
     }

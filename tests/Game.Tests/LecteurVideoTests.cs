@@ -64,4 +64,21 @@ public class MainDebugTests
         Assert.Contains("[Text \"ma Cat\"]", dumps[0]);
         Assert.DoesNotContain("ItemLog", dumps[1]);
     }
+
+    [Fact]
+    public void TheDebugSceneOfHttpTestUploadsItsFileToTheServer()
+    {
+        var server = TestEnv.StartServer();
+        try
+        {
+            var png = new byte[5000];
+            new System.Random(1).NextBytes(png);
+            Directory.CreateDirectory(Path.Combine(System.AppContext.BaseDirectory, "Data"));
+            File.WriteAllBytes(Path.Combine(System.AppContext.BaseDirectory, "Data", "Test3.png"), png);
+            string output = TestEnv.RunHost("debug HttpTest", server.host, "wait 1\nclick Canvas/HttpTest/uploadFileButton\nwait 2\ndump Canvas/HttpTest/infos\nquit\n");
+            Assert.Contains("Complete", output.Split("--- end of dump")[0]);
+            Assert.Equal(png, File.ReadAllBytes(Path.Combine(server.data, "received")));
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
 }

@@ -70,9 +70,9 @@ public class PlayerJobTests
     [Fact]
     public void ASautJumpsOverAPauseAndALateStandAlonePauseLetsPlayGoOn()
     {
-        var saut = new Interaction_Saut(500f, null) { mMarqueurDest = "00:03", mAutoLaunchContent = true };
-        var skipped = new Interaction_Pause(1500f, null) { mAutoLaunchContent = true };
-        var late = new Interaction_Pause(4000f, null) { mAutoLaunchContent = true };
+        var saut = new Interaction_Saut(500f, null) { mMarqueurDest = "00:03" };
+        var skipped = new Interaction_Pause(1500f, null);
+        var late = new Interaction_Pause(4000f, null);
         var server = Server(MakeVideo(6), Fvo(saut, skipped, late));
         try
         {
@@ -91,7 +91,7 @@ public class PlayerJobTests
     [Fact]
     public void TheCiblesQuestionOpensIsAnsweredAndCloses()
     {
-        var cibles = new Interaction_Cibles(500f, null) { mQuestionString = "Place the cat", mAutoLaunchContent = true };
+        var cibles = new Interaction_Cibles(500f, null) { mQuestionString = "Place the cat" };
         var zone = cibles.AddZone();
         zone.id = "z1";
         zone.homPointsList.AddRange(new[] { new UnityEngine.Vector2(0.1f, 0.1f), new UnityEngine.Vector2(0.1f, 0.5f), new UnityEngine.Vector2(0.5f, 0.5f) });

@@ -49,7 +49,7 @@ public class SequenceTests
         var q = new Interaction_Quizz(1500f, null);
         q.mQuestionString = "Capital?";
         q.mCategorie = "Geo";
-        q.mAutoLaunchContent = true;
+        q.mAutoLaunchContent = false; // as a file written before stand-alone items auto-launched
         q.mInfiniteWakeUp = true;
         q.mMinimalResponsesCount = 1;
         q.mMaximalResponsesCount = 2;
@@ -93,7 +93,7 @@ public class SequenceTests
     [Fact]
     public void AnInteractionOfNoKindAndAJumpWithNoDestinationComeBackFromTheFvo()
     {
-        var no = new Interaction_No(500f, null) { mAutoLaunchContent = true };
+        var no = new Interaction_No(500f, null);
         var saut = new Interaction_Saut(2000f, null) { mLoopVideoDuringUserResponse = true };
         var ms = ToStream(m => { no.WriteSequence(m); saut.WriteSequence(m); });
         Assert.Equal(Fields(no), Fields(new Interaction_No(ms)));
