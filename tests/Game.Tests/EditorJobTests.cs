@@ -247,7 +247,8 @@ public class EditorJobTests : IDisposable
         DialogBox.Init(UnityEngine.GameObject.Find("Canvas"), 100);
         var bad = new DaldeVio.ProjectItem(dir);
         Assert.Equal((string.Empty, 0L), (bad.titre, bad.lastUsedDateTicks));
-        Assert.Contains("LoadSettingsFile", UnityEngine.Loop.Dump("Canvas/DialogBox"));
+        // Another test may have put a DialogBox under the Canvas before this one.
+        Assert.Contains("LoadSettingsFile", UnityEngine.Loop.Dump("Canvas"));
     }
 
     [Fact]
