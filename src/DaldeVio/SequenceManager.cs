@@ -115,9 +115,8 @@ namespace DaldeVio
 						// On Read And Process le fichier
 						string lFileContent = File.ReadAllText(pathname);
 						bool lOutHasIncoherenceInCategorys;
-						UpdateByXmlSequence(lFileContent, out lOutHasIncoherenceInCategorys);
 						// A refused file keeps the mask and gets no path, so no save writes over it.
-						if(mCurrentSequenceFileVersion < Settings.EDITOR_SUPPORTED_MINIMAL_SEQUENCE_FILE_VERSION)
+						if(!UpdateByXmlSequence(lFileContent, out lOutHasIncoherenceInCategorys))
 						{
 							Sablier.StopSablier();
 							return;
@@ -189,7 +188,8 @@ namespace DaldeVio
 		}
 
 		//------------------------------------------------------------------		
-		public static void UpdateByXmlSequence(string progress, out bool oIncoherenceDetected)
+		/// <summary>False when the file's version is refused.</summary>
+		public static bool UpdateByXmlSequence(string progress, out bool oIncoherenceDetected)
 		{
 			oIncoherenceDetected = false;
 
@@ -221,7 +221,7 @@ namespace DaldeVio
 									// Returning stops reading the whole document, so none of the
 									// timeline, tags, markers or categories get loaded for a file
 									// that is too old.
-									return;
+									return false;
 								}
 								else
 								{
@@ -278,6 +278,7 @@ namespace DaldeVio
 					}
 				}
 			}
+			return true;
 		}
 
         public static void ReadSequenceSettings(string pathname, out string contenu, out string langue, out string titre)
