@@ -238,7 +238,7 @@ namespace AldaRix
                     {
                         // Line layout is 7 fixed fields:
                         // id;code;date;theme;subTheme;nbLang;obsolete. Then 8 fields follow per
-                        // language. Any ';' inside a value shifts every field after it.
+                        // language. A ';' inside a value is stored as '\u001F' and restored here.
                         string[] param = singleContent.Split(';');
                         if (param.Length < 7)
                         {
@@ -250,10 +250,10 @@ namespace AldaRix
                         {
                             Debug.LogError("ID content not int !! : " + singleContent); break;
                         }
-                        string code = param[1];
-                        string date = param[2];
-                        string theme = param[3];
-                        string subTheme = param[4];
+                        string code = UnescapeField(param[1]);
+                        string date = UnescapeField(param[2]);
+                        string theme = UnescapeField(param[3]);
+                        string subTheme = UnescapeField(param[4]);
                         // int.Parse throws on a non-numeric count. Nothing in this method catches
                         // the exception, so it propagates to the caller.
                         int nbLocalizedContent = int.Parse(param[5]);
@@ -276,13 +276,13 @@ namespace AldaRix
                             // Enum.Parse uses the names that WriteContenuFile wrote. Renaming a
                             // SystemLanguage or eType member makes older files fail to load.
                             UnityEngine.SystemLanguage lang = (UnityEngine.SystemLanguage)System.Enum.Parse(typeof(UnityEngine.SystemLanguage), param[p]);
-                            string libelle = param[p + 1];
+                            string libelle = UnescapeField(param[p + 1]);
                             ContentSystem.LocalizedContentDesc.eType type = (ContentSystem.LocalizedContentDesc.eType)System.Enum.Parse(typeof(ContentSystem.LocalizedContentDesc.eType), param[p + 2]);
-                            string pathVideo = param[p + 3];
-                            string pathFvo = param[p + 4];
+                            string pathVideo = UnescapeField(param[p + 3]);
+                            string pathFvo = UnescapeField(param[p + 4]);
                             long mp4_last_updated = long.Parse(param[p + 5]);
                             long fvo_last_updated = long.Parse(param[p + 6]);
-                            string dateOfLocalContent = param[p + 7];
+                            string dateOfLocalContent = UnescapeField(param[p + 7]);
                             cd.AddLocalizedContent(ContentSystem.eContentFromType.External, lang, libelle, type, pathVideo, pathFvo, mp4_last_updated, fvo_last_updated, dateOfLocalContent);
                             p += 8;
                         }
@@ -316,15 +316,15 @@ namespace AldaRix
                     // Courses are joined with '\n' and there is no trailing newline. An empty list
                     // writes an empty file.
                     content += ((content == string.Empty) ? string.Empty : "\n")
-                        + cd.id + ";" + cd.code + ";" + cd.date + ";" + cd.theme + ";" + cd.subTheme + ";"
+                        + cd.id + ";" + EscapeField(cd.code) + ";" + EscapeField(cd.date) + ";" + EscapeField(cd.theme) + ";" + EscapeField(cd.subTheme) + ";"
                         + cd.mLocalizedContents.Count + ";" + cd.hasBeenDetectedObsolete;
                     foreach (var entry in cd.mLocalizedContents)
                     {
                         ContentSystem.LocalizedContentDesc lcd = entry.Value;
                         // Each language writes 8 fields, which is the 8 that LoadContentFile steps
                         // through.
-                        content += ";" + lcd.mSystemLanguage + ";" + lcd.libelle + ";" + lcd.mType + ";" + lcd.pathVideo + ";" + lcd.pathFvo
-                            + ";" + lcd.mp4_last_updated + ";" + lcd.fvo_last_updated + ";" + lcd.dateOfLocalContent;
+                        content += ";" + lcd.mSystemLanguage + ";" + EscapeField(lcd.libelle) + ";" + lcd.mType + ";" + EscapeField(lcd.pathVideo) + ";" + EscapeField(lcd.pathFvo)
+                            + ";" + lcd.mp4_last_updated + ";" + lcd.fvo_last_updated + ";" + EscapeField(lcd.dateOfLocalContent);
                     }
                 }
                 System.IO.File.WriteAllText(MimeVex.Settings.LecteurContentPathname, content);
@@ -466,6 +466,15 @@ namespace AldaRix
         static public void SetCurrentContent(ContentDesc c)
         {
             mCurrentContent = c;
+        }
+
+        static private string EscapeField(string s)
+        {
+            return (s == null) ? s : s.Replace(";", "\u001F");
+        }
+        static private string UnescapeField(string s)
+        {
+            return (s == null) ? s : s.Replace("\u001F", ";");
         }
 
         }

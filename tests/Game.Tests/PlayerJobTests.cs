@@ -46,10 +46,10 @@ public class PlayerJobTests
     }
 
     /// <summary>The server stand-in holding contenu_1 with the video and the fvo.</summary>
-    static (Microsoft.AspNetCore.Builder.WebApplication app, string host, string data) Server(string video, byte[] fvo) => TestEnv.StartServer(data =>
+    static (Microsoft.AspNetCore.Builder.WebApplication app, string host, string data) Server(string video, byte[] fvo, string texte = "Demo") => TestEnv.StartServer(data =>
     {
         File.WriteAllText(Path.Combine(data, "contents.json"),
-            "[{\"id\":1,\"code\":\"contenu_1\",\"titre\":\"Demo\",\"token\":\"t1\",\"date_maj\":\"2026-12-01 10:00:00\",\"localisations\":{\"French\":{\"texte\":\"Demo\"}}}]");
+            "[{\"id\":1,\"code\":\"contenu_1\",\"titre\":\"Demo\",\"token\":\"t1\",\"date_maj\":\"2026-12-01 10:00:00\",\"localisations\":{\"French\":{\"texte\":\"" + texte + "\"}}}]");
         string dir = Path.Combine(data, "mimevexdata", "contenu_1", "French");
         Directory.CreateDirectory(dir);
         File.Copy(video, Path.Combine(dir, "video.mp4"));
@@ -151,6 +151,21 @@ public class PlayerJobTests
             Assert.Contains("[Text \"Supprimer cet element ?\"]", dumps[2]);
             Assert.Contains("[Text \"A telecharger\"]", dumps[3]);
             Assert.Contains("[Text \"0%\"]", dumps[3]);
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
+
+    [Fact]
+    public void ADownloadedContentWithASemicolonInItsTitleIsStillDownloadedAtTheNextStart()
+    {
+        var server = Server(MakeVideo(3), null, "Demo; part 1");
+        try
+        {
+            string home = Path.Combine(TestEnv.Home, "host-semicolon");
+            TestEnv.RunHost("player", server.host, "wait 4\n" + Login + "wait 3\nclick " + ItemImage + "\nwait 3\nquit\n", home: home);
+            string output = TestEnv.RunHost("player", server.host, "wait 4\n" + Login + "wait 3\ndump " + Item + "\nquit\n", home: home);
+            Assert.Contains("[Text \"Demo; part 1\"]", output);
+            Assert.Contains("[Text \"100%\"]", output);
         }
         finally { server.app.StopAsync().Wait(); }
     }
