@@ -76,8 +76,8 @@ namespace AldaRix
 			case LocalizedContentDesc.eState.Ready :
 			{
 				string err = string.Empty;
-				// The hourglass stays up while the sequence loads; it is stopped in the success
-				// branch of the callback.
+				// The hourglass stays up while the sequence loads; it is stopped in both
+				// branches of the callback.
 				Sablier.StartSablier(GameObject.Find("Canvas").GetComponent<Canvas>(), "Loading Sequence", 1.0f, Color.white, Color.black, true);
 				LecteurVideoManager.LoadContentOnLecteurVideo(c.mSelectedLocalizedContent, out err, delegate(bool res) {
 					if (res == true)
@@ -91,6 +91,7 @@ namespace AldaRix
 					}
 					else
 					{
+						Sablier.StopSablier();
 						DialogBox.Open(DialogBox.eType.Message, DialogBox.eInfoType.Error, null, new object[]{Localisation.GetString("Dialog_ERROR_006")+"\n"+err});
 					}
 				});
@@ -511,7 +512,7 @@ namespace AldaRix
 				t.Show(false);
 				t.CloseQuestion(false);
 				// Playback resumes only if this tag was the one that paused it.
-				if (t.mPauseVideo == true)
+				if (t.mPauseVideo == true || t.mVideoLoopDuringTagLifetime == false)
 					t.mInterfaceLecteurVideo.Play();
 			}
 		}
