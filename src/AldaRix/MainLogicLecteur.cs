@@ -87,15 +87,18 @@ namespace AldaRix
                 showRequestUnet = !showRequestUnet;
             }
 
-            // Held key, not a press: this runs every frame while P is down, and throws if that
-            // named image is not in the scene.
+            // Held key, not a press: this runs every frame while P is down, and does nothing if
+            // that named image is not in the scene.
             if(Input.GetKey(KeyCode.P))
             {
                 GameObject image = GameObject.Find("ImageInteraction_Jump_4c96905f-1d5b-4cd2-9b54-e49f6545e6c6");
-                Debug.LogWarning("##------------>" + UITools.GetSizeRect(image.transform.parent.gameObject));
-                UITools.SetAnchorPreset(image, eAnchorPresets.StretchStretch, true);
-                image.GetComponent<RectTransform>().localScale = Vector3.one;
-                UITools.SetOffset(image, 0, 0, 0, 0);
+                if (image != null)
+                {
+                    Debug.LogWarning("##------------>" + UITools.GetSizeRect(image.transform.parent.gameObject));
+                    UITools.SetAnchorPreset(image, eAnchorPresets.StretchStretch, true);
+                    image.GetComponent<RectTransform>().localScale = Vector3.one;
+                    UITools.SetOffset(image, 0, 0, 0, 0);
+                }
             }
 
 
