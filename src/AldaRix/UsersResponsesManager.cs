@@ -216,8 +216,8 @@ namespace AldaRix
                         UsersManager.LoginSpecial(username, password, (res, userDesc2) => {
                             if (res)
                             {
-                                // TryToSendDataOfCurrentUser clears the dictionary and rewrites
-                                // the file after a send, so later subtasks see only what is left.
+                                // TryToSendDataOfCurrentUser removes this user from the dictionary
+                                // and rewrites the file after a send, so later subtasks see only what is left.
                                 TryToSendDataOfCurrentUser((result) =>
                                 {
                                     UsersManager.Logout((result2) =>
@@ -326,9 +326,9 @@ namespace AldaRix
                 },
                 jsonStr, UsersManager.GetToken());
 
-                // Clear empties every user, not only the one sent, and the rewrite then persists
-                // that empty state.
-                Clear();
+                // Only the user just sent is removed, and the rewrite then persists the remaining
+                // users.
+                mUsersDic.Remove(username);
                 // On supprime les données d'une sauvegarde précédente VU QUE C'EST DIFFICILE/IMPOSSIBLE de vérifier qu'il s'agit des mêmes data
                 WriteDataFromFile();
             }
