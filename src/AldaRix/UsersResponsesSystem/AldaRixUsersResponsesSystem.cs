@@ -128,7 +128,7 @@ namespace AldaRix.UsersResponsesSystem
 					switch (_pair.Key)
 					{
 							case "code"				: codeContenu					= _pair.Value as string;												break;
-							case "language"			: language						= (SystemLanguage)Enum.Parse(typeof(SystemLanguage), _pair.Value as string);	break;
+							case "language"			: language						= (SystemLanguage)Enum.Parse(typeof(SystemLanguage), Convert.ToString(_pair.Value));	break;
 							case "nombreDemarrage"	: nombreDeContenusLances		= Convert.ToInt32(_pair.Value);											break;
 							case "nombreTermine"	: nombreDeContenusTermines		= Convert.ToInt32(_pair.Value);											break;
 							case "tags"				: 
@@ -147,6 +147,7 @@ namespace AldaRix.UsersResponsesSystem
 			catch (Exception e)
             {
                 LogManager.Log(eLogCat.UsersManager + string.Empty, "Contenu.BuildDataFromJSonObject: Erreur : " + e.Message, true);
+                throw;
             }	        
 		}
 		
@@ -414,7 +415,15 @@ namespace AldaRix.UsersResponsesSystem
 									object[] array = _pair.Value as object[];
 									foreach (object o in array)
 									{
-										Contenu contenu = new Contenu(o);
+										Contenu contenu;
+										try
+										{
+											contenu = new Contenu(o);
+										}
+										catch (Exception)
+										{
+											continue;
+										}
 										mContenuList.Add(BuildContentIdent(contenu), contenu);
 									}
 								}
