@@ -110,7 +110,7 @@ public class AsynchronousTaskManager : MonoBehaviour {
 
         public void AskToTerminateSubTask(string subId)
         {
-            if (subTasks.ContainsKey(subId) == false)
+            if (subTasks.ContainsKey(subId) == false || subTasks[subId].terminateState == cSubItem.eState.Terminate)
             {
                 return;
             }
@@ -139,10 +139,12 @@ public class AsynchronousTaskManager : MonoBehaviour {
             {
                 int numberOfSubtaskProcessing = 0;
 
-                foreach (KeyValuePair<string, cSubItem> item in subTasks)
+                foreach (KeyValuePair<string, cSubItem> item in new List<KeyValuePair<string, cSubItem>>(subTasks))
                 {
-                    // TerminateSubTask below only writes an existing entry's state and never adds
-                    // or removes keys, so changing it during this foreach is allowed.
+                    if (state != eItemState.Processing)
+                        break;
+                    // The loop walks a copy of the entries, so sub task callbacks may add or
+                    // remove keys without breaking this foreach.
                     if (item.Value.terminateState != cSubItem.eState.Terminate && numberOfSubtaskProcessing < maxSubtaskSimultaneously)
                     {
                         switch (item.Value.Process())
