@@ -118,7 +118,7 @@ namespace CiblesOnVideo {
                             Debug.Log("mInstanceCount=" + mInteractionCible.mInstanceCount);
 							// Once every allowed copy is out, currentflyingCible is cleared so the
 							// Drag and EndDrag cases return early.
-							if (flyingCibles.Count == mInteractionCible.mInstanceCount) {
+							if (flyingCibles.Count >= mInteractionCible.mInstanceCount) {
 								currentflyingCible = null;
 								return;
 							} else {
