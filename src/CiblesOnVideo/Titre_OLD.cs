@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 namespace CiblesOnVideo
 {
@@ -68,27 +69,27 @@ namespace CiblesOnVideo
 				{
 				case "pos":
 					string[] p = v.Split(',');
-					// float.Parse follows the current culture, so a comma decimal separator would
-					// clash with the ',' used between values.
-					mPos = new Vector2(float.Parse(p[0]), float.Parse(p[1]));
+					// float.Parse uses the invariant culture, so the decimal separator is always '.'
+					// and does not clash with the ',' used between values.
+					mPos = new Vector2(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture));
 					break;
 				case "size":
 					string[] sz = v.Split(',');
-					mSize = new Vector2(float.Parse(sz[0]), float.Parse(sz[1]));
+					mSize = new Vector2(float.Parse(sz[0], CultureInfo.InvariantCulture), float.Parse(sz[1], CultureInfo.InvariantCulture));
 					break;
 				case "fontSize":
-					mFontSize = float.Parse(v);
+					mFontSize = float.Parse(v, CultureInfo.InvariantCulture);
 					break;
 				case "text":
 					te.SetText(v);
 					break;
 				case "textColor":
 					string[] tc = v.Split(',');
-					SetColorText(new Color( float.Parse(tc[0]), float.Parse(tc[1]), float.Parse(tc[2]), float.Parse(tc[3])));
+					SetColorText(new Color( float.Parse(tc[0], CultureInfo.InvariantCulture), float.Parse(tc[1], CultureInfo.InvariantCulture), float.Parse(tc[2], CultureInfo.InvariantCulture), float.Parse(tc[3], CultureInfo.InvariantCulture)));
 					break;
 				case "backgroundColor":
 					string[] bc = v.Split(',');
-					SetColorBackground(new Color( float.Parse(bc[0]), float.Parse(bc[1]), float.Parse(bc[2]), float.Parse(bc[3])));
+					SetColorBackground(new Color( float.Parse(bc[0], CultureInfo.InvariantCulture), float.Parse(bc[1], CultureInfo.InvariantCulture), float.Parse(bc[2], CultureInfo.InvariantCulture), float.Parse(bc[3], CultureInfo.InvariantCulture)));
 					break;
 				}
 			}
@@ -106,12 +107,12 @@ namespace CiblesOnVideo
 		{
 			string statement = "";
 			
-			statement += "pos=" + GetPosition().x + "," + GetPosition().y;
-			statement += ";size=" + GetSize().x + "," + GetSize().y;
-			statement += ";fontSize=" + mFontSize;
+			statement += "pos=" + GetPosition().x.ToString(CultureInfo.InvariantCulture) + "," + GetPosition().y.ToString(CultureInfo.InvariantCulture);
+			statement += ";size=" + GetSize().x.ToString(CultureInfo.InvariantCulture) + "," + GetSize().y.ToString(CultureInfo.InvariantCulture);
+			statement += ";fontSize=" + mFontSize.ToString(CultureInfo.InvariantCulture);
 			statement += ";text=" + GetText();
-			statement += ";textColor=" + GetColorText().r +"," + GetColorText().g +"," + GetColorText().b +"," + GetColorText().a;
-			statement += ";backgroundColor=" + GetColorBackground().r +"," + GetColorBackground().g +"," + GetColorBackground().b +"," + GetColorBackground().a;
+			statement += ";textColor=" + GetColorText().r.ToString(CultureInfo.InvariantCulture) +"," + GetColorText().g.ToString(CultureInfo.InvariantCulture) +"," + GetColorText().b.ToString(CultureInfo.InvariantCulture) +"," + GetColorText().a.ToString(CultureInfo.InvariantCulture);
+			statement += ";backgroundColor=" + GetColorBackground().r.ToString(CultureInfo.InvariantCulture) +"," + GetColorBackground().g.ToString(CultureInfo.InvariantCulture) +"," + GetColorBackground().b.ToString(CultureInfo.InvariantCulture) +"," + GetColorBackground().a.ToString(CultureInfo.InvariantCulture);
 			return statement;
 		}
 
