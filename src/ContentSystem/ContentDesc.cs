@@ -85,8 +85,7 @@ namespace ContentSystem
         }
 
         /// <summary>
-        /// Throws when no language exists (Unknown is not a key) or when the saved preference names
-        /// a language this content lacks.
+        /// Throws when no language exists (Unknown is not a key).
         /// </summary>
         public LocalizedContentDesc GetBestLocalizedLanguage()
         {
@@ -104,9 +103,13 @@ namespace ContentSystem
             {
                 string lang = PlayerPrefs.GetString(code + "_language");
 
-                // The saved value is trusted as-is; Enum.Parse throws if it is not a
-                // SystemLanguage name.
-                return (SystemLanguage)Enum.Parse(typeof(SystemLanguage), lang);
+                // The saved value is used only if this content offers it; Enum.Parse throws if it
+                // is not a SystemLanguage name.
+                SystemLanguage saved = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), lang);
+                if (mLocalizedContents.ContainsKey(saved))
+                {
+                    return saved;
+                }
             }
 
             // If the language exists for this content we explore them
