@@ -4,6 +4,7 @@ using DaldeVio.nsVideoLine;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -210,7 +211,7 @@ namespace DaldeVio
                         // Colour clip: a single input, trimmed and retimed to start at zero. It
                         // yields the label [pisteVideoN_VIDEO_K] directly, with no back/front
                         // overlay.
-                        stringTmp = "[" + (indexSrcGlobal + indexSrcCurrentLine1) + ":v]trim=start=" + start + ":duration=" + duration + ",setpts=PTS-STARTPTS[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "];";
+                        stringTmp = "[" + (indexSrcGlobal + indexSrcCurrentLine1) + ":v]trim=start=" + start.ToString(CultureInfo.InvariantCulture) + ":duration=" + duration.ToString(CultureInfo.InvariantCulture) + ",setpts=PTS-STARTPTS[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "];";
                         stringTmp2 += stringTmp;
                         oHumanReadableCommandLine += "    Source Couleur: " + stringTmp + "\n\n";
                     }
@@ -229,7 +230,7 @@ namespace DaldeVio
                         {
                             // Images are trimmed on the transparent back input, because the back
                             // sets how long the still image is shown.
-                            rezBack = "[" + (indexSrcGlobal + indexSrcCurrentLine1) + ":v]trim=start=0:duration=" + duration + ",fifo[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "_BACK]";
+                            rezBack = "[" + (indexSrcGlobal + indexSrcCurrentLine1) + ":v]trim=start=0:duration=" + duration.ToString(CultureInfo.InvariantCulture) + ",fifo[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "_BACK]";
                             // Moves to the clip's file input, which comes right after its
                             // transparent back.
                             indexSrcCurrentLine1++;
@@ -243,9 +244,9 @@ namespace DaldeVio
                             rezBack = "[" + (indexSrcGlobal + indexSrcCurrentLine1) + ":v]fifo[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "_BACK]";
                             indexSrcCurrentLine1++;
                             if (video.ItemIsSameSizeLikeOutputAndPerfectlyCentered())
-                                rezFront = "[" + (indexSrcGlobal + indexSrcCurrentLine1) + ":v]trim=start=" + start + ":duration=" + duration + ",setpts=PTS-STARTPTS[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "_FRONT]";
+                                rezFront = "[" + (indexSrcGlobal + indexSrcCurrentLine1) + ":v]trim=start=" + start.ToString(CultureInfo.InvariantCulture) + ":duration=" + duration.ToString(CultureInfo.InvariantCulture) + ",setpts=PTS-STARTPTS[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "_FRONT]";
                             else
-                                rezFront = "[" + (indexSrcGlobal + indexSrcCurrentLine1) + ":v]scale=" + spSrcVideoAndImage + ",trim=start=" + start + ":duration=" + duration + ",setpts=PTS-STARTPTS[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "_FRONT]";
+                                rezFront = "[" + (indexSrcGlobal + indexSrcCurrentLine1) + ":v]scale=" + spSrcVideoAndImage + ",trim=start=" + start.ToString(CultureInfo.InvariantCulture) + ":duration=" + duration.ToString(CultureInfo.InvariantCulture) + ",setpts=PTS-STARTPTS[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "_FRONT]";
                         }
 
                         // Puis fusion des 2 piste en les decalant
@@ -257,7 +258,7 @@ namespace DaldeVio
                         // Example: for a clip at position (100,50) on line 0, clip 2, the overlay
                         // reads [pisteVideo0_VIDEO_2_BACK] [pisteVideo0_VIDEO_2_FRONT]
                         // overlay=x=100:y=50:shortest=1[pisteVideo0_VIDEO_2];
-                        string rezOverlay = "[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "_BACK] [pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "_FRONT]" + " overlay=x=" + video.position.x + ":y=" + video.position.y + ":shortest=" + useFirstEndingStream + "[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "];";
+                        string rezOverlay = "[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "_BACK] [pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "_FRONT]" + " overlay=x=" + video.position.x.ToString(CultureInfo.InvariantCulture) + ":y=" + video.position.y.ToString(CultureInfo.InvariantCulture) + ":shortest=" + useFirstEndingStream + "[pisteVideo" + nbLine + "_VIDEO_" + indexSrcCurrentLine + "];";
 
                         stringTmp = rezBack + ";" + rezFront + ";" + rezOverlay;
 
@@ -364,7 +365,7 @@ namespace DaldeVio
 
                             float start = audio.localStartMs / 1000.0f;
                             float duration = audio.localLenMs / 1000.0f;
-                            stringTmp = "[" + (indexSrcGlobal + indexSrcCurrentLine2) + ":a]" + "atrim=start=" + start + ":duration=" + duration + ",volume=" + audio.volume + ",asetpts=PTS-STARTPTS[pisteAudio" + nbLine + "_AUDIO_" + indexSrcCurrentLine + "];";
+                            stringTmp = "[" + (indexSrcGlobal + indexSrcCurrentLine2) + ":a]" + "atrim=start=" + start.ToString(CultureInfo.InvariantCulture) + ":duration=" + duration.ToString(CultureInfo.InvariantCulture) + ",volume=" + audio.volume.ToString(CultureInfo.InvariantCulture) + ",asetpts=PTS-STARTPTS[pisteAudio" + nbLine + "_AUDIO_" + indexSrcCurrentLine + "];";
 
                             stringTmp2 += stringTmp;
                             oHumanReadableCommandLine += "    Source audio: " + stringTmp + "\n";
@@ -535,7 +536,7 @@ namespace DaldeVio
                     string spMp4bis = ((int)Settings.VideoResolution.x) + ":" + ((int)Settings.VideoResolution.y);
                     float start = video.localStartMs / 1000.0f;
                     float duration = video.localLenMs / 1000.0f;
-                    commandLinecurrent += "[" + (indexSrcGlobal + indexSrc) + ":v]scale=" + spMp4 + ":force_original_aspect_ratio=increase,crop=" + spMp4bis + ",trim=start=" + start + ":duration=" + duration + ",setpts=PTS-STARTPTS[video" + indexSrc + "];";
+                    commandLinecurrent += "[" + (indexSrcGlobal + indexSrc) + ":v]scale=" + spMp4 + ":force_original_aspect_ratio=increase,crop=" + spMp4bis + ",trim=start=" + start.ToString(CultureInfo.InvariantCulture) + ":duration=" + duration.ToString(CultureInfo.InvariantCulture) + ",setpts=PTS-STARTPTS[video" + indexSrc + "];";
                 }
                 srcSeq += "[video" + indexSrc + "]";
                 indexSrc++;
@@ -558,7 +559,7 @@ namespace DaldeVio
                 {
                     float start = audio.localStartMs / 1000.0f;
                     float duration = audio.localLenMs / 1000.0f;
-                    commandLinecurrent += "[" + (indexSrc + indexSrcGlobal) + ":a]atrim=start=" + start + ":duration=" + duration + ",asetpts=PTS-STARTPTS[audioFromVideos" + indexSrc + "];";
+                    commandLinecurrent += "[" + (indexSrc + indexSrcGlobal) + ":a]atrim=start=" + start.ToString(CultureInfo.InvariantCulture) + ":duration=" + duration.ToString(CultureInfo.InvariantCulture) + ",asetpts=PTS-STARTPTS[audioFromVideos" + indexSrc + "];";
                 }
                 srcSeq += "[audioFromVideos" + indexSrc + "]";
                 indexSrc++;
@@ -583,7 +584,7 @@ namespace DaldeVio
                     {
                         float start = audio.localStartMs / 1000.0f;
                         float duration = audio.localLenMs / 1000.0f;
-                        commandLinecurrent += "[" + (indexSrc + indexSrcGlobal) + ":a]atrim=start=" + start + ":duration=" + duration + ",asetpts=PTS-STARTPTS[pisteAudio" + nbLine + "_audio" + indexSrc + "];";
+                        commandLinecurrent += "[" + (indexSrc + indexSrcGlobal) + ":a]atrim=start=" + start.ToString(CultureInfo.InvariantCulture) + ":duration=" + duration.ToString(CultureInfo.InvariantCulture) + ",asetpts=PTS-STARTPTS[pisteAudio" + nbLine + "_audio" + indexSrc + "];";
                     }
                     srcSeq += "[pisteAudio" + nbLine + "_audio" + indexSrc + "]";
                     indexSrc++;
@@ -596,7 +597,7 @@ namespace DaldeVio
             // The extra input is the audio taken from the videos, which is mixed along with each
             // audio track.
             commandLinecurrent += stringAudioToMix + " amix=inputs=" + (listPistesAudios.Count + 1) + ":duration=first [a]";
-            commandLinecurrent += "\" -map \"[v]\" -map \"[a]\" " + Path.GetFullPath(Settings.ExportPath) + "/" + sequenceName + "/" + Settings.ExportVideoName;
+            commandLinecurrent += "\" -map \"[v]\" -map \"[a]\" \"" + Path.GetFullPath(Settings.ExportPath) + "/" + sequenceName + "/" + Settings.ExportVideoName + "\"";
 
             oCommandLine = commandLinecurrent;
 
@@ -650,7 +651,7 @@ namespace DaldeVio
             string input = " -f lavfi -i color=color=" + color + ":s=" + (int)resolution.x + "x" + (int)resolution.y + ":r=30";
 
             if (durationMs > 0)
-                input += ":d=" + (durationMs / 1000f);
+                input += ":d=" + (durationMs / 1000f).ToString(CultureInfo.InvariantCulture);
 
             if (!string.IsNullOrEmpty(format))
                 input += ",format=" + format;
@@ -662,7 +663,7 @@ namespace DaldeVio
         public static string CommandLineAddInputSilence(ref string commandlinecurrent, int durationMs)
         {
             // Example: 2500 ms gives duration=2.5.
-            string input = " -f lavfi -i aevalsrc=exprs=0:duration=" + (durationMs / 1000f);
+            string input = " -f lavfi -i aevalsrc=exprs=0:duration=" + (durationMs / 1000f).ToString(CultureInfo.InvariantCulture);
             commandlinecurrent += input;
             return input;
         }
