@@ -470,8 +470,8 @@ namespace DaldeVio
 				AudioItem ai = timeline.audioLines[l].GetAudioToDisplayAtTime(mVideoElapsedTimeMs);
 				MediaPlayer mp = timeline.audioLines[l].mMediaPlayer;
 
-				// The first audio line that needs a new clip opens it and returns, which skips
-				// every remaining audio line, all video-line seeks, the wait task and cbEnd.
+				// An audio line that needs a new clip opens it and moves on to the next line; the
+				// seek to pos is made when that clip reports ReadyToPlay.
 				if (ai != null)
 				{
 					if (timeline.audioLines[l].mCurrentClipPlaying != ai)
@@ -495,7 +495,7 @@ namespace DaldeVio
 
 						mp.Control.MuteAudio(ai.mute);
 
-						return;
+						continue;
                     }
 
 					// Offset inside the clip. Example: playhead 5000 ms on a clip with startMS
