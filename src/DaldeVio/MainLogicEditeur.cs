@@ -83,6 +83,7 @@ public class MainLogicEditeur:MimeVex.MainLogicBase
 		mLecteurVideoChutier = ((Transform)GameObject.Find("Canvas").transform.Find(Settings.EditorPath_VisuChutier+"Image/VideoReader")).GetComponent<LecteurVideo>();
 
 		mTimeLine = GameObject.FindObjectOfType<TimeLineEditeur>();
+		mCam = Camera.main;
 
 		// The force flag makes the editor mode setup (deselection, raycast state) run even if the
 		// base mode is already Editor.
