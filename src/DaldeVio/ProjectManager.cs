@@ -261,7 +261,7 @@ namespace DaldeVio
 									{
 										// The open project is closed before its folder is deleted,
 										// so the current project never points at a removed folder.
-										if (mCurrentProject == prj)
+										if (mCurrentProject != null && Path.GetFullPath(mCurrentProject.path) == Path.GetFullPath(prj.path))
 										{
 											Close();
 										}
