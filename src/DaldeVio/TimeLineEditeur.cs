@@ -406,7 +406,7 @@ namespace DaldeVio {
 			if(clip1.croppedStartMS > clip0.croppedStartMS && clip1.croppedStartMS < clip0.croppedEndMS) return true;
 			if(clip1.croppedEndMS   > clip0.croppedStartMS && clip1.croppedEndMS   < clip0.croppedEndMS) return true;
 			// les deux sont identiques
-			if(clip1.croppedEndMS   == clip0.croppedStartMS) return true;
+			if(clip1.croppedStartMS == clip0.croppedStartMS) return true;
 			if(clip1.croppedEndMS   == clip0.croppedEndMS) return true;
 			return false;
 		}
