@@ -95,9 +95,10 @@ namespace DaldeVio
                 WindowEditTagChoixSimple.mImage.GetComponent<Image>().sprite = Sprite.Create(WindowEditTagChoixSimple.mTag.mTextureForLabel, new Rect(0.0f, 0.0f, (float) WindowEditTagChoixSimple.mTag.mTextureForLabel.width, (float) WindowEditTagChoixSimple.mTag.mTextureForLabel.height), new Vector2(0.5f, 0.5f));
                 WindowEditTagChoixSimple.mImage.SetActive(true);
                 // The form is copied into the tag before RebuildTagUI, so the timeline marker is
-                // redrawn from every field on screen, not just the new image. This happens before
-                // Done is pressed, so fields that fail the check are written to the tag as well.
-                WindowEditTagChoixSimple.UpdateTagFromUI();
+                // redrawn from every field on screen, not just the new image. The copy is made only
+                // when every field passes the check.
+                if (WindowEditTagChoixSimple.CheckCoherence(false))
+                  WindowEditTagChoixSimple.UpdateTagFromUI();
                 WindowEditTagChoixSimple.mTag.RebuildTagUI();
               }
               catch (Exception ex)
