@@ -318,9 +318,9 @@ namespace DaldeVio
 
 		public static void UpdateTagFromUI()
 		{
-		    // Reads the displayed Text child rather than the InputField value, so it takes
-		    // whatever that child currently shows.
-		    mTag.mLabel = mInputField_Label.transform.Find("Text").GetComponent<Text>().text;
+		    // Reads the InputField value rather than the displayed Text child, so the whole
+		    // label is taken.
+		    mTag.mLabel = mInputField_Label.GetComponent<InputField>().text;
 
             Categorie c = (Categorie)mDropdown_Categorie.GetComponent<DropdownExt>().GetSelectedData();
             // Without a selected category the first dropdown option's text is stored with an empty
