@@ -598,10 +598,13 @@ namespace DaldeVio.nsFileExplorer
                                     CacheMediaFeaturesManager.SaveDatas(MimeVex.Settings.ChutierPath + "/../" + MimeVex.Settings.CacheMediaFeatureFilename);
                                 }
                             }, false);
-                            // If the open fails, mWaitingReadyToPlay stays true. The queue then
-                            // stays blocked until some player event arrives or a refresh clears
-                            // the list.
-                            if (!_open) Debug.LogError("OpenVideoFromFile Return FALSE !!! on " + mCurrentItemProcessing.path);
+                            // If the open fails, the item is handled as a player error, so the
+                            // queue moves on.
+                            if (!_open)
+                            {
+                                Debug.LogError("OpenVideoFromFile Return FALSE !!! on " + mCurrentItemProcessing.path);
+                                ProcessMediaPlayerEvent(mp, RenderHeads.Media.AVProVideo.MediaPlayerEvent.EventType.Error, default(RenderHeads.Media.AVProVideo.ErrorCode));
+                            }
                         }
                         else
                         {
@@ -628,7 +631,11 @@ namespace DaldeVio.nsFileExplorer
                                     CacheMediaFeaturesManager.SaveDatas(MimeVex.Settings.ChutierPath + "/../" + MimeVex.Settings.CacheMediaFeatureFilename);
                                 }
                             }, false);
-                            if (!_open) Debug.LogError("OpenVideoFromFile Return FALSE !!! on " + mCurrentItemProcessing.path);
+                            if (!_open)
+                            {
+                                Debug.LogError("OpenVideoFromFile Return FALSE !!! on " + mCurrentItemProcessing.path);
+                                ProcessMediaPlayerEvent(mp, RenderHeads.Media.AVProVideo.MediaPlayerEvent.EventType.Error, default(RenderHeads.Media.AVProVideo.ErrorCode));
+                            }
                         }
                         else
                         {
@@ -866,9 +873,20 @@ namespace DaldeVio.nsFileExplorer
                         switch (rep)
                         {
                             case DialogBox.eResponse.OK:
-                                File.Move(orig, dest2);
-                                UpdateAll();
-                                onMoveFile.Invoke(orig, dest2);
+                                try
+                                {
+                                    if (orig != dest2)
+                                    {
+                                        File.Delete(dest2);
+                                        File.Move(orig, dest2);
+                                        UpdateAll();
+                                        onMoveFile.Invoke(orig, dest2);
+                                    }
+                                }
+                                catch (Exception ex2)
+                                {
+                                    DialogBox.Open(DialogBox.eType.Message, DialogBox.eInfoType.Error, null, new object[] { Localisation.GetString("Dialog_ERROR_023") + "\nFileExplorer.OnMoveFileOnFolder\n" + ex2.Message });
+                                }
                                 break;
                             case DialogBox.eResponse.CANCEL:
                                 break;
@@ -1289,7 +1307,17 @@ namespace DaldeVio.nsFileExplorer
                     it.SetUIImage(ll.transform.Find("ItemOfVigneteList/Image").GetComponent<RawImage>());
                 }
             }
-            if (mSelectedItemFileList != null) SelectionManager.Select(mSelectedItemFileList.lov.gameObject, false);
+            if (mSelectedItemFileList != null)
+            {
+                if (!mSelectedItemFileList.hideByFilter)
+                {
+                    SelectionManager.Select(mSelectedItemFileList.lov.gameObject, false);
+                }
+                else
+                {
+                    SelectionManager.UnSelectAll();
+                }
+            }
         }
 
         /// <summary>
