@@ -86,6 +86,14 @@ public class extract
                     mTextureToFrameExtract = new Texture2D(mp.Info.GetVideoWidth(), mp.Info.GetVideoHeight(), TextureFormat.ARGB32, false);
                 }
                 break;
+
+            case MediaPlayerEvent.EventType.Error:
+                {
+                    // The video cannot be opened or decoded, so no frame will arrive.
+                    if (state == eState.Running_WaitingVideoReady)
+                        state = eState.Finish;
+                }
+                break;
         }
     }
 
