@@ -170,8 +170,8 @@ namespace DaldeVio.nsVideoLine
                     MainLogicEditeur.SelectClip(clip);
                 }
 
-                baseLine.timeline.OnVideosPlacementChange_ReComputeVideoMax();
-                UpdateDisplay();
+                clip.baseLine.timeline.OnVideosPlacementChange_ReComputeVideoMax();
+                clip.UpdateDisplay();
             }
         }
 
