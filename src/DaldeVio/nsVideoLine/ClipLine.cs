@@ -77,6 +77,10 @@ namespace DaldeVio.nsVideoLine
         /// </summary>
         public bool SpaceAvailableToPlaceAClipExceptMe(float pos0MS, float pos1MS, ClipItem me)
         {
+            if (pos1MS > Settings.SequenceMaxMS)
+            {
+                return false;
+            }
             foreach (ClipItem clip in mAllItems)
             {
                 if (clip == me) continue;
@@ -103,8 +107,8 @@ namespace DaldeVio.nsVideoLine
                             return false;
                         }
 
-                        // The sequence limit is only checked inside the loop, so an empty line
-                        // accepts any end.
+                        // The sequence limit is also checked before the loop, so an empty line
+                        // refuses an end past it too.
                         if (pos1MS > Settings.SequenceMaxMS)
                         {
                             return false;
