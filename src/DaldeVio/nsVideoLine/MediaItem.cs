@@ -2,6 +2,7 @@ using MimeVex;
 using DaldeVio.nsFileExplorer;
 using DaldeVio.nsSelectionManager;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -57,6 +58,7 @@ namespace DaldeVio.nsVideoLine
             // clipLine must be set before ReadSequence and Init, because Init reaches the line
             // through baseLine to parent and place the UI object.
             clipLine = _videoLine;
+            volume = 1f;
             ReadSequence(rdr);
             // Text zones, shapes and buttons have no file behind them, so they get a fresh
             // generated entry. Every other type is looked up by the stored localPath and may come
@@ -658,7 +660,7 @@ namespace DaldeVio.nsVideoLine
                 || itemType == eLineItemType.Image
                 || itemType == eLineItemType.Video)
             {
-                itemTree tmpMediaItem = FileExplorer.GetItemByPath(item.path);
+                itemTree tmpMediaItem = (item != null) ? FileExplorer.GetItemByPath(item.path) : null;
 
                 if (tmpMediaItem == null ||
                     tmpMediaItem.fileType == eFileType.Error ||
@@ -680,25 +682,30 @@ namespace DaldeVio.nsVideoLine
         {
             localPath = rdr.GetAttribute("localPath");
             path = MimeVex.Settings.ChutierPath + "/" + localPath;
-            startMS = float.Parse(rdr.GetAttribute("startMS"));
-            lenMS = float.Parse(rdr.GetAttribute("lenMS"));
+            startMS = ParseFloat(rdr.GetAttribute("startMS"));
+            lenMS = ParseFloat(rdr.GetAttribute("lenMS"));
 
             localStartMS = 0;
             localLenMS = lenMS;
 
             if (rdr.GetAttribute("localStartMS") != null)
             {
-                localStartMS = float.Parse(rdr.GetAttribute("localStartMS"));
+                localStartMS = ParseFloat(rdr.GetAttribute("localStartMS"));
             }
             if (rdr.GetAttribute("localLenMS") != null)
             {
-                localLenMS = float.Parse(rdr.GetAttribute("localLenMS"));
+                localLenMS = ParseFloat(rdr.GetAttribute("localLenMS"));
             }
 
-            offsetDragMS = float.Parse(rdr.GetAttribute("offsetDragMS"));
+            offsetDragMS = ParseFloat(rdr.GetAttribute("offsetDragMS"));
 
             if (SequenceManager.mCurrentSequenceFileVersion >= 2.2f)
-                volume = float.Parse(rdr.GetAttribute("volume"));
+                volume = ParseFloat(rdr.GetAttribute("volume"));
+        }
+
+        private static float ParseFloat(string s)
+        {
+            return float.Parse(s?.Replace(',', '.'), CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -708,14 +715,14 @@ namespace DaldeVio.nsVideoLine
         public override void WriteSequence(XmlTextWriter writer)
         {
             SequenceManager.WriteAttribute(writer, "localPath", localPath);
-            SequenceManager.WriteAttribute(writer, "startMS", startMS + "");
-            SequenceManager.WriteAttribute(writer, "lenMS", lenMS + "");
+            SequenceManager.WriteAttribute(writer, "startMS", startMS.ToString(CultureInfo.InvariantCulture));
+            SequenceManager.WriteAttribute(writer, "lenMS", lenMS.ToString(CultureInfo.InvariantCulture));
 
-            SequenceManager.WriteAttribute(writer, "localStartMS", localStartMS + "");
-            SequenceManager.WriteAttribute(writer, "localLenMS", localLenMS + "");
+            SequenceManager.WriteAttribute(writer, "localStartMS", localStartMS.ToString(CultureInfo.InvariantCulture));
+            SequenceManager.WriteAttribute(writer, "localLenMS", localLenMS.ToString(CultureInfo.InvariantCulture));
 
-            SequenceManager.WriteAttribute(writer, "offsetDragMS", offsetDragMS + "");
-            SequenceManager.WriteAttribute(writer, "volume", volume + "");
+            SequenceManager.WriteAttribute(writer, "offsetDragMS", offsetDragMS.ToString(CultureInfo.InvariantCulture));
+            SequenceManager.WriteAttribute(writer, "volume", volume.ToString(CultureInfo.InvariantCulture));
         }
 
         public override void WriteSequence(MemoryStream ms)
