@@ -1,4 +1,5 @@
 using DaldeVio.nsSelectionManager;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -306,7 +307,7 @@ namespace DaldeVio.nsVideoLine
         }
         public override void ReadSequence(XmlTextReader rdr)
         {
-            startMS = float.Parse(rdr.GetAttribute("startMS"));
+            startMS = float.Parse(rdr.GetAttribute("startMS").Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
             MimeVex.InteractionsManager.AddInteraction(rdr, mInteractionType, this);
         }
 
@@ -316,7 +317,7 @@ namespace DaldeVio.nsVideoLine
         /// </summary>
         public override void WriteSequence(XmlTextWriter writer)
         {
-            SequenceManager.WriteAttribute(writer, "startMS", startMS + "");
+            SequenceManager.WriteAttribute(writer, "startMS", startMS.ToString(CultureInfo.InvariantCulture));
             mInteraction.WriteSequence(writer);
         }
   }
