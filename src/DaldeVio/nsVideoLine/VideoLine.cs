@@ -398,11 +398,10 @@ namespace DaldeVio.nsVideoLine
         public List<GraphicItem> GetVideosList()
         {
             List<GraphicItem> l = new List<GraphicItem>();
-            // The foreach casts each item to GraphicItem, so it throws if the line holds audio or
-            // point items.
-            foreach (GraphicItem i in mAllItems)
+            // Only graphical items are collected; audio and point items are skipped.
+            foreach (BaseItem i in mAllItems)
             {
-                l.Add(i);
+                if (i is GraphicItem) l.Add((GraphicItem)i);
             }
             return (l);
         }
