@@ -312,9 +312,9 @@ namespace Data
                     if (resultObject != null)
                     {
                         string s = (string)resultObject;
-                        // float.Parse uses the current culture, so a result like "1.5" can fail on
-                        // a system whose decimal separator is a comma.
-                        res = float.Parse(s);
+                        // float.Parse uses the invariant culture, so a result like "1.5" reads the
+                        // same whatever the system's decimal separator is.
+                        res = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     if (cb != null)
                     {
