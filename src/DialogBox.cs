@@ -489,12 +489,13 @@ public class DialogBox
 		/// </summary>
 		public void Close()
 		{
-			if ( mGo.activeInHierarchy == false )
+			if ( ( mGo.activeInHierarchy == false ) || mIsClosing )
 				return;
 
 			// Stops Process from calling Close again every frame while a timed dialog is still
 			// fading out.
 			mIsClosing = true;
+			mGo.GetComponent<CanvasGroup>().blocksRaycasts = false;
 			mGo.GetComponent<EffectsPro>().StartEffect
 			(
 				eEffectType.JustCount,
