@@ -63,7 +63,10 @@ public class DropList : MonoBehaviour
         mPanel = transform.Find("Header/Panel").gameObject;
 
         // Setup the text
-        mHeaderText.GetComponent<Text>().font = ItemFont;
+        if (ItemFont != null)
+        {
+            mHeaderText.GetComponent<Text>().font = ItemFont;
+        }
         mHeaderText.GetComponent<Text>().fontSize = ItemFontSize;
         mHeaderText.GetComponent<Text>().fontStyle = ItemFontStyle;
 
