@@ -31,6 +31,7 @@ public class QuickEffect : EffectBase
 
     public void Init(string id, float waitDuration, float fieldDuration, eAmortissement am, float startFieldValue, float endFieldValue, float startValue, UnityEngine.Object data, Action<UnityEngine.Object, float> callback, Action<UnityEngine.Object> endCallback)
     {
+        mId = id;
         mQuickCallback = callback;
         mQuickEndCallback = endCallback;
         mData = data;
@@ -346,17 +347,19 @@ public class EffectsPro : MonoBehaviour {
         }
 
 
-        // Quick effects are processed backwards, so a callback that removes its own or a later
-        // entry does not shift the indices still to come.
+        // Quick effects are processed backwards and each one is held in a local, so a callback
+        // that removes or restarts entries does not make the loop read a shifted index.
         for (int i = mQuickEffectsList.Count - 1; i >= 0; i--)
         {
-            mQuickEffectsList[i].Process();
-            if (mQuickEffectsList[i].mState == EffectBase.eState.AskRemoved)
+            if (i >= mQuickEffectsList.Count)
+                continue;
+            EffectBase eff = mQuickEffectsList[i];
+            eff.Process();
+            if (eff.mState == EffectBase.eState.AskRemoved && mQuickEffectsList.Remove(eff))
             {
-                Debug.Log("Automatic EFFECT Remove: " + mQuickEffectsList[i].mId);
-                mQuickEffectsDic.Remove(mQuickEffectsList[i].mId);
-
-                mQuickEffectsList.RemoveAt(i);
+                Debug.Log("Automatic EFFECT Remove: " + eff.mId);
+                if (mQuickEffectsDic.ContainsKey(eff.mId) && mQuickEffectsDic[eff.mId] == eff)
+                    mQuickEffectsDic.Remove(eff.mId);
             }
         }
 	}
