@@ -26,9 +26,9 @@ public class ExportItemUI_Simplifie : ExportItemUI
 
 	public override void SetTextDate(string str)
 	{
-		// Unlike the name, the date here is looked up under Line rather than LineUp, so the prefab
+		// Like the name, the date here is looked up under LineUp, so the prefab
 		// must keep TextDate at that path.
-		transform.Find("Line/Part_Name/TextZone/TextDate").GetComponent<Text>().text = str;
+		transform.Find("LineUp/Part_Name/TextZone/TextDate").GetComponent<Text>().text = str;
 	}
 
 	/// <summary>
