@@ -46,9 +46,9 @@ namespace FTPManager
 
       public override void Start()
       {
-        // The listing is taken from mUri itself, so the server must answer LIST on a file path
-        // with that file's entry or its folder.
-        mRequest              = FTPManager.CreateFtpWebRequest(mUri, mUserName, mPassword, true);
+        // The listing is taken from the parent folder of mUri, and its entries are matched by
+        // name.
+        mRequest              = FTPManager.CreateFtpWebRequest(mUri.Substring(0, mUri.LastIndexOf('/') + 1), mUserName, mPassword, true);
         mRequest.Method       = "LIST";
         mRequest.BeginGetResponse(
         (IAsyncResult result) =>
