@@ -436,7 +436,7 @@ public class FileRequestManager : MonoBehaviour {
                         // The local file is complete when the remote size is not larger. For
                         // example, a remote size of 500 with 500 local bytes ends as Complete,
                         // with no request made.
-                        if (mFileSize > mBuffer.Length)
+                        if (!res || mFileSize > mBuffer.Length)
 						{
                             // Resuming needs the server to accept byte ranges; otherwise the item
                             // fails rather than downloading the whole file again.
@@ -444,7 +444,7 @@ public class FileRequestManager : MonoBehaviour {
                                 SetState(eState.DownloadPartFile);
                             else
                             {
-                                mError = !acceptRange ? "HTTP Server not Accept Range on file" : "GetFileSize Error";
+                                mError = (res && !acceptRange) ? "HTTP Server not Accept Range on file" : "GetFileSize Error";
                                 SetState(eState.Error);
                                 mResult = eRequestResult.Error;
                                 if (mCallbackResult != null)
