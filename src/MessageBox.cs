@@ -188,6 +188,9 @@ public class MessageBox
 				// Reviving an item that has faded out restores it with the new timer.
 				mIsOpen = true;
 				mMaxTime = tm;
+				mTime = 0;
+				mGo.SetActive(true);
+				mGo.GetComponent<CanvasGroup>().alpha = 1;
 			}
 		}
 
