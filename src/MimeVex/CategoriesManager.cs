@@ -381,7 +381,7 @@ namespace MimeVex
 
 			if (markerLabel [0] == CategoriesManager.mSpecialChar [0])
 			{
-				if (!mMainCategoriesList.ContainsKey (markerLabel))
+				if (!mMainCategoriesList.ContainsKey (markerLabel.Substring (1)))
 					return false;
 			}
 			else
