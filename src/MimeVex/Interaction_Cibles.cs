@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 using DaldeVio.nsVideoLine;
 using DaldeVio;
 
@@ -64,8 +65,8 @@ namespace MimeVex
             mQuestionString = ((Interaction_Cibles)src).mQuestionString;
             mCategorie = ((Interaction_Cibles)src).mCategorie;
             mCategorieID = ((Interaction_Cibles)src).mCategorieID;
-            // Each copied target keeps references to the source's zone objects in its
-            // associated-zone list, not to the new zones built just below.
+            // Each copied target starts with references to the source's zone objects in its
+            // associated-zone list; they are pointed at the new zones once those are built.
             mCiblesList = new List<cCible>();
             foreach (cCible originalCible in ((Interaction_Cibles)src).mCiblesList)
             {
@@ -77,6 +78,17 @@ namespace MimeVex
             {
                 cZone zone = new cZone(originalCible);
                 mZonesList.Add(zone);
+            }
+            foreach (cCible cible in mCiblesList)
+            {
+                for (int j = 0; j < cible.mAssociatedZonesList.Count; j++)
+                {
+                    int idx = ((Interaction_Cibles)src).mZonesList.IndexOf(cible.mAssociatedZonesList[j]);
+                    if (idx >= 0)
+                    {
+                        cible.mAssociatedZonesList[j] = mZonesList[idx];
+                    }
+                }
             }
             mTitresList = new List<cTitre>();
             foreach (cTitre originalCible in ((Interaction_Cibles)src).mTitresList)
@@ -100,6 +112,11 @@ namespace MimeVex
                 }
             }
             return null;
+        }
+
+        private static float ParseSavedFloat(string s)
+        {
+            return float.Parse(s.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
         public cZone AddZone()
@@ -432,16 +449,15 @@ namespace MimeVex
                 id = rdr.GetAttribute("id");
                 homPointsList.Clear();
                 string ptss = rdr.GetAttribute("points");
-                // A zone with no points is saved as an empty string, which reloads as one entry
-                // and throws in float.Parse.
-                string[] spl = ptss.Split('|');
+                // A zone with no points is saved as an empty string, which reloads as an empty
+                // list.
+                string[] spl = ptss.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string p in spl)
                 {
                     string[] ccds = p.Split(';');
-                    // float.Parse and the float-to-text formatting when saving both follow the
-                    // current culture, so files written under one decimal separator may fail to
-                    // load under another.
-                    Vector2 v = new Vector2(float.Parse(ccds[0]), float.Parse(ccds[1]));
+                    // The float-to-text formatting when saving follows the current culture, so
+                    // reading accepts either decimal separator.
+                    Vector2 v = new Vector2(ParseSavedFloat(ccds[0]), ParseSavedFloat(ccds[1]));
                     homPointsList.Add(v);
                 }
             }
@@ -556,7 +572,7 @@ namespace MimeVex
                 // FontStyle is stored as the enum's name text; Enum.Parse throws on an unknown
                 // name.
                 fontStyle = (FontStyle)Enum.Parse(typeof(FontStyle), rdr.GetAttribute("FontStyle"));
-                fontSizeHom = float.Parse(rdr.GetAttribute("FontSize"));
+                fontSizeHom = ParseSavedFloat(rdr.GetAttribute("FontSize"));
                 posHom = SequenceManager.ReadAttribute<Vector3>(rdr, "Position");
                 sizeHom = SequenceManager.ReadAttribute<Vector2>(rdr, "Size");
                 colorText = SequenceManager.ReadAttribute<Color>(rdr, "ColorText");
