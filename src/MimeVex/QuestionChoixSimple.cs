@@ -95,14 +95,15 @@ namespace MimeVex
             r.GetComponent<ReponseQuizzBehavior>().isCorrect = isCorrect;
             r.GetComponent<Button>().onClick.AddListener(() =>
             {
-                // After any click, every answer is locked so only one choice can be made. Every
-                // answer, not only the correct one, gets the valid colour.
+                // After any click, every answer is locked so only one choice can be made. Only the
+                // correct answer gets the valid colour.
                 ProcessAllResponse((g) =>
                 {
                     var b = g.GetComponent<Button>();
                     b.interactable = false;
                     var rq = g.GetComponent<ReponseQuizzBehavior>();
-                    rq.SetValidColorState();
+                    if (rq.isCorrect)
+                        rq.SetValidColorState();
                 });
                 ((cResponseState)mReponsesState[label]).UserSelectThisResponse();
 
@@ -187,6 +188,7 @@ namespace MimeVex
             foreach (var rep in mReponses)
                 Destroy(rep);
             mReponses.Clear();
+            mReponsesState.Clear();
 
             mTitre.GetComponent<Text>().text = question;
             // The first line is always the correct answer. Every line, including an empty one such
