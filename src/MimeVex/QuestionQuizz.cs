@@ -77,9 +77,8 @@ namespace MimeVex
         Interaction_Quizz                                       mInteraction;
 
         /// <summary>
-        /// Re-run on each Init: the Continuer and Valider buttons drop their old listeners first,
-        /// so a click fires one handler only. The Close button's listeners are never removed, so
-        /// repeated Init calls stack them.
+        /// Re-run on each Init: the Close, Continuer and Valider buttons drop their old listeners
+        /// first, so a click fires one handler only.
         /// </summary>
         public override void Init(GameObject uiDisplayScreen, Action<bool> _callbackResponse, Action<bool> _callbackBtContinuer, Action _callbackBtQuitter, bool noInteractivity)
         {
@@ -101,6 +100,7 @@ namespace MimeVex
             if (mEffectRootReponses == null)
                 mEffectRootReponses = gameObject.AddComponent<EffectsPro>();
 
+            transform.Find("Close").GetComponent<Button>().onClick.RemoveAllListeners();
             transform.Find("Close").GetComponent<Button>().onClick.AddListener(() =>
             {
                 mCallbackBtQuitter();    
