@@ -89,9 +89,10 @@ namespace MimeVex
 			
 			if (MainLogicBase.GetMode() != MainLogicBase.eMode.Player)
 			{
-				// Unlike the other overloads, the returned timeline item is not passed to
+				// As in the other overloads, the returned timeline item is passed to
 				// SetTagMarqueurOnTimeline here.
-				MainLogicEditeur.mTimeLine.tagsLine.AddItemInLine(newTag.mStartMs, newTag);
+				TagItem TagMarqueurOnTimeline = (TagItem)MainLogicEditeur.mTimeLine.tagsLine.AddItemInLine(newTag.mStartMs, newTag);
+				newTag.SetTagMarqueurOnTimeline(TagMarqueurOnTimeline);
 			}
 			
 			UpdateDisplay();
