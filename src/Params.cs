@@ -43,9 +43,9 @@ public class Params
                 {
                     if (s.Length > 0)
                     {
-                        string[] str = s.Split(new char[] { '=' });
-                        // Any line with more or fewer than one '=' stops parsing, so every
-                        // following line is dropped; a value containing '=' cannot be stored.
+                        string[] str = s.Split(new char[] { '=' }, 2);
+                        // Any line without an '=' stops parsing, so every following line is
+                        // dropped; only the first '=' separates the id from the value.
                         if (str.Length != 2)
                         {
                             Debug.LogError("Pas le bom nombre de parametres dans Params: "+ s);
@@ -85,7 +85,7 @@ public class Params
             string s = string.Empty;
             foreach (KeyValuePair<string, Param> kdv in Data.GameData.mParams)
             {
-                // Values are written as-is, so a newline or '=' in a value produces a file that
+                // Values are written as-is, so a newline in a value produces a file that
                 // LoadParamsFile reads back wrongly.
                 s += ((s == string.Empty) ? string.Empty : "\n") + kdv.Value.id + "=" + kdv.Value.value;
             }
