@@ -97,7 +97,7 @@ public class RequestManagerUNet : MonoBehaviour
             {
                 // Requests are started in list order, so a request queued earlier always starts
                 // before one queued later.
-                if(!r.mStarted && nb < nbNewStart)
+                if(!r.mStarted && !r.canBeDeleted && nb < nbNewStart)
                 {
                     r.Start();
                     nb++;
@@ -288,11 +288,12 @@ public class RequestManagerUNet : MonoBehaviour
         {
             if( bytesData != null)
             {
-                www = UnityWebRequest.Post( mUrl, postData );
-                // The raw bytes replace the upload handler that Post created, so the request sends
+                www = new UnityWebRequest( mUrl, UnityWebRequest.kHttpVerbPOST );
+                // The raw bytes are set as the upload handler, so the request sends
                 // these bytes as its body.
                 UploadHandlerRaw uploadHandler = new UploadHandlerRaw( bytesData );
                 www.uploadHandler = uploadHandler;
+                www.downloadHandler = new DownloadHandlerBuffer();
             }
 
             if( postData != null )

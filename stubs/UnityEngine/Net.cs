@@ -80,6 +80,7 @@ namespace UnityEngine.Networking
         public byte[] data => mData;
         public string text => Encoding.UTF8.GetString(mData);
     }
+    public class DownloadHandlerBuffer : DownloadHandler { }
     public class UploadHandler { internal byte[] mData; internal string mContentType; public byte[] data => mData; }
     public class UploadHandlerRaw : UploadHandler { public UploadHandlerRaw(byte[] data) { mData = data; } }
 
@@ -96,6 +97,7 @@ namespace UnityEngine.Networking
         long mCode;
         string mError;
 
+        public const string kHttpVerbPOST = "POST";
         public UnityWebRequest(string url, string method) { this.url = url; mMethod = method; }
         public string url { get; set; }
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
