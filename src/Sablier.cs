@@ -127,6 +127,7 @@ public class Sablier : MonoBehaviour
 	static void Build(int nbStep, float speed)
 	{
 		GameObject go = mImage.transform.Find("Item0").gameObject;
+		mItems.Clear();
 		mItems.Add(go);
 		for(int i = 1; i < nbStep; i++)
 		{
