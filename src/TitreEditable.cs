@@ -125,11 +125,10 @@ public class TitreEditable : MonoBehaviour
 
         mButtonFontUp.GetComponent<Button>().onClick.AddListener(() =>
         {
-            // Step the pixel size first, then re-read the stored homogeneous size. The value
-            // written back comes from mFontSizeHom, not from the new pixel size, so the pixel
-            // change is overwritten by SetHomFontSize.
+            // Step the pixel size first, then step the stored homogeneous size by one displayed
+            // unit. SetHomFontSize then derives the pixel size from the new homogeneous size.
             mInputFieldText.fontSize++;
-            mFontSizeHom = GetHomFontSize();
+            mFontSizeHom = ComputedHomFontSize(Mathf.RoundToInt(GetHomFontSize() * 500) + 1);
             SetHomFontSize(mFontSizeHom);
             OnFontSizeChange.Invoke(this, mFontSizeHom);
         });
@@ -139,6 +138,7 @@ public class TitreEditable : MonoBehaviour
             if (mInputFieldText.fontSize > 3)
             {
                 mInputFieldText.fontSize--;
+                mFontSizeHom = ComputedHomFontSize(Mathf.RoundToInt(mFontSizeHom * 500) - 1);
             }
 
             mFontSizeHom = GetHomFontSize();
