@@ -402,6 +402,7 @@ public class ColorPickerManager
 		mPicker.transform.SetParent(GameObject.Find("Canvas").transform);
 		UITools.ResetScale(mPicker,true);
 		UITools.SetAnchorPreset(mPicker,eAnchorPresets.BottomLeft,false);
+		mPicker.SetActive(false);
 
 		// Picker (V2 : vc3ColorPicker)
 		mPicker2 = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/vc3ColourPicker"));
@@ -489,6 +490,10 @@ public class ColorPickerManager
 		}, 
 			// Cancel End By Cancel 
 			delegate {
+				if(cbEndByCancel!=null)
+				{
+					cbEndByCancel(origColor);
+				}
 				ClosePicker2();
 			}, 
 			// Update callback
