@@ -90,8 +90,8 @@ public class Undo_Interaction_Quizz : Undo_Interaction {
         item.mReponsesList.Clear();
         // Reponses list
         foreach (Interaction_Quizz.cReponse reponse in mReponsesList) {
-            // The snapshot's own cReponse objects are inserted as they are, not copies.
-            item.mReponsesList.Add(reponse);
+            // Copies of the snapshot's cReponse objects are inserted, so the snapshot stays intact.
+            item.mReponsesList.Add(new Interaction_Quizz.cReponse(reponse));
         }
 
         // If the quiz panel is already open, it only needs a refresh.
