@@ -82,8 +82,8 @@ public class Undo_Interaction_Sondage : Undo_Interaction {
         item.mReponsesList.Clear();
         // Reponses list
         foreach (Interaction_Sondage.cReponse reponse in mReponsesList) {
-            // The snapshot's own cReponse objects are inserted as they are, not copies.
-            item.mReponsesList.Add(reponse);
+            // Copies of the snapshot's cReponse objects are inserted, so the snapshot stays intact.
+            item.mReponsesList.Add(new Interaction_Sondage.cReponse(reponse));
         }
 
         // If the survey panel is already open, it only needs a refresh.
