@@ -106,8 +106,8 @@ public class Undo_MediaItem : Undo_ClipItem
 
 
 
-        // mi only holds the lookup made before the switch, so a clip rebuilt above is not touched
-        // here.
+        // The lookup is made again so that a clip rebuilt above is also touched here.
+        mi = (MediaItem)DaldeVio.MainLogicEditeur.mTimeLine.GetItemById(itemId);
         if (mi == null)
         {
             return;
