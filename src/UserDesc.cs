@@ -48,7 +48,7 @@ public class UserDesc
         username = _username;
         cryptedPassword = _cryptedPassword;
         role = _role;
-        string[] contenusTabs = _contenus.Split(',');
+        string[] contenusTabs = _contenus != null ? _contenus.Split(',') : null;
         
         mContenusAutorises.Clear();
 
