@@ -178,12 +178,12 @@ public class Webservice {
 					string fvo = string.Empty;
 					string mp4 = string.Empty;
 
-					if (localisation["fvo"].GetType() == typeof(string) && !string.IsNullOrEmpty(localisation["fvo"] as string)) {
+					if (localisation["fvo"] is string && !string.IsNullOrEmpty(localisation["fvo"] as string)) {
 						hasFvo = true;
 						fvo = localisation["fvo"] as string;
 					}
 
-					if (localisation["mp4"].GetType() == typeof(string) && !string.IsNullOrEmpty(localisation["mp4"] as string)) {
+					if (localisation["mp4"] is string && !string.IsNullOrEmpty(localisation["mp4"] as string)) {
 						hasMp4 = true;
 						mp4 = localisation["mp4"] as string;
 					}
@@ -757,11 +757,11 @@ public class Webservice {
 								bool hasMp4 = false;
                                 string fvo = string.Empty;
                                 string mp4 = string.Empty;
-								if (localisation["fvo"].GetType() == typeof(string) && !string.IsNullOrEmpty(localisation["fvo"] as string)) {
+								if (localisation["fvo"] is string && !string.IsNullOrEmpty(localisation["fvo"] as string)) {
 									hasFvo = true;
 									fvo = localisation["fvo"] as string;
 								}
-								if (localisation["mp4"].GetType() == typeof(string) && !string.IsNullOrEmpty(localisation["mp4"] as string)) {
+								if (localisation["mp4"] is string && !string.IsNullOrEmpty(localisation["mp4"] as string)) {
 									hasMp4 = true;
 									mp4 = localisation["mp4"] as string;
 								}
@@ -860,7 +860,12 @@ public class Webservice {
 	}
 
 	public static bool IsStatusOk(string json, out JSON oDic,  out string oErr) {
-		object obj = JsonFx.Json.JsonReader.Deserialize<object>(json);
+		object obj = null;
+		try {
+			obj = JsonFx.Json.JsonReader.Deserialize<object>(json);
+		} catch (System.Exception exception) {
+			Debug.LogError("IsStatusOk error: " + exception.Message);
+		}
 		return IsStatusOk(obj, out oDic, out oErr);
 	}
 

@@ -23,7 +23,11 @@ public class WebServiceTests
     [Fact]
     public void TheLoginRequestGetsTheSeededUserOrTheServersError()
     {
-        var server = TestEnv.StartServer();
+        var server = TestEnv.StartServer(data =>
+        {
+            Directory.CreateDirectory(Path.Combine(data, "html", "api"));
+            File.WriteAllText(Path.Combine(data, "html", "api", "login"), "<html><body>Service unavailable</body></html>");
+        });
         try
         {
             Settings.HostServer = server.host;
@@ -40,6 +44,13 @@ public class WebServiceTests
             TestEnv.FramesUntil(() => { RequestManager.Process(); return ok != null; });
             Assert.False(ok);
             Assert.Contains("Bad login or password", res[0]);
+
+            // A page that is not JSON, such as a proxy's error page, is an error too.
+            ok = null;
+            Settings.HostServer = server.host + "/html";
+            Webservice.Login("learner", "learner-pass", (b, r, users) => { ok = b; res = r; });
+            TestEnv.FramesUntil(() => { RequestManager.Process(); return ok != null; });
+            Assert.False(ok);
         }
         finally { server.app.StopAsync().Wait(); }
     }
