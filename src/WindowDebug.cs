@@ -166,7 +166,7 @@ public class WindowDebug :  Window{
 		str = string.Empty;
 		foreach (UserDesc user in userList)
 		{
-			str = str + "\n------------------------\n" + user.prenom+" "+user.nom+"\n"+UserDesc.UnCryptPassword(user.cryptedPassword);
+			str = str + "\n------------------------\n" + user.prenom+" "+user.nom;
 			foreach (string codeContent in user.mContenusAutorises)
 			{
 				str = str + "\n    " + codeContent;
