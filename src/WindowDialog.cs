@@ -45,7 +45,7 @@ public class WindowDialog
     /// </summary>
     public static void OpenMessageInformation(string idDesc = "", Action cbOk = null)
     {
-        OpenMessage(DialogBox.eInfoType.Information, Localisation.GetString("Dialog_INFO", false), idDesc, cbOk);
+        OpenMessage(DialogBox.eInfoType.Information, "Dialog_INFO", idDesc, cbOk);
     }
 
     /// <summary>
