@@ -138,8 +138,9 @@ public class WindowProjects :  Window
 
 	public static void Close(System.Action cb = null)
 	{
-		foreach (Webservice.ContenuChutierEditeur cont in DaldeVio.SessionManager.mContenusChutierList)
-			cont.callbackOnThumbBecomeReady = null;
+		if (DaldeVio.SessionManager.mContenusChutierList != null)
+			foreach (Webservice.ContenuChutierEditeur cont in DaldeVio.SessionManager.mContenusChutierList)
+				cont.callbackOnThumbBecomeReady = null;
 
 		mBase.Close(cb, 0.3f );
 	}
