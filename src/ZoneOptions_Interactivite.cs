@@ -327,9 +327,9 @@ public class ZoneOptions_Interactivite : ZoneOptions_base {
 		dpd.value = currentselection;
 
 
-        // Unlike the interaction dropdown, the selected index here is not saved before
-        // ClearOptions.
+        // As with the interaction dropdown, the selected index is saved before ClearOptions.
         dpd = Dropdown_LaunchOption.GetComponent<Dropdown>();
+        currentselection = dpd.value;
         dpd.ClearOptions();
         options.Clear();
         foreach (eAutoLaunchOptionInUI et in Enum.GetValues(typeof(eAutoLaunchOptionInUI)))
@@ -337,6 +337,7 @@ public class ZoneOptions_Interactivite : ZoneOptions_base {
             options.Add(new Dropdown.OptionData(Localisation.GetString("Editeur_ZoneOptions_LaunchOption_" + et, false)));
         }
         dpd.AddOptions(options);
+        dpd.value = currentselection;
     }
 
     public void UpdateDatas()
