@@ -101,11 +101,17 @@ public class ZoneOptions_Sondage : ZoneOptions_base
 
         // Responses Count
         InputField_MinimalResponsesCount.GetComponent<InputField>().text = ((mClipItem.mInteraction as Interaction_Sondage).mMinimalResponsesCount) + string.Empty;
-        // int.Parse throws on empty or non-numeric input. Raising the minimum above the maximum
+        // Empty or non-numeric input restores the stored value. Raising the minimum above the maximum
         // pulls the maximum up to the same value.
         InputField_MinimalResponsesCount.GetComponent<InputField>().onEndEdit.AddListener((string val) =>
         {
-            (mClipItem.mInteraction as Interaction_Sondage).mMinimalResponsesCount = int.Parse(val);
+            int count;
+            if (!int.TryParse(val, out count))
+            {
+                InputField_MinimalResponsesCount.GetComponent<InputField>().text = Interaction.mMinimalResponsesCount + string.Empty;
+                return;
+            }
+            (mClipItem.mInteraction as Interaction_Sondage).mMinimalResponsesCount = count;
             if (Interaction.mMaximalResponsesCount < Interaction.mMinimalResponsesCount)
             {
                 InputField_MaximalResponsesCount.GetComponent<InputField>().text = Interaction.mMinimalResponsesCount + string.Empty;
@@ -117,7 +123,13 @@ public class ZoneOptions_Sondage : ZoneOptions_base
         // A maximum below the minimum is reset to the minimum, in both the field and the data.
         InputField_MaximalResponsesCount.GetComponent<InputField>().onEndEdit.AddListener((string val) =>
         {
-            (mClipItem.mInteraction as Interaction_Sondage).mMaximalResponsesCount = int.Parse(val);
+            int count;
+            if (!int.TryParse(val, out count))
+            {
+                InputField_MaximalResponsesCount.GetComponent<InputField>().text = Interaction.mMaximalResponsesCount + string.Empty;
+                return;
+            }
+            (mClipItem.mInteraction as Interaction_Sondage).mMaximalResponsesCount = count;
             if (Interaction.mMaximalResponsesCount < Interaction.mMinimalResponsesCount)
             {
                 InputField_MaximalResponsesCount.GetComponent<InputField>().text = Interaction.mMinimalResponsesCount + string.Empty;
