@@ -151,12 +151,17 @@ public class ZoneOptions_Quizz : ZoneOptions_base
 
         // Responses Count
         InputField_MinimalResponsesCount.GetComponent<InputField>().text = ((mClipItem.mInteraction as Interaction_Quizz).mMinimalResponsesCount) + string.Empty;
-        // int.Parse throws on empty or non-numeric text, and nothing here catches it. When the
-        // minimum rises above the maximum, the maximum is raised to match. For example, with min 3
-        // and max 2, both become 3.
+        // Empty or non-numeric text restores the stored value. When the minimum rises above the
+        // maximum, the maximum is raised to match. For example, with min 3 and max 2, both become 3.
         InputField_MinimalResponsesCount.GetComponent<InputField>().onEndEdit.AddListener((string val) =>
         {
-            (mClipItem.mInteraction as Interaction_Quizz).mMinimalResponsesCount = int.Parse(val);
+            int count;
+            if (!int.TryParse(val, out count))
+            {
+                InputField_MinimalResponsesCount.GetComponent<InputField>().text = Interaction.mMinimalResponsesCount + string.Empty;
+                return;
+            }
+            (mClipItem.mInteraction as Interaction_Quizz).mMinimalResponsesCount = count;
             if (Interaction.mMaximalResponsesCount < Interaction.mMinimalResponsesCount)
             {
                 InputField_MaximalResponsesCount.GetComponent<InputField>().text = Interaction.mMinimalResponsesCount + string.Empty;
@@ -169,7 +174,13 @@ public class ZoneOptions_Quizz : ZoneOptions_base
         // either edit.
         InputField_MaximalResponsesCount.GetComponent<InputField>().onEndEdit.AddListener((string val) =>
         {
-            (mClipItem.mInteraction as Interaction_Quizz).mMaximalResponsesCount = int.Parse(val);
+            int count;
+            if (!int.TryParse(val, out count))
+            {
+                InputField_MaximalResponsesCount.GetComponent<InputField>().text = Interaction.mMaximalResponsesCount + string.Empty;
+                return;
+            }
+            (mClipItem.mInteraction as Interaction_Quizz).mMaximalResponsesCount = count;
             if (Interaction.mMaximalResponsesCount < Interaction.mMinimalResponsesCount)
             {
                 InputField_MaximalResponsesCount.GetComponent<InputField>().text = Interaction.mMinimalResponsesCount + string.Empty;
