@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
@@ -214,7 +215,7 @@ namespace DaldeVio
 								// float.Parse uses the current culture, while the writer formats
 								// the version with the default culture. A project saved on a
 								// machine whose decimal separator differs may fail to parse here.
-								mCurrentSequenceFileVersion = float.Parse(rdr.GetAttribute("SequenceFileVersion"));
+								mCurrentSequenceFileVersion = ParseFloat(rdr.GetAttribute("SequenceFileVersion"));
 								if(mCurrentSequenceFileVersion < Settings.EDITOR_SUPPORTED_MINIMAL_SEQUENCE_FILE_VERSION)
 								{
 									EventsManagerEditeur.OnReadSequenceFileBadVersion(editorVersion, ""+mCurrentSequenceFileVersion);
@@ -303,7 +304,7 @@ namespace DaldeVio
                             {
                                 case "MIMEVEX":
                                 {
-                                    float SequenceFileVersion = float.Parse(rdr.GetAttribute("SequenceFileVersion"));
+                                    float SequenceFileVersion = ParseFloat(rdr.GetAttribute("SequenceFileVersion"));
 
                                     if(SequenceFileVersion >= 1.1f)
                                     {
@@ -354,24 +355,23 @@ namespace DaldeVio
 			{
 				Vector3 lValue = (Vector3)(object)value;
 
-				// Components are joined with ';' using the current culture's number format;
-				// ReadAttribute splits on ';' and parses with the same culture, so both ends must
-				// run under matching cultures.
-				WriteAttribute(writer,id, lValue.x+";"+lValue.y+";"+lValue.z);
+				// Components are joined with ';' in the invariant culture; ReadAttribute splits on
+				// ';' and reads either decimal separator, so older files written with a comma load.
+				WriteAttribute(writer,id, F(lValue.x)+";"+F(lValue.y)+";"+F(lValue.z));
 			}
 			else
 			if (typeof(T) == typeof(Vector2))
 			{
 				Vector2 lValue = (Vector2)(object)value;
 
-				WriteAttribute(writer,id, lValue.x+";"+lValue.y );
+				WriteAttribute(writer,id, F(lValue.x)+";"+F(lValue.y) );
 			}
 			else
 			if (typeof(T) == typeof(Color))
 			{
 				Color lValue = (Color)(object)value;
 
-				WriteAttribute(writer,id, lValue.r+";"+lValue.g+";"+lValue.b+";"+lValue.a );
+				WriteAttribute(writer,id, F(lValue.r)+";"+F(lValue.g)+";"+F(lValue.b)+";"+F(lValue.a) );
 			}
 			else
 			{
@@ -408,6 +408,21 @@ namespace DaldeVio
 		}
 
 		//------------------------------------------------------------------
+		/// <summary>
+		/// Numbers are written in the invariant culture. A comma is read as the decimal separator
+		/// too, as files written under a culture that uses one have it.
+		/// </summary>
+		public static float ParseFloat(string s)
+		{
+			return float.Parse(s.Replace(',', '.'), CultureInfo.InvariantCulture);
+		}
+
+		static string F(float f)
+		{
+			return f.ToString(CultureInfo.InvariantCulture);
+		}
+
+		//------------------------------------------------------------------
 		public static T ReadAttribute<T>(XmlTextReader rdr, string id)
 		{
 			if (typeof(T) == typeof(Vector3))
@@ -419,7 +434,7 @@ namespace DaldeVio
 				// gives null and throws on Split.
 				string[] lData = content.Split(';');
 
-				Vector3 v3 = new Vector3(float.Parse(lData[0]),float.Parse(lData[1]),float.Parse(lData[2]));
+				Vector3 v3 = new Vector3(ParseFloat(lData[0]),ParseFloat(lData[1]),ParseFloat(lData[2]));
 
 				return (T)(object)v3;
 			}
@@ -430,7 +445,7 @@ namespace DaldeVio
 
 				string[] lData = content.Split(';');
 
-				Vector2 v2 = new Vector2(float.Parse(lData[0]),float.Parse(lData[1]));
+				Vector2 v2 = new Vector2(ParseFloat(lData[0]),ParseFloat(lData[1]));
 
 				return (T)(object)v2;
 			}
@@ -441,7 +456,7 @@ namespace DaldeVio
 
 				string[] lData = content.Split(';');
 
-				Color col = new Color(float.Parse(lData[0]),float.Parse(lData[1]),float.Parse(lData[2]),float.Parse(lData[3]));
+				Color col = new Color(ParseFloat(lData[0]),ParseFloat(lData[1]),ParseFloat(lData[2]),ParseFloat(lData[3]));
 
 				return (T)(object)col;
 			}
@@ -674,7 +689,7 @@ namespace DaldeVio
 				xmlWriter.WriteStartElement("MIMEVEX");
 				{
 					WriteAttribute(xmlWriter, "EditorVersion", Settings.EDITOR_VERSION);
-					WriteAttribute(xmlWriter, "SequenceFileVersion", ""+Settings.EDITOR_SEQUENCE_FILE_VERSION);
+					WriteAttribute(xmlWriter, "SequenceFileVersion", Settings.EDITOR_SEQUENCE_FILE_VERSION.ToString(CultureInfo.InvariantCulture));
 
 					WriteAttribute(xmlWriter,"mLanguage",mLanguage);
 					// mContenu is not written, so files written now hold only the title; readers

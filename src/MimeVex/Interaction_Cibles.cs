@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using System.Xml;
 using System.IO;
-using System.Globalization;
 using DaldeVio.nsVideoLine;
 using DaldeVio;
 
@@ -112,11 +111,6 @@ namespace MimeVex
                 }
             }
             return null;
-        }
-
-        private static float ParseSavedFloat(string s)
-        {
-            return float.Parse(s.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
         public cZone AddZone()
@@ -457,7 +451,7 @@ namespace MimeVex
                     string[] ccds = p.Split(';');
                     // The float-to-text formatting when saving follows the current culture, so
                     // reading accepts either decimal separator.
-                    Vector2 v = new Vector2(ParseSavedFloat(ccds[0]), ParseSavedFloat(ccds[1]));
+                    Vector2 v = new Vector2(SequenceManager.ParseFloat(ccds[0]), SequenceManager.ParseFloat(ccds[1]));
                     homPointsList.Add(v);
                 }
             }
@@ -572,7 +566,7 @@ namespace MimeVex
                 // FontStyle is stored as the enum's name text; Enum.Parse throws on an unknown
                 // name.
                 fontStyle = (FontStyle)Enum.Parse(typeof(FontStyle), rdr.GetAttribute("FontStyle"));
-                fontSizeHom = ParseSavedFloat(rdr.GetAttribute("FontSize"));
+                fontSizeHom = SequenceManager.ParseFloat(rdr.GetAttribute("FontSize"));
                 posHom = SequenceManager.ReadAttribute<Vector3>(rdr, "Position");
                 sizeHom = SequenceManager.ReadAttribute<Vector2>(rdr, "Size");
                 colorText = SequenceManager.ReadAttribute<Color>(rdr, "ColorText");

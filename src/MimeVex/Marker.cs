@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using DaldeVio;
 using System.IO;
@@ -24,10 +25,7 @@ namespace MimeVex
         {
             // Advances the reader to the next MARKER element before reading its attributes.
             SequenceManager.ReadUntilNextElement(rdr, "MARKER");
-            // float.Parse uses the current culture, while the writer formats with the current
-            // culture too. A file written under one decimal separator may fail to parse under
-            // another.
-            mStartMs = float.Parse(rdr.GetAttribute("mStartMs"));
+            mStartMs = SequenceManager.ParseFloat(rdr.GetAttribute("mStartMs"));
             mLabel= rdr.GetAttribute("mLabel");
             Init(mStartMs,mLabel);
         }
@@ -63,15 +61,14 @@ namespace MimeVex
         public virtual void ReadSequence(XmlTextReader rdr)
         {
             SequenceManager.ReadUntilNextElement(rdr, "MARKER");
-            mStartMs = float.Parse(rdr.GetAttribute("mStartMs"));
+            mStartMs = SequenceManager.ParseFloat(rdr.GetAttribute("mStartMs"));
             mLabel = rdr.GetAttribute("mLabel");
          }
          public virtual void WriteSequence(XmlTextWriter writer)
          {
             writer.WriteStartElement("MARKER");
-            // Concatenating with an empty string turns the float into text, and a null label into
-            // an empty attribute.
-            SequenceManager.WriteAttribute(writer,"mStartMs",mStartMs+"");
+            // A null label is written as an empty attribute.
+            SequenceManager.WriteAttribute(writer,"mStartMs",mStartMs.ToString(CultureInfo.InvariantCulture));
             SequenceManager.WriteAttribute(writer,"mLabel",mLabel+"");
             writer.WriteEndElement();   
          }

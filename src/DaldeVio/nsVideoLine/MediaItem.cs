@@ -676,36 +676,31 @@ namespace DaldeVio.nsVideoLine
         /// <summary>
         /// localStartMS and localLenMS are optional and default to an untrimmed clip. offsetDragMS
         /// is required. volume is read only from sequence files of version 2.2 or later, so older
-        /// files keep the default value of the field.
+        /// files keep the volume of 1 that the constructor sets.
         /// </summary>
         public override void ReadSequence(XmlTextReader rdr)
         {
             localPath = rdr.GetAttribute("localPath");
             path = MimeVex.Settings.ChutierPath + "/" + localPath;
-            startMS = ParseFloat(rdr.GetAttribute("startMS"));
-            lenMS = ParseFloat(rdr.GetAttribute("lenMS"));
+            startMS = SequenceManager.ParseFloat(rdr.GetAttribute("startMS"));
+            lenMS = SequenceManager.ParseFloat(rdr.GetAttribute("lenMS"));
 
             localStartMS = 0;
             localLenMS = lenMS;
 
             if (rdr.GetAttribute("localStartMS") != null)
             {
-                localStartMS = ParseFloat(rdr.GetAttribute("localStartMS"));
+                localStartMS = SequenceManager.ParseFloat(rdr.GetAttribute("localStartMS"));
             }
             if (rdr.GetAttribute("localLenMS") != null)
             {
-                localLenMS = ParseFloat(rdr.GetAttribute("localLenMS"));
+                localLenMS = SequenceManager.ParseFloat(rdr.GetAttribute("localLenMS"));
             }
 
-            offsetDragMS = ParseFloat(rdr.GetAttribute("offsetDragMS"));
+            offsetDragMS = SequenceManager.ParseFloat(rdr.GetAttribute("offsetDragMS"));
 
             if (SequenceManager.mCurrentSequenceFileVersion >= 2.2f)
-                volume = ParseFloat(rdr.GetAttribute("volume"));
-        }
-
-        private static float ParseFloat(string s)
-        {
-            return float.Parse(s?.Replace(',', '.'), CultureInfo.InvariantCulture);
+                volume = SequenceManager.ParseFloat(rdr.GetAttribute("volume"));
         }
 
         /// <summary>

@@ -307,7 +307,7 @@ namespace DaldeVio.nsVideoLine
         }
         public override void ReadSequence(XmlTextReader rdr)
         {
-            startMS = float.Parse(rdr.GetAttribute("startMS").Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
+            startMS = SequenceManager.ParseFloat(rdr.GetAttribute("startMS"));
             MimeVex.InteractionsManager.AddInteraction(rdr, mInteractionType, this);
         }
 
