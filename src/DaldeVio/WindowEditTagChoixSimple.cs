@@ -35,38 +35,38 @@ namespace DaldeVio
       // Requires a "Canvas" object containing Windows/WindowEditTagChoixSimple. Find throws if any
       // path below is missing. Listeners are added here, so Init must run only once; IsOpen, Open,
       // Close and Show call it only while mRoot is null.
-      WindowEditTagChoixSimple.mRoot = GameObject.Find("Canvas").transform.Find("Windows/WindowEditTagChoixSimple").gameObject;
-      WindowEditTagChoixSimple.mBase = new WindowBase(WindowEditTagChoixSimple.mRoot);
+      mRoot = GameObject.Find("Canvas").transform.Find("Windows/WindowEditTagChoixSimple").gameObject;
+      mBase = new WindowBase(mRoot);
       // The four section paths share the "VertivalLayout" spelling used in the scene hierarchy.
       // They must match it exactly.
-      string str1 = "Window/VerticalLayout/Part1/HorizontalLayout/Part1_etape1/VertivalLayout/Part2/";
-      string str2 = "Window/VerticalLayout/Part1/HorizontalLayout/Part2_etape2/VertivalLayout/Part2/";
-      string str3 = "Window/VerticalLayout/Part1/HorizontalLayout/Part3_etape3/VertivalLayout/Part2/";
-      string str4 = "Window/VerticalLayout/Part2/HorizontalLayout/Part1_etape4/VertivalLayout/Part2/";
-      WindowEditTagChoixSimple.mInputField_Label = WindowEditTagChoixSimple.mRoot.transform.Find(str1 + "Text Label/Field_Text/Foreground/InputField").gameObject;
-      WindowEditTagChoixSimple.mInputField_Categorie = WindowEditTagChoixSimple.mRoot.transform.Find(str1 + "Categorie/Field_Text/Foreground/InputField").gameObject;
-      WindowEditTagChoixSimple.mDropdown_Categorie = WindowEditTagChoixSimple.mRoot.transform.Find(str1 + "Categorie/Dropdown/Dropdown").gameObject;
-      WindowEditTagChoixSimple.mTogle_UseImage = WindowEditTagChoixSimple.mRoot.transform.Find(str1 + "Option Label/Toggle_UseImage").gameObject;
-      WindowEditTagChoixSimple.mInputField_Path = WindowEditTagChoixSimple.mRoot.transform.Find(str1 + "Option Label/Field_Path/Foreground/InputField").gameObject;
-      WindowEditTagChoixSimple.mImage = WindowEditTagChoixSimple.mRoot.transform.Find(str1 + "Image").gameObject;
-      WindowEditTagChoixSimple.mTogle_PauseVideo = WindowEditTagChoixSimple.mRoot.transform.Find(str2 + "Launch Option/ToogleLayout/Toggle_PauseVideo").gameObject;
-      WindowEditTagChoixSimple.mTogle_AutoLaunchContent = WindowEditTagChoixSimple.mRoot.transform.Find(str2 + "Launch Option/ToogleLayout/Toggle_AutoLaunch").gameObject;
-      WindowEditTagChoixSimple.mTogle_NeverDie = WindowEditTagChoixSimple.mRoot.transform.Find(str2 + "Launch Option/ToogleLayout/Toggle_NeverDie").gameObject;
-      WindowEditTagChoixSimple.mTogle_InfiniteWakeUp = WindowEditTagChoixSimple.mRoot.transform.Find(str2 + "Launch Option/ToogleLayout/Toggle_InfiniteWakeUp").gameObject;
-      WindowEditTagChoixSimple.mInputField_Start = WindowEditTagChoixSimple.mRoot.transform.Find(str2 + "Display Time/InputField_TimeStart/Foreground/InputField").gameObject;
-      WindowEditTagChoixSimple.mInputField_End = WindowEditTagChoixSimple.mRoot.transform.Find(str2 + "Display Time/InputField_TimeEnd/Foreground/InputField").gameObject;
-      WindowEditTagChoixSimple.mInputField_ActionOnAllCorrect = WindowEditTagChoixSimple.mRoot.transform.Find(str3 + "Action On All Correct/InputField_Time/Foreground/InputField").gameObject;
-      WindowEditTagChoixSimple.mInputField_ActionOnError = WindowEditTagChoixSimple.mRoot.transform.Find(str3 + "Action On Wrong/InputField_Time/Foreground/InputField").gameObject;
-      WindowEditTagChoixSimple.mInputField_Intro = WindowEditTagChoixSimple.mRoot.transform.Find(str4 + "Introduction Text/Field_Text/Foreground/InputField").gameObject;
-      WindowEditTagChoixSimple.mInputField_Statements = WindowEditTagChoixSimple.mRoot.transform.Find(str4 + "Statements/Field_Text/Foreground/InputField").gameObject;
+      string partCommun1 = "Window/VerticalLayout/Part1/HorizontalLayout/Part1_etape1/VertivalLayout/Part2/";
+      string partCommun2 = "Window/VerticalLayout/Part1/HorizontalLayout/Part2_etape2/VertivalLayout/Part2/";
+      string partCommun3 = "Window/VerticalLayout/Part1/HorizontalLayout/Part3_etape3/VertivalLayout/Part2/";
+      string partCommun4 = "Window/VerticalLayout/Part2/HorizontalLayout/Part1_etape4/VertivalLayout/Part2/";
+      mInputField_Label = mRoot.transform.Find(partCommun1 + "Text Label/Field_Text/Foreground/InputField").gameObject;
+      mInputField_Categorie = mRoot.transform.Find(partCommun1 + "Categorie/Field_Text/Foreground/InputField").gameObject;
+      mDropdown_Categorie = mRoot.transform.Find(partCommun1 + "Categorie/Dropdown/Dropdown").gameObject;
+      mTogle_UseImage = mRoot.transform.Find(partCommun1 + "Option Label/Toggle_UseImage").gameObject;
+      mInputField_Path = mRoot.transform.Find(partCommun1 + "Option Label/Field_Path/Foreground/InputField").gameObject;
+      mImage = mRoot.transform.Find(partCommun1 + "Image").gameObject;
+      mTogle_PauseVideo = mRoot.transform.Find(partCommun2 + "Launch Option/ToogleLayout/Toggle_PauseVideo").gameObject;
+      mTogle_AutoLaunchContent = mRoot.transform.Find(partCommun2 + "Launch Option/ToogleLayout/Toggle_AutoLaunch").gameObject;
+      mTogle_NeverDie = mRoot.transform.Find(partCommun2 + "Launch Option/ToogleLayout/Toggle_NeverDie").gameObject;
+      mTogle_InfiniteWakeUp = mRoot.transform.Find(partCommun2 + "Launch Option/ToogleLayout/Toggle_InfiniteWakeUp").gameObject;
+      mInputField_Start = mRoot.transform.Find(partCommun2 + "Display Time/InputField_TimeStart/Foreground/InputField").gameObject;
+      mInputField_End = mRoot.transform.Find(partCommun2 + "Display Time/InputField_TimeEnd/Foreground/InputField").gameObject;
+      mInputField_ActionOnAllCorrect = mRoot.transform.Find(partCommun3 + "Action On All Correct/InputField_Time/Foreground/InputField").gameObject;
+      mInputField_ActionOnError = mRoot.transform.Find(partCommun3 + "Action On Wrong/InputField_Time/Foreground/InputField").gameObject;
+      mInputField_Intro = mRoot.transform.Find(partCommun4 + "Introduction Text/Field_Text/Foreground/InputField").gameObject;
+      mInputField_Statements = mRoot.transform.Find(partCommun4 + "Statements/Field_Text/Foreground/InputField").gameObject;
       // Auto-launching content forces Pause Video on. Switching auto-launch off leaves Pause Video
       // as it is, so the user has to clear it by hand.
-      WindowEditTagChoixSimple.mTogle_AutoLaunchContent.GetComponent<Toggle>().onValueChanged.AddListener(new UnityAction<bool>((bool val) =>
+      mTogle_AutoLaunchContent.GetComponent<Toggle>().onValueChanged.AddListener(new UnityAction<bool>((bool val) =>
       {
         if (val)
-          WindowEditTagChoixSimple.mTogle_PauseVideo.GetComponent<Toggle>().isOn = true;
+          mTogle_PauseVideo.GetComponent<Toggle>().isOn = true;
       }));
-      WindowEditTagChoixSimple.mRoot.transform.Find(str1 + "Option Label/Button_SelectImage").GetComponent<Button>().onClick.AddListener(new UnityAction(() =>
+      mRoot.transform.Find(partCommun1 + "Option Label/Button_SelectImage").GetComponent<Button>().onClick.AddListener(new UnityAction(() =>
       {
         DialogBox.Open(DialogBox.eType.SelectPng, new Action<DialogBox.eResponse, object[]>((DialogBox.eResponse rep, object[] parametres) =>
         {
@@ -76,37 +76,37 @@ namespace DaldeVio
               // A null parameter array gives an empty file name rather than an exception. The file
               // read below will then fail and show the error dialog.
               string fileName = parametres != null ? (string) parametres[0] : string.Empty;
-              WindowEditTagChoixSimple.mTag.mTextureFileName = fileName;
-              WindowEditTagChoixSimple.mInputField_Path.GetComponent<InputField>().text = WindowEditTagChoixSimple.mTag.mTextureFileName;
+              mTag.mTextureFileName = fileName;
+              mInputField_Path.GetComponent<InputField>().text = mTag.mTextureFileName;
               try
               {
                 // A 10x10 placeholder is created only when the tag has no texture yet. LoadImage
                 // then resizes it to the image's real dimensions, so the starting size does not
                 // matter.
-                if ((UnityEngine.Object) WindowEditTagChoixSimple.mTag.mTextureForLabel == (UnityEngine.Object) null)
-                  WindowEditTagChoixSimple.mTag.mTextureForLabel = new Texture2D(10, 10);
+                if (mTag.mTextureForLabel == null)
+                  mTag.mTextureForLabel = new Texture2D(10, 10);
                 // The file name from the dialog is relative to Settings.TagThumbsPath. A missing
                 // or unreadable file throws here and ends in the catch below. By then the name has
                 // already been stored in the tag and shown in the path field.
-                byte[] data = File.ReadAllBytes(Settings.TagThumbsPath + "/" + WindowEditTagChoixSimple.mTag.mTextureFileName);
-                ImageConversion.LoadImage(WindowEditTagChoixSimple.mTag.mTextureForLabel, data);
+                byte[] data = File.ReadAllBytes(Settings.TagThumbsPath + "/" + mTag.mTextureFileName);
+                ImageConversion.LoadImage(mTag.mTextureForLabel, data);
                 // The sprite covers the whole texture with a centred pivot. It is rebuilt after
                 // every load because LoadImage can change the texture's size.
-                WindowEditTagChoixSimple.mImage.GetComponent<Image>().sprite = Sprite.Create(WindowEditTagChoixSimple.mTag.mTextureForLabel, new Rect(0.0f, 0.0f, (float) WindowEditTagChoixSimple.mTag.mTextureForLabel.width, (float) WindowEditTagChoixSimple.mTag.mTextureForLabel.height), new Vector2(0.5f, 0.5f));
-                WindowEditTagChoixSimple.mImage.SetActive(true);
+                mImage.GetComponent<Image>().sprite = Sprite.Create(mTag.mTextureForLabel, new Rect(0.0f, 0.0f, mTag.mTextureForLabel.width, mTag.mTextureForLabel.height), new Vector2(0.5f, 0.5f));
+                mImage.SetActive(true);
                 // The form is copied into the tag before RebuildTagUI, so the timeline marker is
                 // redrawn from every field on screen, not just the new image. The copy is made only
                 // when every field passes the check.
-                if (WindowEditTagChoixSimple.CheckCoherence(false))
-                  WindowEditTagChoixSimple.UpdateTagFromUI();
-                WindowEditTagChoixSimple.mTag.RebuildTagUI();
+                if (CheckCoherence(false))
+                  UpdateTagFromUI();
+                mTag.RebuildTagUI();
               }
               catch (Exception ex)
               {
-                Debug.LogError((object) ex.ToString());
-                DialogBox.Open(DialogBox.eType.Message, DialogBox.eInfoType.Error, (Action<DialogBox.eResponse, object[]>) null, new object[1]
+                Debug.LogError(ex.ToString());
+                DialogBox.Open(DialogBox.eType.Message, DialogBox.eInfoType.Error, null, new object[]
                 {
-                  (object) (Localisation.GetString("Dialog_ERROR_023", false) + "\nDaldeVio.WindowEditTagChoixSimple.Init")
+                  Localisation.GetString("Dialog_ERROR_023", false) + "\nDaldeVio.WindowEditTagChoixSimple.Init"
                 });
               }
               break;
@@ -118,18 +118,18 @@ namespace DaldeVio
       // Done saves only when CheckCoherence passes. On failure the window stays open with the bad
       // fields coloured. The order is tag fields, then the tag's own UI, then the whole tags line,
       // so the timeline reads the updated values.
-      WindowEditTagChoixSimple.mRoot.transform.Find("Window/VerticalLayout/Part3/HorizontalLayout/Button_Done").GetComponent<Button>().onClick.AddListener(new UnityAction(() =>
+      mRoot.transform.Find("Window/VerticalLayout/Part3/HorizontalLayout/Button_Done").GetComponent<Button>().onClick.AddListener(new UnityAction(() =>
       {
-        if (WindowEditTagChoixSimple.CheckCoherence(true))
+        if (CheckCoherence(true))
         {
-          WindowEditTagChoixSimple.UpdateTagFromUI();
-          WindowEditTagChoixSimple.mTag.RebuildTagUI();
-          WindowEditTagChoixSimple.mTag.UpdateUI();
+          UpdateTagFromUI();
+          mTag.RebuildTagUI();
+          mTag.UpdateUI();
           MainLogicEditeur.mTimeLine.tagsLine.UpdateDisplay();
-          WindowEditTagChoixSimple.Close((Action) null);
+          Close((Action) null);
         }
       }));
-      WindowEditTagChoixSimple.mRoot.transform.Find("Window/VerticalLayout/Part3/HorizontalLayout/Button_Cancel").GetComponent<Button>().onClick.AddListener(new UnityAction(() => WindowEditTagChoixSimple.Close((Action) null)));
+      mRoot.transform.Find("Window/VerticalLayout/Part3/HorizontalLayout/Button_Cancel").GetComponent<Button>().onClick.AddListener(new UnityAction(() => Close((Action) null)));
     }
 
     /// <summary>
@@ -140,87 +140,87 @@ namespace DaldeVio
     /// </summary>
     public static bool CheckCoherence(bool colorize)
     {
-      bool flag = true;
+      bool isOk = true;
       if (colorize)
-        WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_Label);
-      if (WindowEditTagChoixSimple.mInputField_Label.GetComponent<InputField>().text == string.Empty)
+        SetAsUnknow(mInputField_Label);
+      if (mInputField_Label.GetComponent<InputField>().text == string.Empty)
       {
         if (colorize)
-          WindowEditTagChoixSimple.SetAsError(WindowEditTagChoixSimple.mInputField_Label);
-        flag = false;
+          SetAsError(mInputField_Label);
+        isOk = false;
       }
       if (colorize)
-        WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_Start);
-      if (!Tag.IsValidStringMS(WindowEditTagChoixSimple.mInputField_Start.GetComponent<InputField>().text))
+        SetAsUnknow(mInputField_Start);
+      if (!Tag.IsValidStringMS(mInputField_Start.GetComponent<InputField>().text))
       {
         if (colorize)
-          WindowEditTagChoixSimple.SetAsError(WindowEditTagChoixSimple.mInputField_Start);
-        flag = false;
+          SetAsError(mInputField_Start);
+        isOk = false;
       }
       if (colorize)
-        WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_End);
-      if (!Tag.IsValidStringMS(WindowEditTagChoixSimple.mInputField_End.GetComponent<InputField>().text))
+        SetAsUnknow(mInputField_End);
+      if (!Tag.IsValidStringMS(mInputField_End.GetComponent<InputField>().text))
       {
         if (colorize)
-          WindowEditTagChoixSimple.SetAsError(WindowEditTagChoixSimple.mInputField_End);
-        flag = false;
+          SetAsError(mInputField_End);
+        isOk = false;
       }
       // Start and end are compared only when both parse. This avoids converting an invalid string.
       // End equal to start is accepted, for example 00:05 to 00:05.
-      if (Tag.IsValidStringMS(WindowEditTagChoixSimple.mInputField_Start.GetComponent<InputField>().text) && Tag.IsValidStringMS(WindowEditTagChoixSimple.mInputField_End.GetComponent<InputField>().text))
+      if (Tag.IsValidStringMS(mInputField_Start.GetComponent<InputField>().text) && Tag.IsValidStringMS(mInputField_End.GetComponent<InputField>().text))
       {
-        float num1 = Tag.String2MS2(WindowEditTagChoixSimple.mInputField_Start.GetComponent<InputField>().text);
-        float num2 = Tag.String2MS2(WindowEditTagChoixSimple.mInputField_End.GetComponent<InputField>().text);
-        if ((double) num2 < (double) num1)
+        float ms1 = Tag.String2MS2(mInputField_Start.GetComponent<InputField>().text);
+        float ms2 = Tag.String2MS2(mInputField_End.GetComponent<InputField>().text);
+        if (ms2 < ms1)
         {
           if (colorize)
-            WindowEditTagChoixSimple.SetAsError(WindowEditTagChoixSimple.mInputField_End);
-          flag = false;
+            SetAsError(mInputField_End);
+          isOk = false;
         }
       }
       if (colorize)
-        WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_ActionOnAllCorrect);
+        SetAsUnknow(mInputField_ActionOnAllCorrect);
       // An empty action field is allowed and means no action. Any non-empty text must pass
       // MarkerManager.IsValidTimeField.
-      if (WindowEditTagChoixSimple.mInputField_ActionOnAllCorrect.GetComponent<InputField>().text != string.Empty && !MarkerManager.IsValidTimeField(WindowEditTagChoixSimple.mInputField_ActionOnAllCorrect.GetComponent<InputField>().text))
+      if (mInputField_ActionOnAllCorrect.GetComponent<InputField>().text != string.Empty && !MarkerManager.IsValidTimeField(mInputField_ActionOnAllCorrect.GetComponent<InputField>().text))
       {
         if (colorize)
-          WindowEditTagChoixSimple.SetAsError(WindowEditTagChoixSimple.mInputField_ActionOnAllCorrect);
-        flag = false;
+          SetAsError(mInputField_ActionOnAllCorrect);
+        isOk = false;
       }
       if (colorize)
-        WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_ActionOnError);
-      if (WindowEditTagChoixSimple.mInputField_ActionOnError.GetComponent<InputField>().text != string.Empty && !MarkerManager.IsValidTimeField(WindowEditTagChoixSimple.mInputField_ActionOnError.GetComponent<InputField>().text))
+        SetAsUnknow(mInputField_ActionOnError);
+      if (mInputField_ActionOnError.GetComponent<InputField>().text != string.Empty && !MarkerManager.IsValidTimeField(mInputField_ActionOnError.GetComponent<InputField>().text))
       {
         if (colorize)
-          WindowEditTagChoixSimple.SetAsError(WindowEditTagChoixSimple.mInputField_ActionOnError);
-        flag = false;
+          SetAsError(mInputField_ActionOnError);
+        isOk = false;
       }
       // These two are always recoloured, whatever colorize says.
-      WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_Path);
-      WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mTogle_UseImage);
+      SetAsUnknow(mInputField_Path);
+      SetAsUnknow(mTogle_UseImage);
       // Use Image needs a loaded texture, not just a file name. A path typed or kept without a
       // successful load still fails here.
-      if (WindowEditTagChoixSimple.mTogle_UseImage.GetComponent<Toggle>().isOn && (UnityEngine.Object) WindowEditTagChoixSimple.mTag.mTextureForLabel == (UnityEngine.Object) (Texture2D) null)
+      if (mTogle_UseImage.GetComponent<Toggle>().isOn && mTag.mTextureForLabel == null)
       {
-        WindowEditTagChoixSimple.SetAsError(WindowEditTagChoixSimple.mInputField_Path);
-        WindowEditTagChoixSimple.SetAsError(WindowEditTagChoixSimple.mTogle_UseImage);
-        flag = false;
+        SetAsError(mInputField_Path);
+        SetAsError(mTogle_UseImage);
+        isOk = false;
       }
-      return flag;
+      return isOk;
     }
 
     public static void UnColorize()
     {
-      WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_Label);
-      WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mDropdown_Categorie);
-      WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_Start);
-      WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_End);
-      WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_Intro);
-      WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_Statements);
-      WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_ActionOnAllCorrect);
-      WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mInputField_ActionOnError);
-      WindowEditTagChoixSimple.SetAsUnknow(WindowEditTagChoixSimple.mTogle_PauseVideo);
+      SetAsUnknow(mInputField_Label);
+      SetAsUnknow(mDropdown_Categorie);
+      SetAsUnknow(mInputField_Start);
+      SetAsUnknow(mInputField_End);
+      SetAsUnknow(mInputField_Intro);
+      SetAsUnknow(mInputField_Statements);
+      SetAsUnknow(mInputField_ActionOnAllCorrect);
+      SetAsUnknow(mInputField_ActionOnError);
+      SetAsUnknow(mTogle_PauseVideo);
     }
 
     public static void SetInputFieldColor(GameObject go, Color col)
@@ -246,19 +246,19 @@ namespace DaldeVio
     public static void SetAsUnknow(GameObject go)
     {
       ColorizeUiByState component = go.GetComponent<ColorizeUiByState>();
-      if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+      if (component != null)
         component.SetState(ColorizeUiByState.eState.Unknow);
       else
-        Debug.LogWarning((object) ("Object " + go.name + " have not ColorizeUiByState component !!!"));
+        Debug.LogWarning("Object " + go.name + " have not ColorizeUiByState component !!!");
     }
 
     public static void SetAsError(GameObject go)
     {
       ColorizeUiByState component = go.GetComponent<ColorizeUiByState>();
-      if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+      if (component != null)
         component.SetState(ColorizeUiByState.eState.Error);
       else
-        Debug.LogWarning((object) ("Object " + go.name + " have not ColorizeUiByState component !!!"));
+        Debug.LogWarning("Object " + go.name + " have not ColorizeUiByState component !!!");
     }
 
     public static void Reset()
@@ -273,22 +273,22 @@ namespace DaldeVio
     /// </summary>
     public static void UpdateTagFromUI()
     {
-      WindowEditTagChoixSimple.mTag.mLabel = WindowEditTagChoixSimple.mInputField_Label.GetComponent<InputField>().text;
+      mTag.mLabel = mInputField_Label.GetComponent<InputField>().text;
       // This reads the text of the selected dropdown option. It throws if the dropdown has no
       // options, so UpdateFromTag must have filled it first.
-      WindowEditTagChoixSimple.mTag.mCategorie = WindowEditTagChoixSimple.mDropdown_Categorie.GetComponent<Dropdown>().options[WindowEditTagChoixSimple.mDropdown_Categorie.GetComponent<Dropdown>().value].text;
-      WindowEditTagChoixSimple.mTag.mPauseVideo = WindowEditTagChoixSimple.mTogle_PauseVideo.GetComponent<Toggle>().isOn;
-      WindowEditTagChoixSimple.mTag.mAutoLaunchContent = WindowEditTagChoixSimple.mTogle_AutoLaunchContent.GetComponent<Toggle>().isOn;
-      WindowEditTagChoixSimple.mTag.mNeverDie = WindowEditTagChoixSimple.mTogle_NeverDie.GetComponent<Toggle>().isOn;
-      WindowEditTagChoixSimple.mTag.mInfiniteWakeUp = WindowEditTagChoixSimple.mTogle_InfiniteWakeUp.GetComponent<Toggle>().isOn;
-      WindowEditTagChoixSimple.mTag.mVideoLoopDuringTagLifetime = false;
-      WindowEditTagChoixSimple.mTag.mIntro = WindowEditTagChoixSimple.mInputField_Intro.GetComponent<InputField>().text;
-      WindowEditTagChoixSimple.mTag.mStatements = WindowEditTagChoixSimple.mInputField_Statements.GetComponent<InputField>().text;
-      WindowEditTagChoixSimple.mTag.mStartMs = Tag.String2MS2(WindowEditTagChoixSimple.mInputField_Start.GetComponent<InputField>().text);
-      WindowEditTagChoixSimple.mTag.mEndMs = Tag.String2MS2(WindowEditTagChoixSimple.mInputField_End.GetComponent<InputField>().text);
-      WindowEditTagChoixSimple.mTag.mActionOnAllCorrect = WindowEditTagChoixSimple.mInputField_ActionOnAllCorrect.GetComponent<InputField>().text;
-      WindowEditTagChoixSimple.mTag.mActionOnError = WindowEditTagChoixSimple.mInputField_ActionOnError.GetComponent<InputField>().text;
-      WindowEditTagChoixSimple.mTag.mUseTextureinsteadLabel = WindowEditTagChoixSimple.mTogle_UseImage.GetComponent<Toggle>().isOn;
+      mTag.mCategorie = mDropdown_Categorie.GetComponent<Dropdown>().options[mDropdown_Categorie.GetComponent<Dropdown>().value].text;
+      mTag.mPauseVideo = mTogle_PauseVideo.GetComponent<Toggle>().isOn;
+      mTag.mAutoLaunchContent = mTogle_AutoLaunchContent.GetComponent<Toggle>().isOn;
+      mTag.mNeverDie = mTogle_NeverDie.GetComponent<Toggle>().isOn;
+      mTag.mInfiniteWakeUp = mTogle_InfiniteWakeUp.GetComponent<Toggle>().isOn;
+      mTag.mVideoLoopDuringTagLifetime = false;
+      mTag.mIntro = mInputField_Intro.GetComponent<InputField>().text;
+      mTag.mStatements = mInputField_Statements.GetComponent<InputField>().text;
+      mTag.mStartMs = Tag.String2MS2(mInputField_Start.GetComponent<InputField>().text);
+      mTag.mEndMs = Tag.String2MS2(mInputField_End.GetComponent<InputField>().text);
+      mTag.mActionOnAllCorrect = mInputField_ActionOnAllCorrect.GetComponent<InputField>().text;
+      mTag.mActionOnError = mInputField_ActionOnError.GetComponent<InputField>().text;
+      mTag.mUseTextureinsteadLabel = mTogle_UseImage.GetComponent<Toggle>().isOn;
     }
 
     /// <summary>
@@ -296,40 +296,40 @@ namespace DaldeVio
     /// </summary>
     public static void UpdateFromTag()
     {
-      WindowEditTagChoixSimple.mInputField_Label.GetComponent<InputField>().text = WindowEditTagChoixSimple.mTag.mLabel;
+      mInputField_Label.GetComponent<InputField>().text = mTag.mLabel;
       // The options are rebuilt from CategoriesManager each time, so categories added since the
       // last opening appear in the list.
-      WindowEditTagChoixSimple.mDropdown_Categorie.GetComponent<Dropdown>().ClearOptions();
+      mDropdown_Categorie.GetComponent<Dropdown>().ClearOptions();
       List<Dropdown.OptionData> dropDownList = CategoriesManager.BuildCategoriesDropDownList();
       // The index is looked up in the freshly built list, before it is handed to the dropdown.
-      int dropDownList1 = CategoriesManager.FindIndexInCategoriesDropDownList(dropDownList, WindowEditTagChoixSimple.mTag.mCategorie);
-      WindowEditTagChoixSimple.mDropdown_Categorie.GetComponent<Dropdown>().AddOptions(dropDownList);
+      int dropDownList1 = CategoriesManager.FindIndexInCategoriesDropDownList(dropDownList, mTag.mCategorie);
+      mDropdown_Categorie.GetComponent<Dropdown>().AddOptions(dropDownList);
       // A category that is not found (index below 0) falls back to the first option. Saving will
       // then write that option's text into the tag.
-      WindowEditTagChoixSimple.mDropdown_Categorie.GetComponent<Dropdown>().value = dropDownList1 >= 0 ? dropDownList1 : 0;
-      WindowEditTagChoixSimple.mTogle_PauseVideo.GetComponent<Toggle>().isOn = WindowEditTagChoixSimple.mTag.mPauseVideo;
-      WindowEditTagChoixSimple.mTogle_AutoLaunchContent.GetComponent<Toggle>().isOn = WindowEditTagChoixSimple.mTag.mAutoLaunchContent;
-      WindowEditTagChoixSimple.mTogle_NeverDie.GetComponent<Toggle>().isOn = WindowEditTagChoixSimple.mTag.mNeverDie;
-      WindowEditTagChoixSimple.mTogle_InfiniteWakeUp.GetComponent<Toggle>().isOn = WindowEditTagChoixSimple.mTag.mInfiniteWakeUp;
-      WindowEditTagChoixSimple.mInputField_Intro.GetComponent<InputField>().text = WindowEditTagChoixSimple.mTag.mIntro;
-      WindowEditTagChoixSimple.mInputField_Statements.GetComponent<InputField>().text = WindowEditTagChoixSimple.mTag.mStatements;
+      mDropdown_Categorie.GetComponent<Dropdown>().value = dropDownList1 >= 0 ? dropDownList1 : 0;
+      mTogle_PauseVideo.GetComponent<Toggle>().isOn = mTag.mPauseVideo;
+      mTogle_AutoLaunchContent.GetComponent<Toggle>().isOn = mTag.mAutoLaunchContent;
+      mTogle_NeverDie.GetComponent<Toggle>().isOn = mTag.mNeverDie;
+      mTogle_InfiniteWakeUp.GetComponent<Toggle>().isOn = mTag.mInfiniteWakeUp;
+      mInputField_Intro.GetComponent<InputField>().text = mTag.mIntro;
+      mInputField_Statements.GetComponent<InputField>().text = mTag.mStatements;
       // Times are shown with MS2String(..., true). This text must be readable again by
       // IsValidStringMS and String2MS2, or reopening and saving would fail validation.
-      WindowEditTagChoixSimple.mInputField_Start.GetComponent<InputField>().text = Tag.MS2String(WindowEditTagChoixSimple.mTag.mStartMs, true);
-      WindowEditTagChoixSimple.mInputField_End.GetComponent<InputField>().text = Tag.MS2String(WindowEditTagChoixSimple.mTag.mEndMs, true);
-      WindowEditTagChoixSimple.mInputField_ActionOnAllCorrect.GetComponent<InputField>().text = WindowEditTagChoixSimple.mTag.mActionOnAllCorrect;
-      WindowEditTagChoixSimple.mInputField_ActionOnError.GetComponent<InputField>().text = WindowEditTagChoixSimple.mTag.mActionOnError;
-      WindowEditTagChoixSimple.mTogle_UseImage.GetComponent<Toggle>().isOn = WindowEditTagChoixSimple.mTag.mUseTextureinsteadLabel;
-      WindowEditTagChoixSimple.mInputField_Path.GetComponent<InputField>().text = WindowEditTagChoixSimple.mTag.mTextureFileName;
+      mInputField_Start.GetComponent<InputField>().text = Tag.MS2String(mTag.mStartMs, true);
+      mInputField_End.GetComponent<InputField>().text = Tag.MS2String(mTag.mEndMs, true);
+      mInputField_ActionOnAllCorrect.GetComponent<InputField>().text = mTag.mActionOnAllCorrect;
+      mInputField_ActionOnError.GetComponent<InputField>().text = mTag.mActionOnError;
+      mTogle_UseImage.GetComponent<Toggle>().isOn = mTag.mUseTextureinsteadLabel;
+      mInputField_Path.GetComponent<InputField>().text = mTag.mTextureFileName;
       // The preview is shown only when the tag already holds a texture. A file name alone does not
       // load anything here.
-      if ((UnityEngine.Object) WindowEditTagChoixSimple.mTag.mTextureForLabel != (UnityEngine.Object) (Texture2D) null)
+      if (mTag.mTextureForLabel != null)
       {
-        WindowEditTagChoixSimple.mImage.SetActive(true);
-        WindowEditTagChoixSimple.mImage.GetComponent<Image>().sprite = Sprite.Create(WindowEditTagChoixSimple.mTag.mTextureForLabel, new Rect(0.0f, 0.0f, (float) WindowEditTagChoixSimple.mTag.mTextureForLabel.width, (float) WindowEditTagChoixSimple.mTag.mTextureForLabel.height), new Vector2(0.5f, 0.5f));
+        mImage.SetActive(true);
+        mImage.GetComponent<Image>().sprite = Sprite.Create(mTag.mTextureForLabel, new Rect(0.0f, 0.0f, mTag.mTextureForLabel.width, mTag.mTextureForLabel.height), new Vector2(0.5f, 0.5f));
       }
       else
-        WindowEditTagChoixSimple.mImage.SetActive(false);
+        mImage.SetActive(false);
     }
 
     /// <summary>
@@ -337,9 +337,9 @@ namespace DaldeVio
     /// </summary>
     public static bool IsOpen()
     {
-      if ((UnityEngine.Object) WindowEditTagChoixSimple.mRoot == (UnityEngine.Object) null)
-        WindowEditTagChoixSimple.Init();
-      return WindowEditTagChoixSimple.mBase.IsOpen();
+      if (mRoot == null)
+        Init();
+      return mBase.IsOpen();
     }
 
     /// <summary>
@@ -349,27 +349,27 @@ namespace DaldeVio
     /// </summary>
     public static void Open(Tag tag, Action cb = null)
     {
-      if ((UnityEngine.Object) WindowEditTagChoixSimple.mRoot == (UnityEngine.Object) null)
-        WindowEditTagChoixSimple.Init();
-      WindowEditTagChoixSimple.mTag = tag;
-      WindowEditTagChoixSimple.UnColorize();
-      WindowEditTagChoixSimple.UpdateFromTag();
-      WindowEditTagChoixSimple.CheckCoherence(true);
-      WindowEditTagChoixSimple.mBase.Open((Action) (() => {}), 0.3f);
+      if (mRoot == null)
+        Init();
+      mTag = tag;
+      UnColorize();
+      UpdateFromTag();
+      CheckCoherence(true);
+      mBase.Open((Action) (() => {}), 0.3f);
     }
 
     public static void Close(Action cb = null)
     {
-      if ((UnityEngine.Object) WindowEditTagChoixSimple.mRoot == (UnityEngine.Object) null)
-        WindowEditTagChoixSimple.Init();
-      WindowEditTagChoixSimple.mBase.Close(cb, 0.3f);
+      if (mRoot == null)
+        Init();
+      mBase.Close(cb, 0.3f);
     }
 
     public static void Show(bool show)
     {
-      if ((UnityEngine.Object) WindowEditTagChoixSimple.mRoot == (UnityEngine.Object) null)
-        WindowEditTagChoixSimple.Init();
-      WindowEditTagChoixSimple.mBase.Show(show);
+      if (mRoot == null)
+        Init();
+      mBase.Show(show);
     }
   }
 }
