@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using CiblesOnVideo;
 using AldaRix;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -126,22 +125,22 @@ namespace MimeVex
 			mCallbackBtQuitter = _callbackBtQuitter;
 			// These children must exist under this object; a missing name makes Find return null
 			// and the chained gameObject access throws.
-			mTitre = ((Component)((Component)this).transform.Find("Titre")).gameObject;
-			mButtonContinuer = ((Component)((Component)this).transform.Find("Button_Continuer")).gameObject;
-			mButtonCheck = ((Component)((Component)this).transform.Find("Button_Check")).gameObject;
+			mTitre = transform.Find("Titre").gameObject;
+			mButtonContinuer = transform.Find("Button_Continuer").gameObject;
+			mButtonCheck = transform.Find("Button_Check").gameObject;
 			mRootReponses = transform.Find("Reponses/Scroll View/Viewport/Content/Layout").gameObject;
-			mRootCibles = ((Component)((Component)this).transform.Find("Cibles")).gameObject;
-			mRootZones = ((Component)((Component)this).transform.Find("Zones")).gameObject;
-			mRootTitres = ((Component)((Component)this).transform.Find("Titres")).gameObject;
+			mRootCibles = transform.Find("Cibles").gameObject;
+			mRootZones = transform.Find("Zones").gameObject;
+			mRootTitres = transform.Find("Titres").gameObject;
 			mNoInteractivity = noInteractivity;
 			// Runs after the child lookups and after noInteractivity is stored.
 			Init(uiDisplayScreen);
-			mEffectRootReponses = ((Component)this).GetComponent<EffectsPro>();
-			if ((UnityEngine.Object)(object)mEffectRootReponses == (UnityEngine.Object)null)
+			mEffectRootReponses = GetComponent<EffectsPro>();
+			if (mEffectRootReponses == null)
 			{
-				mEffectRootReponses = ((Component)this).gameObject.AddComponent<EffectsPro>();
+				mEffectRootReponses = gameObject.AddComponent<EffectsPro>();
 			}
-			((UnityEvent)((Component)((Component)this).transform.Find("Cibles/Button")).GetComponent<Button>().onClick).AddListener((UnityAction)delegate
+			transform.Find("Cibles/Button").GetComponent<Button>().onClick.AddListener(delegate
 			{
 				if (mTextIsOpen)
 				{
@@ -152,11 +151,11 @@ namespace MimeVex
 					AnimOpenTexte();
 				}
 			});
-			((UnityEvent)((Component)((Component)this).transform.Find("Close")).GetComponent<Button>().onClick).AddListener((UnityAction)delegate
+			transform.Find("Close").GetComponent<Button>().onClick.AddListener(delegate
 			{
 				mCallbackBtQuitter();
 			});
-			((UnityEvent)mButtonContinuer.GetComponent<Button>().onClick).AddListener((UnityAction)delegate
+			mButtonContinuer.GetComponent<Button>().onClick.AddListener(delegate
 			{
 				// Continue re-scores before recording, so the stored result matches the final
 				// positions even if scoring already ran on Check.
@@ -191,13 +190,13 @@ namespace MimeVex
 		{
 			foreach (KeyValuePair<string, cResponseStateBase> reponse in mReponsesState)
 			{
-				((cResponseState)(object)reponse.Value).Reset();
+				((cResponseState)reponse.Value).Reset();
 			}
 			mReponses.Clear();
 			mReponsesState.Clear();
-			((UnityEventBase)((Component)((Component)this).transform.Find("Close")).GetComponent<Button>().onClick).RemoveAllListeners();
-			((UnityEventBase)mButtonContinuer.GetComponent<Button>().onClick).RemoveAllListeners();
-			((UnityEventBase)mButtonCheck.GetComponent<Button>().onClick).RemoveAllListeners();
+			transform.Find("Close").GetComponent<Button>().onClick.RemoveAllListeners();
+			mButtonContinuer.GetComponent<Button>().onClick.RemoveAllListeners();
+			mButtonCheck.GetComponent<Button>().onClick.RemoveAllListeners();
 			// Each cible also drops its own drag handlers.
 			foreach (global::CiblesOnVideo.Cible cible in mCiblesList)
 			{
@@ -213,7 +212,7 @@ namespace MimeVex
 			ReplaceLesReponses();
 			foreach (KeyValuePair<string, cResponseStateBase> reponse in mReponsesState)
 			{
-				((cResponseState)(object)reponse.Value).Reset();
+				((cResponseState)reponse.Value).Reset();
 			}
 			// Texts start open, with no animation, each time the question is reset.
 			AnimOpenTexte(true);
@@ -222,8 +221,8 @@ namespace MimeVex
 		public override void ApplyUIScaleFactor(float factor)
 		{
 			mUiScaleFactor = factor;
-			((RectTransform)((Component)this).GetComponent<RectTransform>()).offsetMin = Vector2.zero;
-			((RectTransform)((Component)this).GetComponent<RectTransform>()).offsetMax = Vector2.zero;
+			GetComponent<RectTransform>().offsetMin = Vector2.zero;
+			GetComponent<RectTransform>().offsetMax = Vector2.zero;
 			UITools.SetAnchorPreset(mButtonContinuer, eAnchorPresets.BottomCenter);
 			UITools.SetPivotPosition(mButtonContinuer, eAnchorPivotPosition.BottomCenter);
 			// Both buttons share the same bottom-centre spot, 40 units up scaled by factor (e.g.
@@ -261,7 +260,7 @@ namespace MimeVex
 
 		public void AddButtonCheck()
 		{
-			((UnityEvent)mButtonCheck.GetComponent<Button>().onClick).AddListener((UnityAction)delegate
+			mButtonCheck.GetComponent<Button>().onClick.AddListener(delegate
 			{
 				OnUserFinishQuestion();
 			});
@@ -288,7 +287,7 @@ namespace MimeVex
 			// Each instance's label turns green or red and is locked so it can no longer be moved.
 			foreach (KeyValuePair<string, cResponseStateBase> reponse in mReponsesState)
 			{
-				cResponseState state = (cResponseState)(object)reponse.Value;
+				cResponseState state = (cResponseState)reponse.Value;
 				// Skips instances with no flying copy yet, avoiding an out-of-range index.
 				if (state.cible.flyingCibles.Count - 1 >= state.instanceIndex)
 				{
@@ -320,8 +319,8 @@ namespace MimeVex
 			}
 			foreach (KeyValuePair<string, cResponseStateBase> reponse in mReponsesState)
 			{
-				Debug.Log((object)"Cible");
-				cResponseState state = (cResponseState)(object)reponse.Value;
+				Debug.Log("Cible");
+				cResponseState state = (cResponseState)reponse.Value;
 				// Instances never dropped add nothing to any zone and stay Wrong in the second
 				// pass.
 				if (state.cible.GetFlyingCibleHasBeenDropped(state.instanceIndex))
@@ -339,7 +338,7 @@ namespace MimeVex
 			}
 			foreach (KeyValuePair<string, cResponseStateBase> reponse in mReponsesState)
 			{
-				cResponseState state = (cResponseState)(object)reponse.Value;
+				cResponseState state = (cResponseState)reponse.Value;
 				// Wrong by default; only a matching, solitary zone turns it to Success.
 				state.reponseState = eSuccessState.Wrong;
 				if (state.cible.GetFlyingCibleHasBeenDropped(state.instanceIndex))
@@ -351,18 +350,18 @@ namespace MimeVex
 						bool inZone = zoneState.zone.PointInPolygon(droppedPosition);
 						if (inZone)
 						{
-							Debug.Log((object)("La cible est dans la zone. Count on me: " + zoneState.ciblesOnMeCount));
+							Debug.Log("La cible est dans la zone. Count on me: " + zoneState.ciblesOnMeCount);
 							Color cibleColor = state.cible.GetColor();
 							Color zoneColor = zoneState.zone.GetColor();
 							// Alpha is forced to 1 on both so only RGB is compared; zone colours
 							// may carry transparency.
 							cibleColor.a = (zoneColor.a = 1f);
-							Debug.Log((object)(string.Empty + cibleColor + "      " + zoneColor));
+							Debug.Log(string.Empty + cibleColor + "      " + zoneColor);
 							// A colour match alone is not enough: with two instances in one zone,
 							// count is 2 and both are wrong.
 							if (cibleColor == zoneColor && zoneState.ciblesOnMeCount == 1)
 							{
-								Debug.Log((object)"   et de la bonen couleur");
+								Debug.Log("   et de la bonen couleur");
 								state.reponseState = eSuccessState.Success;
 							}
 						}
@@ -517,7 +516,7 @@ namespace MimeVex
 
 		public override void BuildResponsesByStatement(string Id, string question, string statements, string categorie)
 		{
-			Debug.LogError((object)"Plus utilisé");
+			Debug.LogError("Plus utilisé");
 		}
 
 		public void RemoveAllZones()
@@ -525,7 +524,7 @@ namespace MimeVex
 			// DestroyImmediate removes the child at once, so childCount drops and the loop ends.
 			while (mRootZones.transform.childCount > 0)
 			{
-				UnityEngine.Object.DestroyImmediate((UnityEngine.Object)(object)((Component)mRootZones.transform.GetChild(0)).gameObject);
+				UnityEngine.Object.DestroyImmediate(mRootZones.transform.GetChild(0).gameObject);
 			}
 			mZonesList.Clear();
 		}
@@ -554,7 +553,7 @@ namespace MimeVex
 			// The first child is kept because it holds the text toggle button found in Init.
 			while (mRootCibles.transform.childCount > 1)
 			{
-				UnityEngine.Object.DestroyImmediate((UnityEngine.Object)(object)((Component)mRootCibles.transform.GetChild(1)).gameObject);
+				UnityEngine.Object.DestroyImmediate(mRootCibles.transform.GetChild(1).gameObject);
 			}
 			foreach (global::CiblesOnVideo.Cible cible in mCiblesList)
 			{
@@ -623,7 +622,7 @@ namespace MimeVex
 		{
 			while (mRootTitres.transform.childCount > 0)
 			{
-				UnityEngine.Object.DestroyImmediate((UnityEngine.Object)(object)((Component)mRootTitres.transform.GetChild(0)).gameObject);
+				UnityEngine.Object.DestroyImmediate(mRootTitres.transform.GetChild(0).gameObject);
 			}
 			mTitresList.Clear();
 		}
