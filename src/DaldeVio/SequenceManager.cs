@@ -212,9 +212,6 @@ namespace DaldeVio
 							case "MIMEVEX":
 							{
 								string editorVersion = rdr.GetAttribute("EditorVersion");
-								// float.Parse uses the current culture, while the writer formats
-								// the version with the default culture. A project saved on a
-								// machine whose decimal separator differs may fail to parse here.
 								mCurrentSequenceFileVersion = ParseFloat(rdr.GetAttribute("SequenceFileVersion"));
 								if(mCurrentSequenceFileVersion < Settings.EDITOR_SUPPORTED_MINIMAL_SEQUENCE_FILE_VERSION)
 								{
