@@ -27,7 +27,8 @@ public class Effect_CrossFade : EffectBase
             mState = eState.Error;
 		else
 		{
-			// The fade continues from the material's current _Power.
+			// The fade continues from the material's current _Power; for Out, progress starts at
+			// 1-_Power, so the inverted value starts at _Power.
 			float powerValueAtStart = mMat.GetFloat("_Power");
 			if(type == eType.In)
 			{
@@ -37,7 +38,7 @@ public class Effect_CrossFade : EffectBase
 			else
 			{
 				mDuration = duration*powerValueAtStart;
-				mStartValue = powerValueAtStart;
+				mStartValue = 1.0f-powerValueAtStart;
 			}
 
 		}
@@ -59,9 +60,9 @@ public class Effect_CrossFade : EffectBase
 
                 if (mElapsedTime < mDuration)
                 {
-					// Progress is offset by the start value, e.g. a start of 0.4 with elapsed 1 of
-					// duration 2 gives 0.9. It can exceed 1 before time runs out.
-					float progress = mElapsedTime/mDuration + mStartValue;
+					// Progress runs from the start value to 1 over the shortened duration, e.g. a start
+					// of 0.4 with elapsed 1 of duration 2 gives 0.7.
+					float progress = mElapsedTime/mDuration*(1.0f-mStartValue) + mStartValue;
 					float sIn = Mathf.Sin(progress *Mathf.PI/2f);
 					float sOut = 1+Mathf.Cos( progress*Mathf.PI/2f + Mathf.PI);
 					float sInOut = ((1+ Mathf.Cos( progress*Mathf.PI + Mathf.PI) )/2f);
