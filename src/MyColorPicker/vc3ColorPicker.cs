@@ -133,14 +133,13 @@ namespace MyColorPicker
         // ignored.
         if (!float.TryParse(InputRed.GetComponent<InputField>().text, out input)) input = 0;
 
-        // In 0-255 mode, 127.9 floors to 127 and becomes 127/255 ≈ 0.498; in 0-1 mode any fraction
-        // floors to 0 or 1.
-        input = Mathf.Floor(input);
-        if (Mode == ScaleMode.ZeroTo255) input /= 255;
+        // In 0-255 mode, 127.9 floors to 127 and becomes 127/255 ≈ 0.498; in 0-1 mode the fraction
+        // is kept.
+        if (Mode == ScaleMode.ZeroTo255) input = Mathf.Floor(input) / 255;
 
         Color current = CurrentColour.GetComponent<Image>().color;
-        // Three-argument Color sets alpha to 1, so typing a channel resets alpha to opaque.
-        Color change = new Color(input, current.g, current.b);
+        // The current alpha is kept, so typing a channel keeps the transparency.
+        Color change = new Color(input, current.g, current.b, current.a);
 
         SetAxisFromColour(change);
       });
@@ -149,11 +148,10 @@ namespace MyColorPicker
         float input;
         if (!float.TryParse(InputGreen.GetComponent<InputField>().text, out input)) input = 0;
 
-        input = Mathf.Floor(input);
-        if (Mode == ScaleMode.ZeroTo255) input /= 255;
+        if (Mode == ScaleMode.ZeroTo255) input = Mathf.Floor(input) / 255;
 
         Color current = CurrentColour.GetComponent<Image>().color;
-        Color change = new Color(current.r, input, current.b);
+        Color change = new Color(current.r, input, current.b, current.a);
 
         SetAxisFromColour(change);
       });
@@ -162,11 +160,10 @@ namespace MyColorPicker
         float input;
         if (!float.TryParse(InputBlue.GetComponent<InputField>().text, out input)) input = 0;
 
-        input = Mathf.Floor(input);
-        if (Mode == ScaleMode.ZeroTo255) input /= 255;
+        if (Mode == ScaleMode.ZeroTo255) input = Mathf.Floor(input) / 255;
 
         Color current = CurrentColour.GetComponent<Image>().color;
-        Color change = new Color(current.r, current.g, input);
+        Color change = new Color(current.r, current.g, input, current.a);
 
         SetAxisFromColour(change);
       });
@@ -175,17 +172,17 @@ namespace MyColorPicker
         float input;
         if (!float.TryParse(InputHue.GetComponent<InputField>().text, out input)) input = 0;
 
-        input = Mathf.Floor(input);
         // Hue in 0-255 mode is scaled by 255 like the RGB fields, so 128 maps to hue ≈ 0.502.
-        if (Mode == ScaleMode.ZeroTo255) input /= 255;
+        if (Mode == ScaleMode.ZeroTo255) input = Mathf.Floor(input) / 255;
 
         Color c = CurrentColour.GetComponent<Image>().color;
         float h, s, v;
         Color.RGBToHSV(c, out h, out s, out v);
 
         h = input;
-        // HSVToRGB yields alpha 1, so editing H, S or V also resets alpha.
+        // HSVToRGB yields alpha 1, so the current alpha is put back.
         Color change = Color.HSVToRGB(h, s, v);
+        change.a = c.a;
 
         SetAxisFromColour(change);
       });
@@ -194,8 +191,7 @@ namespace MyColorPicker
         float input;
         if (!float.TryParse(InputSaturation.GetComponent<InputField>().text, out input)) input = 0;
 
-        input = Mathf.Floor(input);
-        if (Mode == ScaleMode.ZeroTo255) input /= 255;
+        if (Mode == ScaleMode.ZeroTo255) input = Mathf.Floor(input) / 255;
 
         Color c = CurrentColour.GetComponent<Image>().color;
         float h, s, v;
@@ -203,6 +199,7 @@ namespace MyColorPicker
 
         s = input;
         Color change = Color.HSVToRGB(h, s, v);
+        change.a = c.a;
 
         SetAxisFromColour(change);
       });
@@ -211,8 +208,7 @@ namespace MyColorPicker
         float input;
         if (!float.TryParse(InputValue.GetComponent<InputField>().text, out input)) input = 0;
 
-        input = Mathf.Floor(input);
-        if (Mode == ScaleMode.ZeroTo255) input /= 255;
+        if (Mode == ScaleMode.ZeroTo255) input = Mathf.Floor(input) / 255;
 
         Color c = CurrentColour.GetComponent<Image>().color;
         float h, s, v;
@@ -220,6 +216,7 @@ namespace MyColorPicker
 
         v = input;
         Color change = Color.HSVToRGB(h, s, v);
+        change.a = c.a;
 
         SetAxisFromColour(change);
       });
