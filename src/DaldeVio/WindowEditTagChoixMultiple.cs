@@ -322,10 +322,10 @@ namespace DaldeVio
             // An unknown category selects entry 0; saving will then overwrite the tag's category.
             mDropdown_Categorie.GetComponent<Dropdown>().value = (index>=0)?(index):0;
 
-            mTogle_PauseVideo.GetComponent<Toggle>().isOn = mTag.mPauseVideo;
             // Setting auto-launch on fires its listener and turns pause on; the next line then
             // sets pause again, so tags stored with auto-launch and no pause keep it off.
             mTogle_AutoLaunchContent.GetComponent<Toggle>().isOn = mTag.mAutoLaunchContent;
+            mTogle_PauseVideo.GetComponent<Toggle>().isOn = mTag.mPauseVideo;
             mTogle_NeverDie.GetComponent<Toggle>().isOn = mTag.mNeverDie;
             mTogle_InfiniteWakeUp.GetComponent<Toggle>().isOn = mTag.mInfiniteWakeUp;
 

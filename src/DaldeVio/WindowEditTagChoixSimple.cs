@@ -307,8 +307,8 @@ namespace DaldeVio
       // A category that is not found (index below 0) falls back to the first option. Saving will
       // then write that option's text into the tag.
       mDropdown_Categorie.GetComponent<Dropdown>().value = dropDownList1 >= 0 ? dropDownList1 : 0;
-      mTogle_PauseVideo.GetComponent<Toggle>().isOn = mTag.mPauseVideo;
       mTogle_AutoLaunchContent.GetComponent<Toggle>().isOn = mTag.mAutoLaunchContent;
+      mTogle_PauseVideo.GetComponent<Toggle>().isOn = mTag.mPauseVideo;
       mTogle_NeverDie.GetComponent<Toggle>().isOn = mTag.mNeverDie;
       mTogle_InfiniteWakeUp.GetComponent<Toggle>().isOn = mTag.mInfiniteWakeUp;
       mInputField_Intro.GetComponent<InputField>().text = mTag.mIntro;

@@ -761,11 +761,15 @@ namespace DaldeVio
             // The lookup returns -1 when the stored category is not among the current categories,
             // and the first option is used then.
             mDropdown_Categorie.GetComponent<Dropdown>().value = indLabel >= 0 ? indLabel : 0; // return -1 if nothing found
-            mTogle_PauseVideo.GetComponent<Toggle>().isOn = mTag.mPauseVideo;
-            mTogle_AutoLaunchContent.GetComponent<Toggle>().isOn = mTag.mAutoLaunchContent;
+            // The times come first, as the loop's listener checks them; the loop turns auto-launch
+            // and pause on, and auto-launch turns pause on, so each is set before the ones it turns on.
+            mInputField_Start.GetComponent<InputField>().text = Tag.MS2String( mTag.mStartMs, true );
+            mInputField_End.GetComponent<InputField>().text = Tag.MS2String( mTag.mEndMs, true );
             mTogle_NeverDie.GetComponent<Toggle>().isOn = mTag.mNeverDie;
             mTogle_InfiniteWakeUp.GetComponent<Toggle>().isOn = mTag.mInfiniteWakeUp;
             mTogle_VideoLoopDuringTagLifetime.GetComponent<Toggle>().isOn = mTag.mVideoLoopDuringTagLifetime;
+            mTogle_AutoLaunchContent.GetComponent<Toggle>().isOn = mTag.mAutoLaunchContent;
+            mTogle_PauseVideo.GetComponent<Toggle>().isOn = mTag.mPauseVideo;
 
 
             // Build statements
@@ -809,8 +813,6 @@ namespace DaldeVio
 
 
 
-            mInputField_Start.GetComponent<InputField>().text = Tag.MS2String( mTag.mStartMs, true );
-            mInputField_End.GetComponent<InputField>().text = Tag.MS2String( mTag.mEndMs, true );
             mInputField_ActionOnAllCorrect.GetComponent<InputField>().text = mTag.mActionOnAllCorrect;
             mInputField_ActionOnError.GetComponent<InputField>().text = mTag.mActionOnError;
 
