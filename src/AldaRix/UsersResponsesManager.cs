@@ -318,19 +318,21 @@ namespace AldaRix
 
             if (string.IsNullOrEmpty(jsonStr) == false)
             {
-                // The response callback only logs; local data is cleared before the server
-                // answers, so a failed upload is not retried.
+                // Local data is cleared once the server has kept it, so a failed upload is sent
+                // again the next time.
                 Webservice.SendReponses((ob1, ob2) => {
                     string result = (string)ob2;
                     AddCommandDebugLine("  ->SendReponse Result: " + result);
+                    if (result == "OK")
+                    {
+                        // Only the user just sent is removed, and the rewrite then persists the
+                        // remaining users.
+                        mUsersDic.Remove(username);
+                        // On supprime les données d'une sauvegarde précédente VU QUE C'EST DIFFICILE/IMPOSSIBLE de vérifier qu'il s'agit des mêmes data
+                        WriteDataFromFile();
+                    }
                 },
                 jsonStr, UsersManager.GetToken());
-
-                // Only the user just sent is removed, and the rewrite then persists the remaining
-                // users.
-                mUsersDic.Remove(username);
-                // On supprime les données d'une sauvegarde précédente VU QUE C'EST DIFFICILE/IMPOSSIBLE de vérifier qu'il s'agit des mêmes data
-                WriteDataFromFile();
             }
             // Reached on both paths, so the state always returns to Nothing; an empty JSON string
             // skips the send and keeps the data.

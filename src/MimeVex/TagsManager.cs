@@ -185,9 +185,9 @@ namespace MimeVex
 					case Tag.eState.PasRepondu:
 						bool canShow = t.IsCurrentlyActive();
 						
-						// A marker fires only when mStartMs lies strictly between the previous and
-						// current time, e.g. last 900, now 1100, start 1000.
-						if (mLastPosition < t.mStartMs && currentTime > t.mStartMs)
+						// A marker fires when mStartMs lies in [previous, current), as for the
+						// interactions, e.g. last 900 or 1000 (a seek to the start), now 1100, start 1000.
+						if (mLastPosition <= t.mStartMs && currentTime > t.mStartMs)
 						{
 							// Already answered markers flagged mNeverDie or mInfiniteWakeUp are
 							// re-armed each time playback crosses their start.

@@ -89,6 +89,40 @@ public class PlayerJobTests
     }
 
     [Fact]
+    public void ALabelTagAtTheVideosStartLaunchesItself()
+    {
+        var tag = new Tag(eTagType.Label, new UnityEngine.Vector3(0.5f, 0.5f, 0), 0f, null) { mLabel = "Start", mAutoLaunchContent = true };
+        TagsManager.mTagList.Add(tag);
+        var server = Server(MakeVideo(2), Fvo());
+        TagsManager.mTagList.Clear();
+        try
+        {
+            TestEnv.RunHost("player", server.host, "wait 4\n" + Login + "wait 3\nclick " + ItemImage + "\nwait 3\nclick " + ItemImage + "\nwait 5\nquit\n");
+            Assert.Contains("\"code\":\"" + tag.mId + "\"", Answers(server.data));
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
+
+    [Fact]
+    public void AnswersThatTheServerFailsToKeepAreSentAgainAtTheNextStart()
+    {
+        var pause = new Interaction_Pause(500f, null);
+        var server = Server(MakeVideo(2), Fvo(pause));
+        try
+        {
+            // A file where the server keeps its answers' folder makes it fail them.
+            string home = Path.Combine(TestEnv.Home, "host-" + Guid.NewGuid().ToString("N")), reponses = Path.Combine(server.data, "reponses");
+            File.WriteAllText(reponses, "");
+            TestEnv.RunHost("player", server.host, "wait 4\n" + Login + "wait 3\nclick " + ItemImage + "\nwait 3\nclick " + ItemImage + "\n" +
+                "wait 3\nclick " + Play + "\nwait 4\nquit\n", home: home);
+            File.Delete(reponses);
+            TestEnv.RunHost("player", server.host, "wait 4\n" + Login + "wait 3\nquit\n", home: home);
+            Assert.Contains("\"code\":\"" + pause.mID + "\"", Answers(server.data));
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
+
+    [Fact]
     public void TheCiblesQuestionOpensIsAnsweredAndCloses()
     {
         var cibles = new Interaction_Cibles(500f, null) { mQuestionString = "Place the cat" };
