@@ -117,9 +117,9 @@ public class WindowParametres : WindowsSystem.Window
 		var dropdown = mBase.mRoot.transform.Find("Window/Middle/line_language/Dropdown").gameObject;
 		dropdown.GetComponent<Dropdown>().ClearOptions();
 		dropdown.GetComponent<Dropdown>().AddOptions(options);
+		dropdown.GetComponent<Dropdown>().onValueChanged.RemoveAllListeners(); 
 		dropdown.GetComponent<Dropdown>().value = Localisation.GetLangueIndex();
 
-		dropdown.GetComponent<Dropdown>().onValueChanged.RemoveAllListeners(); 
 		dropdown.GetComponent<Dropdown>().onValueChanged.AddListener(delegate(int val) 
 		{
 			string str = dropdown.GetComponent<Dropdown>().options[val].text;

@@ -11,6 +11,7 @@ public class InteractionJobTests : System.IDisposable
     const string Panel = "Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Options/Scroll View/Viewport/Content/";
     /// <summary>The Edit button of the tag just added, on the sequence's screen.</summary>
     const string EditTag = "click Canvas/Layout1/TopPart/HorizontalLayout/RightPart/Content_Screen/VisuSequence/Root/Image/VideoReader/VideoBackground/VideoBackgroundGoodSize/Video/RootTags/#1/TagIcones/Edit\nwait 1\n";
+    const string Launch = "Part1/HorizontalLayout/Part2_etape2/VertivalLayout/Part2/Launch Option/ToogleLayout/";
     const string Categories = "Canvas/Layout1/TopPart/HorizontalLayout/LeftPart/Content_Zone/VerticalLayout/ZoneOptions/Window_Categories/Scroll View/Viewport/Content/Layout";
 
     [Fact]
@@ -49,13 +50,14 @@ public class InteractionJobTests : System.IDisposable
     {
         string data = NewData(), picker = "Canvas/vc3ColourPicker(Clone)";
         string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Text\nwait 1\nclick " + Panel + "Line_base(Clone)/Left/Outil_Texte/TextField/Butons/Button_Color\nwait 1\n" +
-            "dump " + picker + "\ntype " + picker + "/InputRed 0\nclick " + picker + "/OkButton\nwait 1\ndump " + picker + "\nkey LeftControl+S\nwait 1\nquit\n");
+            "dump " + picker + "\ntype " + picker + "/InputHex FFFFFF80\ntype " + picker + "/InputGreen 0.5\ntype " + picker + "/InputRed 0\nclick " + picker + "/OkButton\nwait 1\ndump " + picker + "\nkey LeftControl+S\nwait 1\nquit\n");
         NoException(output);
         var dumps = Dumps(output);
         // The picker opens on the text's white, and closes on OK.
         Assert.Contains("InputHex [InputField \"FFFFFF\"]", dumps[0]);
         Assert.DoesNotContain("OkButton", dumps[1]);
-        Assert.Contains("ColorText=\"0;1;1;1\"", SavedSequence(data));
+        // A fraction is kept in the 0-1 scale, and a channel typed keeps the transparency.
+        Assert.Contains("ColorText=\"0;0.5;1;0.5019608\"", SavedSequence(data));
     }
 
     [Fact]
@@ -115,16 +117,20 @@ public class InteractionJobTests : System.IDisposable
         string label = w + "Part1/HorizontalLayout/Part1_etape1/VertivalLayout/Part2/Text Label/Field_Text/Foreground/InputField";
         string action = w + "Part1/HorizontalLayout/Part3_etape3/VertivalLayout/Part2/Action On All Correct/InputField_Time/Foreground/InputField";
         string done = "click " + w + "Part3/HorizontalLayout/Button_Done\nwait 1\ndump Canvas/Windows/WindowEditTag" + window + "\n";
+        // Auto-launch turns pause on, which is turned off again: reopened after another tag, the tag keeps both.
+        string launch = "click " + w + Launch + "Toggle_AutoLaunch\nclick " + w + Launch + "Toggle_PauseVideo\n";
         string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTags/Button_" + button + "\nwait 1\n" +
             EditTag +
             done + "type " + label + " Colour\ntype " + action + " zz\n" + done + "type " + action + " 00:05.00\n" +
-            "type " + w + "Part2/HorizontalLayout/Part1_etape4/VertivalLayout/Part2/Statements/Field_Text/Foreground/InputField Red\n" + done + "key LeftControl+S\nwait 1\nquit\n");
+            "type " + w + "Part2/HorizontalLayout/Part1_etape4/VertivalLayout/Part2/Statements/Field_Text/Foreground/InputField Red\n" + launch + done +
+            "click Canvas/ToolbarTags/Button_" + button + "\nwait 1\n" + EditTag.Replace("#1", "#2") + "type " + label + " Other\n" + done + EditTag + done + "key LeftControl+S\nwait 1\nquit\n");
         NoException(output);
         var dumps = Dumps(output);
         Assert.Contains("Button_Done", dumps[0]);
         Assert.Contains("Button_Done", dumps[1]);
         Assert.DoesNotContain("Button_Done", dumps[2]);
-        Assert.Matches("Type=\"" + type + "\" Label=\"Colour\" Intro=\"\" Statements=\"Red\"[^>]* ActionOnAllCorrect=\"00:05.00\"", SavedSequence(data));
+        Assert.DoesNotContain("Button_Done", dumps[4]);
+        Assert.Matches("Type=\"" + type + "\" Label=\"Colour\" Intro=\"\" Statements=\"Red\"[^>]* PauseVideo=\"False\" AutoLaunchContent=\"True\"[^>]* ActionOnAllCorrect=\"00:05.00\"", SavedSequence(data));
     }
 
     [Fact]
@@ -142,6 +148,23 @@ public class InteractionJobTests : System.IDisposable
         Assert.Contains("WindowEditTagCiblesOnVideo", dumps[0]);
         Assert.DoesNotContain("WindowEditTagCiblesOnVideo", dumps[1]);
         Assert.Contains("Type=\"CiblesOnVideo\" Label=\"Sort\" Intro=\"\" Statements=\"Zones count=1&#xA;Zone 0&#xA;Cibles count=2&#xA;Cible 0&#xA;Cible 1&#xA;Titres count=0\"", SavedSequence(data));
+    }
+
+    [Fact]
+    public void AnOldTargetsTagOpenedAfterAShortOneKeepsItsLoopAndLaunchOptions()
+    {
+        string data = NewData(), w = "Canvas/Windows/WindowEditTagCiblesOnVideo/Window/VerticalLayout/", label = w + "Part1/HorizontalLayout/Part1_etape1/VertivalLayout/Part2/Text Label/Field_Text/Foreground/InputField";
+        string end = w + "Part1/HorizontalLayout/Part2_etape2/VertivalLayout/Part2/Display Time/InputField_TimeEnd/Foreground/InputField";
+        string done = "click " + w + "Part3/HorizontalLayout/Button_Done\nwait 1\n", edit = EditTag.Replace("#1", "#{0}");
+        // The first tag lasts 4 s and loops, with its pause turned off again; the second lasts 1 s.
+        string output = Run(data, NewProject + NewSequence + TimelineJobTests.DropVideo() + "click Canvas/ToolbarTags/Button_Cibles\nwait 1\n" + string.Format(edit, 1) +
+            "type " + label + " Loop\ntype " + end + " 00:04.00\n" +
+            "click " + w + Launch + "Toggle_VideoLoopDuringTagLifetime\nclick " + w + Launch + "Toggle_PauseVideo\n" + done +
+            "click Canvas/ToolbarTags/Button_Cibles\nwait 1\n" + string.Format(edit, 2) + "type " + label + " Short\ntype " + end + " 00:01.00\n" + done +
+            string.Format(edit, 1) + "dump Canvas/DialogBox\n" + done + "key LeftControl+S\nwait 1\nquit\n");
+        NoException(output);
+        Assert.DoesNotContain("DialogBox_", Dumps(output)[0]);
+        Assert.Matches("Label=\"Loop\"[^>]* PauseVideo=\"False\" AutoLaunchContent=\"True\"[^>]* VideoLoopDuringTagLifetime=\"True\"", SavedSequence(data));
     }
 
     [Fact]

@@ -131,7 +131,8 @@ public class TimelineJobTests : System.IDisposable
     public void AClipsVolumeIsSetAndALineIsDeleted()
     {
         string data = NewData();
-        string output = Run(data, NewProject + NewSequence + DropVideo() + "click " + Clip + "/Volume 651 335\nwait 1\nclick Canvas/ToolbarTimeline/Button_AjoutPiste\nwait 1\n" +
+        string output = Run(data, NewProject + NewSequence + DropVideo() + "click " + Clip + "/Volume 651 335\nwait 1\n" +
+            "drag " + Clip + "/Volume 651 340\nwait 1\nkey LeftControl+Z\nwait 1\nclick Canvas/ToolbarTimeline/Button_AjoutPiste\nwait 1\n" +
             "dump " + Lines + "\nclick " + Lines + "/VideoLine 1/LineElements/Left/Content/BoxDelete\nwait 1\ndump " + Lines + "\nkey LeftControl+S\nwait 1\nquit\n");
         NoException(output);
         var dumps = Dumps(output);
@@ -139,6 +140,7 @@ public class TimelineJobTests : System.IDisposable
         Assert.DoesNotContain("VideoLine 1", dumps[1]);
         string seq = SavedSequence(data);
         Assert.Contains("videoLinesCount=\"1\"", seq);
+        // The drag is undone back to the volume set before it, not to the one its press set.
         Assert.Contains("volume=\"0.25\"", seq);
     }
 

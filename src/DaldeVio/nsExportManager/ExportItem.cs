@@ -1003,7 +1003,8 @@ namespace DaldeVio.nsExportManager
                 return;
             }
 
-            string pathnameVideo = Path.GetFullPath(Settings.ExportPath) + "/" + mSequenceName + "/" + Settings.ExportVideoName;
+            // A layer-only export has no video: the layer file is the one sent.
+            string pathnameVideo = Path.GetFullPath(Settings.ExportPath) + "/" + mSequenceName + "/" + (mMode == eMode.FvoOnly ? Settings.ExportFvoName : Settings.ExportVideoName);
             long fileSize = 0;
             try
             {
@@ -1183,6 +1184,7 @@ namespace DaldeVio.nsExportManager
             // =======================================
             // UPLOAD VIDEO PART
             // =======================================
+            if (exportVideo == true)
             AsynchronousTaskManager.AddSubTask("Upload", "Upload_video", (subTask, frameCount, elapsedTime, datas) =>
             {
                 requestUploadVideo = Webservice.UploadContenuEditeur(token, mContenuToken, "video", mLangue, mLocalizedTitle, pathnameVideo,
@@ -1216,6 +1218,7 @@ namespace DaldeVio.nsExportManager
             // =======================================
             // UPLOAD FVO PART
             // =======================================
+            if (exportFvo == true)
             AsynchronousTaskManager.AddSubTask("Upload", "Upload_fvo",   (subTask, frameCount, elapsedTime, datas) =>
             {
                 // The layer file is sent only if a content token was found or created. Otherwise

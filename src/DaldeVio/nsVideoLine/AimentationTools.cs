@@ -200,8 +200,8 @@ namespace DaldeVio.nsVideoLine
         /// <param name="oAimentedPos">Pos de l'element sur lequel on s'aimenante</param>
         public static bool AimentationOfClip(float itemPosMs, float newPosMS, int pix, out float oAimentedStartPos, out float oAimentedPos)
         {
-            // The end edge is 0, so targets near time zero are also tested against it.
-            return AimentationOfClip(itemPosMs, 0f, newPosMS, pix, out oAimentedStartPos, out oAimentedPos, null);
+            // A single position, like a ponctual clip: its end edge is its start.
+            return AimentationOfClip(itemPosMs, itemPosMs, newPosMS, pix, out oAimentedStartPos, out oAimentedPos, null);
         }
         /// <summary>
         /// Tests both edges of the moving span against every target. A match on either edge yields

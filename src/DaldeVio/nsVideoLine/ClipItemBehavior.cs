@@ -573,10 +573,9 @@ namespace DaldeVio.nsVideoLine
                 //------------------------------------------------------------------------------------------------
                 case GenericEventsController.eEventType.BeginDrag:
                     {
+                        // The volume from before the press, saved by Down, is kept so that EndDrag
+                        // can rebuild the before/after pair for undo.
                         mUsingVolume = true;
-
-                        // Saved so that EndDrag can rebuild the before/after pair for undo.
-                        volAtStart = GetVolume();
                     }
                     break;
 
