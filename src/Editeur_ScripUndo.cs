@@ -347,14 +347,15 @@ public class Undo_Interaction_Cibles : Undo_Interaction
 		item.mZonesList.Clear();
 		foreach( Interaction_Cibles.cZone c in this.mZonesList )
 		{
-			// The snapshot's own objects go into the live interaction, not copies, so later edits
-			// also change the snapshot's entries.
-			item.mZonesList.Add( c );
+			// Copies go into the live interaction, so later edits leave the snapshot's entries as
+			// they were.
+			item.mZonesList.Add( new Interaction_Cibles.cZone( c ) );
 		}
 	
 		item.mCiblesList.Clear();
-		foreach( Interaction_Cibles.cCible c in this.mCiblesList )
+		foreach( Interaction_Cibles.cCible orig in this.mCiblesList )
 		{
+			Interaction_Cibles.cCible c = new Interaction_Cibles.cCible( orig );
 			List< string > idList = new List<string>();
 			foreach( Interaction_Cibles.cZone z in c.mAssociatedZonesList )
 				idList.Add(z.id);
@@ -370,8 +371,9 @@ public class Undo_Interaction_Cibles : Undo_Interaction
 	
 		//Titres
 		item.mTitresList.Clear();
-		foreach( Interaction_Cibles.cTitre tr in this.mTitresList )
+		foreach( Interaction_Cibles.cTitre orig in this.mTitresList )
 		{
+			Interaction_Cibles.cTitre tr = new Interaction_Cibles.cTitre( orig );
 			tr.datasHasBeenFilled = true;
 			item.mTitresList.Add(tr);
 		}

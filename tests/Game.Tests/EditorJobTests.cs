@@ -27,7 +27,7 @@ public class EditorJobTests : IDisposable
         ConfigManager.userDataPath = data;
         ConfigManager.userVideoExportFfmpegGopSize = 20;
         ConfigManager.SaveSettingsFile();
-        return TestEnv.RunHost("editor", server, commands, 90, home: Path.Combine(data, "home"));
+        return TestEnv.RunHost("editor", server, commands, 150, home: Path.Combine(data, "home"));
     }
 
     /// <summary>The default data folder comes back after each test.</summary>

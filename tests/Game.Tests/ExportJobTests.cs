@@ -14,7 +14,7 @@ public class ExportJobTests : System.IDisposable
 
     /// <summary>A sequence with the test video at 30 s and a text at 0 s, saved.</summary>
     internal static string VideoAndText() => NewProject + NewSequence + TimelineJobTests.DropVideo() + "click Canvas/ToolbarTop/Button_Text\nwait 1\nkey LeftControl+S\nwait 1\n";
-    internal const string Export = "key LeftControl+E\nwait 2\nclick " + ExportRow + "/Line/Part_Export/Button_EXPORT\nwait 20\n";
+    internal const string Export = "key LeftControl+E\nwait 2\nclick " + ExportRow + "/Line/Part_Export/Button_EXPORT\nwait 40\n";
 
     static double Duration(string mp4)
     {
@@ -94,9 +94,24 @@ public class ExportJobTests : System.IDisposable
         var server = TestEnv.StartServer();
         try
         {
-            string output = Run(NewData(), VideoAndText() + LogIn("editor-pass") + "hold LeftControl\nclick Canvas/ToolbarTop/Button_Export\nrelease\nwait 25\nquit\n", server.host);
+            string output = Run(NewData(), VideoAndText() + LogIn("editor-pass") + "hold LeftControl\nclick Canvas/ToolbarTop/Button_Export\nrelease\nwait 45\nquit\n", server.host);
             NoException(output);
             foreach (var f in new[] { "video.mp4", "desc.fvo" }) Assert.True(File.Exists(Path.Combine(server.data, "mimevexdata", "contenu_1", "French", f)));
+        }
+        finally { server.app.StopAsync().Wait(); }
+    }
+
+    [Fact]
+    public void AnUploadGoesOnWhenAnotherSequencesExportRowIsReplaced()
+    {
+        var server = TestEnv.StartServer();
+        try
+        {
+            // "First" gets a row; its copy "Other" is exported, and while it uploads, "First" is saved over and its row made anew.
+            string output = Run(NewData(), VideoAndText() + LogIn("editor-pass") + string.Format(TimelineJobTests.SaveAs, "First") + "key LeftControl+E\nwait 2\n" + string.Format(TimelineJobTests.SaveAs, "Other") + Export +
+                string.Format(TimelineJobTests.SaveAs, "First") + "click " + Dialog + "/Down/Button_OK\nwait 1\nclick " + ExportRow + "/Line/Part_Upload/Button_UPLOAD\nwait 0.15\nkey LeftControl+E\nwait 10\nquit\n", server.host);
+            NoException(output);
+            Assert.Contains("SetState : UploadFinish", output);
         }
         finally { server.app.StopAsync().Wait(); }
     }

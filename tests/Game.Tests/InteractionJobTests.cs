@@ -201,6 +201,18 @@ public class InteractionJobTests : System.IDisposable
     }
 
     [Fact]
+    public void ATargetEditedAfterAnUndoLeavesTheRecordedStepAsItWas()
+    {
+        string data = NewData(), c = Panel + "Line_Cibles(Clone)", label = "type " + c + "/LineC/Left/Scroll View/Viewport/Content/#1/inputField ";
+        string output = Run(data, NewProject + NewSequence + "click Canvas/ToolbarTop/Button_Cibles\nwait 2\nclick " + c + "/LineC/Left/LineA/Button_AddZone\nwait 1\n" +
+            "click " + c + "/LineC/Left/LineB/Button_AddCible\nwait 1\n" + label + "Cat\nclick " + c + "/LineC/Left/LineB/Button_AddCible\nwait 1\nkey LeftControl+Z\nwait 1\n" +
+            label + "Dog\nkey LeftControl+Y\nwait 1\nkey LeftControl+Z\nwait 1\nkey LeftControl+S\nwait 1\nquit\n");
+        NoException(output);
+        // The undo brings back the one target named when the second was added.
+        Assert.Matches("CountCibles=\"1\"[^>]*>\\s*<ZONE[^>]*/>\\s*<CIBLE id=\"[-0-9a-f]+\" label=\"Cat\"", SavedSequence(data));
+    }
+
+    [Fact]
     public void CategoriesAreAddedRenamedAndDeletedTheirBadNamesRefusedAndUndone()
     {
         string data = NewData(), list = Categories;

@@ -358,8 +358,8 @@ namespace DaldeVio.nsExportManager
 
         /// <summary>
         /// Tears the item down: it kills a running encoder, closes the progress reader, stops the
-        /// shared "Upload" task and any started requests, and destroys the UI object. mUI is null
-        /// afterwards, which the upload callbacks check.
+        /// shared "Upload" task when it is this item's and any started requests, and destroys the
+        /// UI object. mUI is null afterwards, which the upload callbacks check.
         /// </summary>
         public void Destroy()
         {
@@ -376,9 +376,9 @@ namespace DaldeVio.nsExportManager
             }
             mStreamReaderForProgressFile = null;
 
-            // The "Upload" main task is identified by name, not per item. This kills any upload in
-            // progress.
-            if (AsynchronousTaskManager.MainTaskExist("Upload") == true)
+            // The "Upload" main task is identified by name, not per item, so it is killed only
+            // when this item is the one uploading.
+            if (mState == eState.Upload && AsynchronousTaskManager.MainTaskExist("Upload") == true)
             {
                 AsynchronousTaskManager.KillMainTask("Upload");
             }
@@ -588,7 +588,8 @@ namespace DaldeVio.nsExportManager
         public void StartManualExportVideo(eMode mode, System.Action<bool, string> cbEnd)
         {
             this.SetMode(mode);
-            SetState(ExportItem.eState.ExportingDesc);
+            // As for the export button, video-only starts with the video.
+            SetState(mMode == eMode.VideoOnly ? ExportItem.eState.ExportingVideo : ExportItem.eState.ExportingDesc);
             mStartManualExportEndCallback = cbEnd;
         }
         public void StartManualUploadVideo(eMode mode, System.Action<bool, string> cbEnd)
